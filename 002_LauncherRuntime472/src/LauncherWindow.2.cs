@@ -12,24 +12,6 @@ using System.Windows.Media.Effects;
 using System.Windows.Shapes;
 using System.Windows.Threading;
 using System.Windows.Media.Media3D;
-using LauncherRuntime472.Forms4;
-using LauncherShared.AppData;
-using LauncherShared.AppData.GameStatus;
-using LauncherShared.AppData.Http;
-using LauncherShared.AppData.Http.Json;
-using LauncherShared.AppData.Lang;
-using LauncherShared.Configs;
-using LauncherShared.GameEvent;
-using LauncherShared.GameParam;
-using LauncherShared.Helpers;
-using LauncherShared.LauncherConfigs;
-using LauncherShared.LauncherConfigs.DataContructs;
-using LauncherShared.LauncherConfigs.DataContructs.JsonData;
-using LauncherShared.RuntimeLauncher;
-using LauncherShared.RuntimeLauncher.Form.Hader;
-using LauncherShared.RuntimeLauncher.ItemSettings;
-using LauncherShared.RuntimeLauncher.ScriptManager;
-using LauncherShared.RuntimeLauncher.Utils;
 using Microsoft.Win32;
 
 namespace LauncherRuntime472
