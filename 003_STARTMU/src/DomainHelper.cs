@@ -37,8 +37,23 @@ namespace START_MU
             return GetSubDomain() + "." + RootDomain;
         }
 
+        /// <summary>
+        /// The environment variable PORTAL_BASE_URL, when set, replaces the portal's address
+        /// (e.g. http://127.0.0.1:8080 for the stand-in in stubs/).
+        /// </summary>
+        public static string ConfiguredBaseUrl()
+        {
+            var configured = Environment.GetEnvironmentVariable("PORTAL_BASE_URL");
+            return string.IsNullOrWhiteSpace(configured) ? null : configured.Trim().TrimEnd('/');
+        }
+
         public static string BaseUrl()
         {
+            if (ConfiguredBaseUrl() != null)
+            {
+                return ConfiguredBaseUrl();
+            }
+
             // CN: http, còn lại: https
             if (GetSubDomain() == "cn")
             {

@@ -153,6 +153,8 @@ namespace START_MU
         /// </summary>
         private async Task<string> GetClientIP()
         {
+            // With the portal pointed elsewhere (PORTAL_BASE_URL), no public lookup is made.
+            if (DomainHelper.ConfiguredBaseUrl() == null)
             try
             {
                 using (var hc = new HttpClient())
@@ -542,7 +544,7 @@ namespace START_MU
         /// {"token":"a\"b"} gives a"b. A missing key, or a value that is not a quoted string, gives
         /// "".
         /// </summary>
-        private static string ExtractJsonString(string json, string key)
+        internal static string ExtractJsonString(string json, string key)
         {
             var m = Regex.Match(json ?? "",
                 "\"" + Regex.Escape(key) + "\"\\s*:\\s*\"(?<v>(?:\\\\.|[^\"])*)\"",

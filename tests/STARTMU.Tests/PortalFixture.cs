@@ -1,0 +1,61 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+
+namespace STARTMU.Tests
+{
+    /// <summary>
+    /// Starts the portal stand-in (stubs/portal/portal.py) on a free 127.0.0.1 port over a data
+    /// file the test writes, and points the tool at it through PORTAL_BASE_URL.
+    /// </summary>
+    internal sealed class PortalFixture : IDisposable
+    {
+        private readonly Process process;
+        public readonly string DataPath;
+
+        public PortalFixture(string dataJson)
+        {
+            DataPath = Path.Combine(Path.GetTempPath(), "portal-" + Guid.NewGuid().ToString("N") + ".json");
+            File.WriteAllText(DataPath, dataJson);
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+
+            process = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(RepoRoot(), "stubs", "portal", "portal.py") + "\" --port " + port + " --data \"" + DataPath + "\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true
+            });
+            process.StandardOutput.ReadLine();
+            Environment.SetEnvironmentVariable("PORTAL_BASE_URL", "http://127.0.0.1:" + port);
+        }
+
+        public static string RepoRoot()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "LauncherSuite.sln"))) dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
+            return dir;
+        }
+
+        /// <summary>
+        /// One account, demo@example.com with password demo123, and optionally a server registered
+        /// to it under the given hardware code.
+        /// </summary>
+        public static string Account(string registeredHwid = null)
+        {
+            string servers = registeredHwid == null ? "" :
+                "{\"email\":\"demo@example.com\",\"servername\":\"S1\",\"ip\":\"127.0.0.1\",\"hwid_server\":\"" + registeredHwid + "\"}";
+            return "{\"accounts\":[{\"email\":\"demo@example.com\",\"password_sha256\":\"d3ad9315b7be5dd53b31a273b3b3aba5defe700808305aa16a3062b76658a791\",\"state\":\"active\",\"phanquyen\":50,\"hwid\":\"\",\"token\":\"\"}],\"servers\":[" + servers + "]}";
+        }
+
+        public void Dispose()
+        {
+            try { process.Kill(); } catch { }
+            Environment.SetEnvironmentVariable("PORTAL_BASE_URL", null);
+            File.Delete(DataPath);
+        }
+    }
+}
