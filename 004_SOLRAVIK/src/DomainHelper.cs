@@ -40,8 +40,19 @@ namespace SOLRAVIK
             return GetSubDomain() + ".appserver.example";
         }
 
+        /// <summary>
+        /// The environment variable PORTAL_BASE_URL, when set, replaces the portal's address
+        /// (e.g. http://127.0.0.1:8080 for the stand-in in stubs/), as in 003.
+        /// </summary>
+        public static string ConfiguredBaseUrl()
+        {
+            string configured = System.Environment.GetEnvironmentVariable("PORTAL_BASE_URL");
+            return string.IsNullOrWhiteSpace(configured) ? null : configured.Trim().TrimEnd('/');
+        }
+
         public static string BaseUrl()
         {
+            if (ConfiguredBaseUrl() != null) return ConfiguredBaseUrl();
             if (GetSubDomain() == "cn") return "http://" + Domain();
             return "https://" + Domain();
         }

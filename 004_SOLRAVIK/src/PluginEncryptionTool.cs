@@ -314,13 +314,10 @@ namespace SOLRAVIK
 
         private string ReadIniValue(string keyName)
         {
-            var buffer = new StringBuilder(2048);
-            // Values are read only from the [Settings] section. A missing key returns the empty
-            // default, and values longer than the buffer are cut short by the API.
-            GetPrivateProfileString("Settings", keyName, "", buffer, buffer.Capacity, iniPath);
-            // Surrounding whitespace is trimmed so that a padded key in the file still matches the
-            // key used for the .bmd files.
-            return buffer.ToString().Trim();
+            // Values are read only from the [Settings] section, managed (kernel32 is not there
+            // under Mono). A missing key returns the empty default. Surrounding whitespace is
+            // trimmed so that a padded key in the file still matches the key used for the .bmd files.
+            return RuntimeState.ReadConfigValue(iniPath, "Settings", keyName);
         }
 
         /// <summary>

@@ -272,13 +272,21 @@ namespace SOLRAVIK
             float scale = 1f;
             try
             {
-                scale = Math.Max(1f, DeviceDpi / 96f);
+                scale = Math.Max(1f, ReadDeviceDpi() / 96f);
             }
             catch
             {
                 scale = 1f;
             }
             return (int)Math.Round(value * scale);
+        }
+
+        // Mono has no DeviceDpi: the read sits in its own method so that the MissingMethodException
+        // it raises there is caught in ScaleInt.
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private int ReadDeviceDpi()
+        {
+            return DeviceDpi;
         }
 
         /// <summary>

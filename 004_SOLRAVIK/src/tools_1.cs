@@ -677,9 +677,7 @@ namespace SOLRAVIK
 
         private string ReadIniValue(string keyName)
         {
-            StringBuilder sb = new StringBuilder(2048);
-            GetPrivateProfileString("Settings", keyName, "", sb, sb.Capacity, iniPath);
-            return sb.ToString().Trim();
+            return RuntimeState.ReadConfigValue(iniPath, "Settings", keyName);
         }
 
         private string ReadSelectedServerSecurityKey()
