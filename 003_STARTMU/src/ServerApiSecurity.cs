@@ -197,7 +197,7 @@ namespace START_MU
             return Prefix + serverIp + "|" + port + "|TCP";
         }
 
-        private static LauncherVipEndpoint ResolveLauncherVipEndpoint(string connectContent)
+        internal static LauncherVipEndpoint ResolveLauncherVipEndpoint(string connectContent)
         {
             foreach (string line in SplitLines(connectContent))
             {
@@ -231,7 +231,7 @@ namespace START_MU
                 .ToList();
         }
 
-        private static string ReadConnectContent(string connectDatPath)
+        internal static string ReadConnectContent(string connectDatPath)
         {
             if (!File.Exists(connectDatPath))
                 return "";
@@ -261,7 +261,7 @@ namespace START_MU
             File.WriteAllBytes(connectDatPath, data);
         }
 
-        private sealed class LauncherVipEndpoint
+        internal sealed class LauncherVipEndpoint
         {
             public LauncherVipEndpoint(string serverIp, string port)
             {

@@ -12,37 +12,28 @@ namespace SOLRAVIK.Tests
         [Fact]
         public void OpensOnTheShop_ShowsTheAccountPage_AndSwitchesLanguage()
         {
-            // Nothing listens there: the pages' portal calls fail at once.
-            Environment.SetEnvironmentVariable("PORTAL_BASE_URL", "http://127.0.0.1:1");
-            try
+            UiHarness.Run(async ui =>
             {
-                UiHarness.Run(async ui =>
-                {
-                    var main = new MainForm();
-                    main.Show();
-                    Func<string, Button> button = name => UiHarness.All(main).OfType<Button>().Single(b => b.Name == name);
-                    Assert.Single(UiHarness.All(main).OfType<ShopView>());
-                    Assert.Equal("Cửa hàng", button("btnShop").Text);
+                var main = new MainForm();
+                main.Show();
+                Func<string, Button> button = name => UiHarness.All(main).OfType<Button>().Single(b => b.Name == name);
+                Assert.Single(UiHarness.All(main).OfType<ShopView>());
+                Assert.Equal("Cửa hàng", button("btnShop").Text);
 
-                    button("btnAccount").PerformClick();
-                    Assert.Single(UiHarness.All(main).OfType<TaiKhoan>());
-                    Assert.Empty(UiHarness.All(main).OfType<ShopView>());
+                button("btnAccount").PerformClick();
+                Assert.Single(UiHarness.All(main).OfType<TaiKhoan>());
+                Assert.Empty(UiHarness.All(main).OfType<ShopView>());
 
-                    button("btnLangen").PerformClick();
-                    Assert.Equal("en", RuntimeState.CurrentLanguage);
-                    Assert.Equal("Shop", button("btnShop").Text);
-                    Assert.Equal("en", RuntimeState.ReadConfigValue(ConfigIni, "Settings", "Language"));
-                    Assert.Single(UiHarness.All(main).OfType<TaiKhoan>());
+                button("btnLangen").PerformClick();
+                Assert.Equal("en", RuntimeState.CurrentLanguage);
+                Assert.Equal("Shop", button("btnShop").Text);
+                Assert.Equal("en", RuntimeState.ReadConfigValue(ConfigIni, "Settings", "Language"));
+                Assert.Single(UiHarness.All(main).OfType<TaiKhoan>());
 
-                    button("btnLangcn").PerformClick();
-                    Assert.Equal("商店", button("btnShop").Text);
-                    await UiHarness.Until(() => true);
-                });
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("PORTAL_BASE_URL", null);
-            }
+                button("btnLangcn").PerformClick();
+                Assert.Equal("商店", button("btnShop").Text);
+                await UiHarness.Until(() => true);
+            });
         }
     }
 }

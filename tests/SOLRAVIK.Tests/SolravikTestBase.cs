@@ -20,6 +20,8 @@ namespace SOLRAVIK.Tests
 
         protected SolravikTestBase()
         {
+            // Nothing listens there: a page's portal call that no test set up fails at once.
+            Environment.SetEnvironmentVariable("PORTAL_BASE_URL", "http://127.0.0.1:1");
             File.Delete(ConfigIni);
             Directory.CreateDirectory(Scratch);
             RuntimeState.Initialize();

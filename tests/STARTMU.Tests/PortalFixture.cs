@@ -19,10 +19,7 @@ namespace STARTMU.Tests
         {
             DataPath = Path.Combine(Path.GetTempPath(), "portal-" + Guid.NewGuid().ToString("N") + ".json");
             File.WriteAllText(DataPath, dataJson);
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            int port = FreePort();
 
             process = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(RepoRoot(), "stubs", "portal", "portal.py") + "\" --port " + port + " --data \"" + DataPath + "\"")
             {
@@ -31,6 +28,15 @@ namespace STARTMU.Tests
             });
             process.StandardOutput.ReadLine();
             Environment.SetEnvironmentVariable("PORTAL_BASE_URL", "http://127.0.0.1:" + port);
+        }
+
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
 
         public static string RepoRoot()
@@ -54,7 +60,7 @@ namespace STARTMU.Tests
         public void Dispose()
         {
             try { process.Kill(); } catch { }
-            Environment.SetEnvironmentVariable("PORTAL_BASE_URL", null);
+            Environment.SetEnvironmentVariable("PORTAL_BASE_URL", "http://127.0.0.1:1");
             File.Delete(DataPath);
         }
     }

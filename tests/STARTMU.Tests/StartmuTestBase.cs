@@ -14,6 +14,8 @@ namespace STARTMU.Tests
 
         protected StartmuTestBase()
         {
+            // Nothing listens there: a page's portal call that no test set up fails at once.
+            Environment.SetEnvironmentVariable("PORTAL_BASE_URL", "http://127.0.0.1:1");
             Clean();
         }
 
@@ -25,6 +27,7 @@ namespace STARTMU.Tests
         private static void Clean()
         {
             File.Delete(SettingIni);
+            File.Delete(Path.Combine(BaseDir, "connect.dat"));
             foreach (string dir in new[] { "Block", "Log" })
                 if (Directory.Exists(Path.Combine(BaseDir, dir))) Directory.Delete(Path.Combine(BaseDir, dir), true);
             ServerAuthState.Load();
