@@ -7,27 +7,36 @@ using System.Net.Sockets;
 namespace STARTMU.Tests
 {
     /// <summary>
-    /// Starts the portal stand-in (stubs/portal/portal.py) on a free 127.0.0.1 port over a data
-    /// file the test writes, and points the tool at it through PORTAL_BASE_URL.
+    /// Starts a stand-in of stubs/ on a free 127.0.0.1 port over a data file the test writes; the
+    /// portal (stubs/portal/portal.py) is also pointed at through PORTAL_BASE_URL.
     /// </summary>
     internal sealed class PortalFixture : IDisposable
     {
         private readonly Process process;
         public readonly string DataPath;
 
-        public PortalFixture(string dataJson)
-        {
-            DataPath = Path.Combine(Path.GetTempPath(), "portal-" + Guid.NewGuid().ToString("N") + ".json");
-            File.WriteAllText(DataPath, dataJson);
-            int port = FreePort();
+        public readonly int Port;
 
-            process = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(RepoRoot(), "stubs", "portal", "portal.py") + "\" --port " + port + " --data \"" + DataPath + "\"")
+        public PortalFixture(string dataJson) : this("portal/portal.py", dataJson)
+        {
+            Environment.SetEnvironmentVariable("PORTAL_BASE_URL", "http://127.0.0.1:" + Port);
+        }
+
+        /// <summary>
+        /// Any stand-in of stubs/ that takes --port and --data and prints one line once it listens.
+        /// </summary>
+        public PortalFixture(string script, string dataJson)
+        {
+            DataPath = Path.Combine(Path.GetTempPath(), "standin-" + Guid.NewGuid().ToString("N") + ".json");
+            File.WriteAllText(DataPath, dataJson);
+            Port = FreePort();
+
+            process = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(RepoRoot(), "stubs", script) + "\" --port " + Port + " --data \"" + DataPath + "\"")
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true
             });
             process.StandardOutput.ReadLine();
-            Environment.SetEnvironmentVariable("PORTAL_BASE_URL", "http://127.0.0.1:" + port);
         }
 
         public static int FreePort()
