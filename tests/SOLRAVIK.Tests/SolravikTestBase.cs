@@ -32,6 +32,7 @@ namespace SOLRAVIK.Tests
         public void Dispose()
         {
             File.Delete(ConfigIni);
+            File.Delete(Path.Combine(Application.StartupPath, "solravik_payment_log.txt"));
             string logs = Path.Combine(Application.StartupPath, "Logs");
             if (Directory.Exists(logs)) Directory.Delete(logs, true);
             Directory.Delete(Scratch, true);

@@ -14,6 +14,8 @@ namespace STARTMU.Tests
     {
         private readonly Process process;
         public readonly string DataPath;
+        /// <summary>The data file's folder; its "files" folder is what the portal serves by GET.</summary>
+        public readonly string Folder;
 
         public readonly int Port;
 
@@ -27,7 +29,9 @@ namespace STARTMU.Tests
         /// </summary>
         public PortalFixture(string script, string dataJson)
         {
-            DataPath = Path.Combine(Path.GetTempPath(), "standin-" + Guid.NewGuid().ToString("N") + ".json");
+            Folder = Path.Combine(Path.GetTempPath(), "standin-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(Folder, "files"));
+            DataPath = Path.Combine(Folder, "data.json");
             File.WriteAllText(DataPath, dataJson);
             Port = FreePort();
 
@@ -70,7 +74,7 @@ namespace STARTMU.Tests
         {
             try { process.Kill(); } catch { }
             Environment.SetEnvironmentVariable("PORTAL_BASE_URL", "http://127.0.0.1:1");
-            File.Delete(DataPath);
+            Directory.Delete(Folder, true);
         }
     }
 }
