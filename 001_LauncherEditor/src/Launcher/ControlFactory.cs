@@ -361,8 +361,8 @@ namespace Launcher
         {
             LauncherEditor.MainWindow mainWindow = Window.GetWindow(owner) as LauncherEditor.MainWindow;
             // With no MainWindow above the owner, the language falls back to
-            // EditorLanguage.VietNam.
-            EditorLanguage value = ((mainWindow == null) ? EditorLanguage.VietNam : mainWindow.GetCurrentLanguage());
+            // EditorLanguage.Vietnamese.
+            EditorLanguage value = ((mainWindow == null) ? EditorLanguage.Vietnamese : mainWindow.GetCurrentLanguage());
             LauncherEditor.ChonMauDialog chonMauDialog = new(currentColor, value)
             {
                 Owner = Window.GetWindow(owner)

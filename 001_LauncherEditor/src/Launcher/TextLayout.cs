@@ -14,13 +14,13 @@ namespace Launcher
         /// <summary>
         /// 尝试生成完整的文字特效布局
         /// </summary>
-        public static bool TryGetTextBounds( LauncherElementData l, double m, double n, out TextRect o )
+        public static bool TryGetTextBounds( LauncherElementData l, double m, double n, out TextCurveCircle o )
         {
             // A curve whose magnitude is under 0.1 counts as straight text, so no curved layout is
             // produced and the caller gets false with a default rectangle.
             if ( Math.Abs( l.TextEffectCurve ) < 0.1 )
             {
-                o = default( TextRect );
+                o = default( TextCurveCircle );
                 return false;
             }
 
@@ -61,7 +61,7 @@ namespace Launcher
             // negative curve puts it above.
             double ae = n + ( ac > 0 ? ab + x : ab - x );
 
-            o = new TextRect( ad, ae, x, n + ab );
+            o = new TextCurveCircle( ad, ae, x, n + ab );
             return true;
         }
 

@@ -242,13 +242,13 @@ public static class ButtonShapeVisualFactory
             return TextMotionVisualFactory.Create(data);
         }
 
-        if (EditLauncher.Services.SkiaTextEffectRenderer.IsEnabled(data))
+        if (SkiaTextEffectRenderer.IsEnabled(data))
         {
             // The rendered bitmap is non-hit-testable, so clicks reach the button rather than the
             // image.
             var image = new Image
             {
-                Source = EditLauncher.Services.SkiaTextEffectRenderer.CreateImageSource(data),
+                Source = SkiaTextEffectRenderer.CreateImageSource(data),
                 Stretch = Stretch.Uniform,
                 SnapsToDevicePixels = true,
                 Margin = new Thickness(6, 0, 6, 0),

@@ -1,3 +1,5 @@
+// The Translator the editor's files name is this Lang table.
+global using Translator = LauncherEditor.Lang;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -873,6 +875,78 @@ namespace LauncherEditor
             ["TextEffectRetro"] = ["Retro 70s", "Thập niên 70", "复古 70 年代"],
             ["TextEffectPastel"] = ["Pastel", "Pastel", "柔彩"],
 
+            // Keys the update dialog and the opacity/spacing popups pass as plain literals.
+            ["AddExe"] = ["Choose the launcher and game files to publish.", "Chọn file launcher và file game để phát hành.", "选择要发布的启动器和游戏文件。"],
+            ["AddProject"] = ["Browse", "Chọn", "浏览"],
+            ["AddProjectTooltip"] = ["Pick the file from this computer", "Chọn file trên máy này", "从本机选择文件"],
+            ["CalleLinServerFtpSelectedMessage"] = ["Uploads go to the selected FTP hosting", "Tải lên hosting FTP đã chọn", "上传到所选的 FTP 主机"],
+            ["CreateDesktopShortcutCheckBox"] = ["Create a Desktop shortcut", "Tạo lối tắt ngoài Desktop", "创建桌面快捷方式"],
+            ["DefaultHostingFtpProfileEmptyMessage"] = ["No FTP hosting is set up yet", "Chưa cấu hình hosting FTP", "尚未配置 FTP 主机"],
+            ["DesktopShortcutDontAskAgainText"] = ["Don't ask again", "Không hỏi lại", "不再询问"],
+            ["DesktopShortcutDontAskAgainTextPlaceholder"] = ["Don't ask again checkbox text", "Nội dung checkbox không hỏi lại", "不再询问复选框文字"],
+            ["DesktopShortcutNamePlaceholder"] = ["Desktop shortcut name", "Tên lối tắt ngoài Desktop", "桌面快捷方式名称"],
+            ["DesktopShortcutNoButtonText"] = ["No", "Hủy", "取消"],
+            ["DesktopShortcutNoButtonTextPlaceholder"] = ["Cancel button text", "Nội dung nút Hủy", "取消按钮文字"],
+            ["DesktopShortcutPromptMessage"] = ["Do you want to create a Desktop shortcut for this Launcher?", "Bạn có muốn tạo lối tắt Launcher ngoài Desktop không?", "是否为此 Launcher 创建桌面快捷方式？"],
+            ["DesktopShortcutPromptMessagePlaceholder"] = ["Message shown before creating the Desktop shortcut", "Nội dung hiển thị trước khi tạo lối tắt Desktop", "创建桌面快捷方式前显示的提示"],
+            ["DesktopShortcutRunName"] = ["Agree button", "Nút Đồng Ý", "同意按钮"],
+            ["DesktopShortcutYesButtonText"] = ["Yes", "Đồng Ý", "同意"],
+            ["DesktopShortcutYesButtonTextPlaceholder"] = ["Agree button text", "Nội dung nút Đồng Ý", "同意按钮文字"],
+            ["IgnoreWindowsDpiConfigurationCheckBox"] = ["Ignore the Windows DPI setting", "Bỏ qua cấu hình DPI của Windows", "忽略 Windows DPI 设置"],
+            ["IgnoreWindowsDpiConfigurationDescription"] = ["The launcher keeps its designed size whatever the Windows scaling", "Launcher giữ kích thước thiết kế dù Windows phóng to", "无论 Windows 缩放如何，启动器保持设计尺寸"],
+            ["LimitMainExeInstancesCheckBox"] = ["Limit how many game windows can be open", "Giới hạn số cửa sổ game được mở", "限制可打开的游戏窗口数"],
+            ["MainExeLimitMessage"] = ["The maximum number of game windows is already open.", "Đã mở đủ số cửa sổ game cho phép.", "已达到允许打开的游戏窗口上限。"],
+            ["MaxLauncherInstancesPlaceholder"] = ["Maximum number", "Số lượng tối đa", "最大数量"],
+            ["MaxOpenLimitInstances"] = ["Maximum windows", "Số cửa sổ tối đa", "最大窗口数"],
+            ["MaxOpenLimitMessage"] = ["Message when the limit is reached", "Thông báo khi vượt giới hạn", "达到上限时的提示"],
+            ["MaxOpenLimitMessagePlaceholder"] = ["Message shown when too many game windows are open", "Nội dung hiển thị khi mở quá số cửa sổ game", "打开过多游戏窗口时显示的提示"],
+            ["ProxyUpdateItem"] = ["Don't ask for the Desktop shortcut again", "Không hỏi lại về lối tắt Desktop", "不再询问桌面快捷方式"],
+            ["RunGameAllowOtherCheckBox"] = ["Allow running several games at once", "Cho phép mở nhiều game cùng lúc", "允许同时运行多个游戏"],
+            ["SelectServerRequiredMessage"] = ["Message when no server is selected", "Thông báo khi chưa chọn máy chủ", "未选择服务器时的提示"],
+            ["SelectServerRequiredMessagePlaceholder"] = ["Please select a server.", "Vui lòng chọn máy chủ.", "请选择服务器。"],
+            ["UpdateFlowModeClientlog"] = ["Show the update log", "Hiện nhật ký cập nhật", "显示更新日志"],
+            ["UpdateFlowModeDescription"] = ["How the launcher brings the game up to date", "Cách launcher cập nhật game", "启动器更新游戏的方式"],
+            ["UpdateFlowModeDirectLauncher"] = ["Update inside the launcher", "Cập nhật ngay trong launcher", "在启动器内更新"],
+            ["UpdateFlowModeDownloadFromServer"] = ["Download the files from the server", "Tải file từ máy chủ", "从服务器下载文件"],
+            ["UpdateFlowModeRunExternalProgram"] = ["Run an external update program", "Chạy chương trình cập nhật bên ngoài", "运行外部更新程序"],
+            ["Uptextlauncher1"] = ["Launcher windows allowed", "Số launcher được mở", "允许的启动器窗口数"],
+            ["Uptextpath"] = ["FTP hosting", "Hosting FTP", "FTP 主机"],
+            ["buttonb"] = ["Browse launcher", "Chọn launcher", "浏览启动器"],
+            ["chkBATLOG"] = ["Write a launcher log (log.txt)", "Ghi nhật ký launcher (log.txt)", "写入启动器日志 (log.txt)"],
+            ["chkHideToTaskbarWithF12"] = ["Hide to the taskbar with F12", "Ẩn xuống thanh tác vụ bằng F12", "按 F12 隐藏到任务栏"],
+            ["chkRunGameOnlyOnce"] = ["Close the launcher after starting the game", "Đóng launcher sau khi vào game", "启动游戏后关闭启动器"],
+            ["chkShowOnlineServers"] = ["Show which servers are online", "Hiện máy chủ đang online", "显示在线服务器"],
+            ["close"] = ["Close", "Đóng", "关闭"],
+            ["export_client_button"] = ["Choose icon", "Chọn icon", "选择图标"],
+            ["save"] = ["Save", "Lưu", "保存"],
+            ["testconnection"] = ["Test connection", "Kiểm tra kết nối", "测试连接"],
+            ["textFtumulauncherPatchExe"] = ["Where the launcher and its update are uploaded", "Nơi tải lên launcher và bản cập nhật", "启动器及其更新的上传位置"],
+            ["textOnlineuploadset"] = ["Export first, then upload to the hosting", "Xuất trước rồi tải lên hosting", "先导出，再上传到主机"],
+            ["textWebLauncherPatchExe"] = ["Launcher file", "File launcher", "启动器文件"],
+            ["textWeblauncherMuEXE"] = ["Game exe path", "Đường dẫn exe game", "游戏 exe 路径"],
+            ["textWeblauncherPCK"] = ["Upload path", "Đường dẫn tải lên", "上传路径"],
+            ["textWindowA"] = ["Update and version management", "Quản lý cập nhật và phiên bản", "更新与版本管理"],
+            ["textchossetoavater"] = ["Local folders of the launcher and the game", "Thư mục trên máy của launcher và game", "启动器和游戏的本地文件夹"],
+            ["textexpath"] = ["Launcher folder", "Thư mục launcher", "启动器文件夹"],
+            ["textexpath2"] = ["The folder the launcher is exported to", "Thư mục xuất launcher", "启动器导出到的文件夹"],
+            ["textexpath3"] = ["Game folder", "Thư mục game", "游戏文件夹"],
+            ["textexpath4"] = ["Local path", "Đường dẫn trên máy", "本地路径"],
+            ["textftpmulaucherpck"] = ["Mirror hosting", "Hosting dự phòng", "备用主机"],
+            ["textftpweblauncherpck"] = ["Upload to", "Tải lên", "上传到"],
+            ["textonlinelauncher"] = ["Main hosting of the launcher", "Hosting chính của launcher", "启动器主主机"],
+            ["textontoggle"] = ["Upload automatically after export", "Tự động tải lên sau khi xuất", "导出后自动上传"],
+            ["textontoggle2"] = ["Clean the hosting folder before upload", "Xóa thư mục hosting trước khi tải lên", "上传前清理主机文件夹"],
+            ["textweblanuchereditexe"] = ["Versions of the launcher", "Các phiên bản launcher", "启动器版本"],
+            ["titleUpdateVersionManagement"] = ["Update and version management", "Quản lý cập nhật và phiên bản", "更新与版本管理"],
+            ["uptextlauncher"] = ["Launcher behaviour", "Hành vi launcher", "启动器行为"],
+            ["uptextlauncher2"] = ["What the launcher does on start and close", "Launcher làm gì khi mở và đóng", "启动器在启动和关闭时的行为"],
+            ["uptexturelauncher"] = ["Status", "Trạng thái", "状态"],
+            ["垂直翻转"] = ["Flip vertical", "Lật dọc", "垂直翻转"],
+            ["字间距"] = ["Letter spacing", "Giãn chữ", "字间距"],
+            ["水平翻转"] = ["Flip horizontal", "Lật ngang", "水平翻转"],
+            ["行间距"] = ["Line spacing", "Giãn dòng", "行间距"],
+            ["透明度"] = ["Opacity", "Độ trong suốt", "透明度"],
+
             ["UnsavedChangesPrompt"] = ["Do you want to save before closing?", "Bạn có muốn lưu lại trước khi đóng không?", "关闭前要先保存吗？"]
         };
         /// <summary>
@@ -880,6 +954,18 @@ namespace LauncherEditor
         /// itself is returned, so a missing entry shows up in the UI as its key name instead of
         /// throwing. A null key still throws from the dictionary.
         /// </summary>
+        /// <summary>
+        /// The editor's translator is this table under another name (the Translator alias): the
+        /// shared instance and its lookups all end in T.
+        /// </summary>
+        public static Lang Shared() => Instance;
+
+        public string Translate(string key, EditorLanguage language) => T(key, language);
+
+        public string A(string key, EditorLanguage language) => T(key, language);
+
+        public string GetText(string key, EditorLanguage language) => T(key, language);
+
         public string T(string key, EditorLanguage language)
         {
             // The enum value is cast straight to an array index, so its numeric order must match

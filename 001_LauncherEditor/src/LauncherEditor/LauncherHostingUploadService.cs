@@ -194,7 +194,7 @@ public sealed class LauncherHostingUploadService
             // The support folder is mirrored under "Launcher" next to the launcher's remote file,
             // keeping its subfolders, with backslashes changed to forward slashes for the FTP
             // paths.
-            var launcherBaseRemoteFolder = HostingUploadPathHelper.GetRemoteDirectoryForPublicUrl(options.Ftp.WebRootPath, options.LauncherPublicUrl, treatUrlAsFile: true);
+            var launcherBaseRemoteFolder = HostingUploadPathHelper.GetRemoteDirectoryForPublicUrl(options.Ftp.WebRootPath, options.LauncherPublicUrl, removeFileName: true);
             var launcherSubfolderRemoteFolder = HostingUploadPathHelper.CombineRemotePath(launcherBaseRemoteFolder, "Launcher");
 
             foreach (var localFilePath in Directory.EnumerateFiles(options.LauncherFolderPath, "*", SearchOption.AllDirectories))

@@ -102,8 +102,8 @@ public static class TextMotionVisualFactory
             Text = TextFormattingHelper.ApplyCase(text, data.TextCaseMode),
             FontSize = size,
             FontFamily = new FontFamily(string.IsNullOrWhiteSpace(data.FontFamily) ? "Arial" : data.FontFamily),
-            FontWeight = typography.Weight,
-            FontStyle = typography.Style,
+            FontWeight = typography.weight,
+            FontStyle = typography.style,
             Foreground = CreateMotionBrush(data),
             Opacity = TextFormattingHelper.ResolveOpacity(data.TextOpacity) / 100.0,
             RenderTransformOrigin = new Point(0.5, 0.5),
@@ -346,8 +346,8 @@ public static class TextMotionVisualFactory
             Text = token,
             FontSize = fontSize,
             FontFamily = new FontFamily(string.IsNullOrWhiteSpace(data.FontFamily) ? "Arial" : data.FontFamily),
-            FontWeight = typography.Weight,
-            FontStyle = typography.Style,
+            FontWeight = typography.weight,
+            FontStyle = typography.style,
         };
         textBlock.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
         var visibleSpacing = string.IsNullOrWhiteSpace(token) ? 0 : data.TextLetterSpacing;

@@ -193,7 +193,7 @@ public sealed class TextTool
 
     private ComboBox CreateTextEffectBox(string selected)
     {
-        var box = UiFactory.CompactComboBox();
+        var box = UiFactory.CompactComboBox(240);
         AddTextEffectOption(box, "None", _window.Texts.T("TextEffectNone", _window.EditorLanguage));
         AddTextEffectOption(box, "Outline", _window.Texts.T("TextEffectOutline", _window.EditorLanguage));
         AddTextEffectOption(box, "Neon", _window.Texts.T("TextEffectNeon", _window.EditorLanguage));

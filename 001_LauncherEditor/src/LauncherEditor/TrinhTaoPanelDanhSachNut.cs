@@ -1,6 +1,3 @@
-using EditLauncher.Editor.ButtonControls.Base;
-using EditLauncher.Editor.Core;
-using EditLauncher.Editor.Elements;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

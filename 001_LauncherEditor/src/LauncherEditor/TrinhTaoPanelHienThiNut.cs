@@ -1,4 +1,3 @@
-using EditLauncher.Editor.Elements;
 using System.Windows;
 using System.Windows.Controls;
 

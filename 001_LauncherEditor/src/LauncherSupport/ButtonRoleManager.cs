@@ -103,7 +103,7 @@ namespace LauncherSupport
         public UIElement[] BuildControlList(string role, string action, ComboBox roleCombo, TextBox argumentBox, TextBox extraArgumentBox, TextBox pathBox, TextBox iconPathBox, TextBox labelBox, ComboBox modeCombo, CheckBox showCheckBox, CheckBox enabledCheckBox, CheckBox confirmCheckBox, CheckBox hiddenCheckBox)
         {
             List<UIElement> elements = new List<UIElement>();
-            v controls = new v(owner, action, roleCombo, argumentBox, extraArgumentBox, pathBox, iconPathBox, labelBox, modeCombo, showCheckBox, enabledCheckBox, confirmCheckBox, hiddenCheckBox);
+            AddDataDialogContext controls = new AddDataDialogContext(owner, action, roleCombo, argumentBox, extraArgumentBox, pathBox, iconPathBox, labelBox, modeCombo, showCheckBox, enabledCheckBox, confirmCheckBox, hiddenCheckBox);
             GetLayout(role).CollectControls(elements, controls);
             return elements.ToArray();
         }

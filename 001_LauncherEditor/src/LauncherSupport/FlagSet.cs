@@ -4,7 +4,7 @@ namespace LauncherSupport;
 
 internal sealed class FlagSet
 {
-    private readonly List<s> items = new List<s>();
+    private readonly List<string> items = new List<string>();
 
     public bool Visible { get; set; }
 
@@ -17,5 +17,5 @@ internal sealed class FlagSet
     /// <summary>
     /// Returns the live list, so callers adding or removing items change this set directly.
     /// </summary>
-    public List<s> Items => items;
+    public List<string> Items => items;
 }

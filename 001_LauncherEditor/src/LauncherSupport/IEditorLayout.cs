@@ -17,7 +17,7 @@ namespace LauncherSupport
 		/// <summary>
 		/// Controls are appended to the list the caller passes in.
 		/// </summary>
-		void CollectControls(List<UIElement> enumerable, v s7);
+		void CollectControls(List<UIElement> enumerable, AddDataDialogContext s7);
 
 		(string, string)[] BuildOptions(MainWindow w2);
 
