@@ -32,6 +32,21 @@ public class NormalizerTests
     }
 
     [Fact]
+    public void Balancer_SpreadsTheServerRoleButtons_AndLeavesOthers()
+    {
+        // The server role's name is a string-table text; the rule is the same whatever it says.
+        string role = Localization.StringTable.BT();
+        var second = new LauncherElementData { ButtonRole = role, X = 50, Y = 10, ButtonServerIndex = 9 };
+        var first = new LauncherElementData { ButtonRole = role, X = 5, Y = 10, ButtonServerIndex = 9 };
+        var other = new LauncherElementData { ButtonAction = role + "-not", ButtonRole = role + "-not", ButtonServerIndex = 9 };
+        var elements = new List<LauncherElementData> { second, other, first };
+
+        Assert.True(ButtonServerBalancer.BalanceElements(elements, 2));
+        Assert.Equal(new[] { 0, 1, 9 }, new[] { first, second, other }.Select(e => e.ButtonServerIndex));
+        Assert.False(ButtonServerBalancer.BalanceElements(elements, 2));
+    }
+
+    [Fact]
     public void ResolutionSelects_GetTheSelectKindActionAndOptions_OthersStay()
     {
         var resolution = new LauncherElementData { Text = "Phân giải màn hình", ButtonKind = "Button", SelectOptions = "" };
