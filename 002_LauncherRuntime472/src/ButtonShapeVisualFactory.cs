@@ -344,7 +344,7 @@ namespace LauncherRuntime472
         /// Any parse failure or blank input returns the fallback, so a bad colour string in the
         /// data never stops the button from building.
         /// </summary>
-        private static Brush BrushFromHex(string hex, Brush fallback)
+        internal static Brush BrushFromHex(string hex, Brush fallback)
         {
             try
             {
@@ -378,7 +378,7 @@ namespace LauncherRuntime472
             }
         }
 
-        private static HorizontalAlignment ParseHorizontalAlignment(string alignment)
+        internal static HorizontalAlignment ParseHorizontalAlignment(string alignment)
         {
             switch (alignment)
             {
@@ -391,7 +391,7 @@ namespace LauncherRuntime472
             }
         }
 
-        private static TextAlignment ParseTextAlignment(string alignment)
+        internal static TextAlignment ParseTextAlignment(string alignment)
         {
             switch (alignment)
             {

@@ -1,4 +1,5 @@
 using System;
+using LauncherEditor;
 using System.IO;
 using System.Text;
 using System.IO.Compression;
@@ -29,10 +30,10 @@ namespace LauncherRuntime472
             try
             {
                 string exePath = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName;
-                RuntimeLog.Info("Bat dau doc payload nhung tu '" + exePath + "'.");
+                LauncherLogService.Info("Bat dau doc payload nhung tu '" + exePath + "'.");
                 if (string.IsNullOrEmpty(exePath) || !File.Exists(exePath))
                 {
-                    RuntimeLog.Info("Khong tim thay launcher.exe de doc payload nhung.");
+                    LauncherLogService.Info("Khong tim thay launcher.exe de doc payload nhung.");
                     return null;
                 }
 
@@ -51,7 +52,7 @@ namespace LauncherRuntime472
             }
             catch (Exception ex)
             {
-                RuntimeLog.Error("Khong doc duoc payload nhung trong launcher.exe: " + ex);
+                LauncherLogService.Error("Khong doc duoc payload nhung trong launcher.exe: " + ex);
                 return null;
             }
         }
@@ -83,7 +84,7 @@ namespace LauncherRuntime472
             int lengthRead = stream.Read(lengthBuffer, 0, lengthBuffer.Length);
             if (lengthRead != lengthBuffer.Length)
             {
-                RuntimeLog.Info("Khong doc duoc payload V2 length trong launcher.exe.");
+                LauncherLogService.Info("Khong doc duoc payload V2 length trong launcher.exe.");
                 return null;
             }
 
@@ -94,7 +95,7 @@ namespace LauncherRuntime472
             // and marker. A corrupt tail gives null rather than an exception.
             if (payloadLength <= 0 || payloadLength > int.MaxValue || payloadLength > stream.Length - marker.Length - lengthBuffer.Length)
             {
-                RuntimeLog.Info("Payload V2 json length khong hop le: " + payloadLength + ".");
+                LauncherLogService.Info("Payload V2 json length khong hop le: " + payloadLength + ".");
                 return null;
             }
 
@@ -103,7 +104,7 @@ namespace LauncherRuntime472
             int payloadRead = stream.Read(payloadBuffer, 0, payloadBuffer.Length);
             if (payloadRead != payloadBuffer.Length)
             {
-                RuntimeLog.Info("Khong doc duoc payload V2 json.");
+                LauncherLogService.Info("Khong doc duoc payload V2 json.");
                 return null;
             }
 
@@ -113,7 +114,7 @@ namespace LauncherRuntime472
             // deserialize.
             serializer.MaxJsonLength = int.MaxValue;
             ProjectFile project = serializer.Deserialize<ProjectFile>(json);
-            RuntimeLog.Info("Da doc payload V2. So element=" + (project != null && project.Elements != null ? project.Elements.Count : 0) + ".");
+            LauncherLogService.Info("Da doc payload V2. So element=" + (project != null && project.Elements != null ? project.Elements.Count : 0) + ".");
             return project;
         }
 
@@ -125,7 +126,7 @@ namespace LauncherRuntime472
             byte[] marker = Encoding.UTF8.GetBytes(PayloadMarker);
             if (stream.Length < marker.Length + 8)
             {
-                RuntimeLog.Info("launcher.exe khong du do dai de chua payload nhung.");
+                LauncherLogService.Info("launcher.exe khong du do dai de chua payload nhung.");
                 return null;
             }
 
@@ -134,7 +135,7 @@ namespace LauncherRuntime472
             int markerRead = stream.Read(markerBuffer, 0, markerBuffer.Length);
             if (markerRead != markerBuffer.Length || !BytesEqual(markerBuffer, marker))
             {
-                RuntimeLog.Info("Khong tim thay payload marker trong launcher.exe.");
+                LauncherLogService.Info("Khong tim thay payload marker trong launcher.exe.");
                 return null;
             }
 
@@ -143,20 +144,20 @@ namespace LauncherRuntime472
             int lengthRead = stream.Read(lengthBuffer, 0, lengthBuffer.Length);
             if (lengthRead != lengthBuffer.Length)
             {
-                RuntimeLog.Info("Khong doc duoc payload length trong launcher.exe.");
+                LauncherLogService.Info("Khong doc duoc payload length trong launcher.exe.");
                 return null;
             }
 
             long payloadLength = BitConverter.ToInt64(lengthBuffer, 0);
             if (payloadLength <= 0 || payloadLength > stream.Length - marker.Length - lengthBuffer.Length)
             {
-                RuntimeLog.Info("Payload length khong hop le: " + payloadLength + ".");
+                LauncherLogService.Info("Payload length khong hop le: " + payloadLength + ".");
                 return null;
             }
 
             if (payloadLength > int.MaxValue)
             {
-                RuntimeLog.Info("Payload qua lon de nap vao bo nho: " + payloadLength + ".");
+                LauncherLogService.Info("Payload qua lon de nap vao bo nho: " + payloadLength + ".");
                 return null;
             }
 
@@ -165,16 +166,16 @@ namespace LauncherRuntime472
             int payloadRead = stream.Read(payloadBuffer, 0, payloadBuffer.Length);
             if (payloadRead != payloadBuffer.Length)
             {
-                RuntimeLog.Info("Khong doc du payload bytes tu launcher.exe.");
+                LauncherLogService.Info("Khong doc du payload bytes tu launcher.exe.");
                 return null;
             }
 
             string json = Encoding.UTF8.GetString(payloadBuffer);
-            RuntimeLog.Info("Da doc xong payload V1. So byte=" + payloadBuffer.Length + ".");
+            LauncherLogService.Info("Da doc xong payload V1. So byte=" + payloadBuffer.Length + ".");
             JavaScriptSerializer serializer = new JavaScriptSerializer();
             serializer.MaxJsonLength = int.MaxValue;
             ProjectFile project = serializer.Deserialize<ProjectFile>(json);
-            RuntimeLog.Info("Da parse payload V1 thanh cong. So element=" + (project != null && project.Elements != null ? project.Elements.Count : 0) + ".");
+            LauncherLogService.Info("Da parse payload V1 thanh cong. So element=" + (project != null && project.Elements != null ? project.Elements.Count : 0) + ".");
             return project;
         }
 
@@ -201,10 +202,10 @@ namespace LauncherRuntime472
             try
             {
                 string packagePath = Path.Combine(AppContext.BaseDirectory, PackageDirectoryName, PackageFileName);
-                RuntimeLog.Info("Kiem tra package ma hoa: '" + packagePath + "'.");
+                LauncherLogService.Info("Kiem tra package ma hoa: '" + packagePath + "'.");
                 if (!File.Exists(packagePath))
                 {
-                    RuntimeLog.Info("Khong tim thay package ma hoa.");
+                    LauncherLogService.Info("Khong tim thay package ma hoa.");
                     return null;
                 }
 
@@ -218,7 +219,7 @@ namespace LauncherRuntime472
                 string projectPath = Path.Combine(tempRoot, PackageProjectEntryName);
                 if (File.Exists(readyMarker) && File.Exists(projectPath))
                 {
-                    RuntimeLog.Info("Su dung package runtime da giai ma truoc do: '" + projectPath + "'.");
+                    LauncherLogService.Info("Su dung package runtime da giai ma truoc do: '" + projectPath + "'.");
                     return projectPath;
                 }
 
@@ -241,16 +242,16 @@ namespace LauncherRuntime472
                 // project.json returns null again on every later run.
                 if (!File.Exists(projectPath))
                 {
-                    RuntimeLog.Error("Package da giai ma nhung khong co project.json.");
+                    LauncherLogService.Error("Package da giai ma nhung khong co project.json.");
                     return null;
                 }
 
-                RuntimeLog.Info("Da giai ma package launcher vao '" + tempRoot + "'.");
+                LauncherLogService.Info("Da giai ma package launcher vao '" + tempRoot + "'.");
                 return projectPath;
             }
             catch (Exception ex)
             {
-                RuntimeLog.Error("Khong doc duoc package launcher ma hoa: " + ex);
+                LauncherLogService.Error("Khong doc duoc package launcher ma hoa: " + ex);
                 return null;
             }
         }

@@ -1,4 +1,5 @@
 using System;
+using LauncherEditor;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -24,27 +25,27 @@ namespace LauncherRuntime472
                 // browser control is created, so later WPF content uses them.
                 BrowserEmulation.EnsureIe11ForCurrentProcess();
                 RenderOptions.ProcessRenderMode = RenderMode.SoftwareOnly;
-                RuntimeLog.Info("Khoi dong launcher net472.");
-                RuntimeLog.Info("Thong tin tien trinh launcher: ProcessPath='" + (Process.GetCurrentProcess().MainModule != null ? Process.GetCurrentProcess().MainModule.FileName : string.Empty) + "', BaseDirectory='" + AppContext.BaseDirectory + "', CommandLine='" + Environment.CommandLine + "'.");
-                RuntimeLog.Info("Quyen tien trinh launcher: IsAdministrator=" + IsRunningAsAdministrator() + ".");
+                LauncherLogService.Info("Khoi dong launcher net472.");
+                LauncherLogService.Info("Thong tin tien trinh launcher: ProcessPath='" + (Process.GetCurrentProcess().MainModule != null ? Process.GetCurrentProcess().MainModule.FileName : string.Empty) + "', BaseDirectory='" + AppContext.BaseDirectory + "', CommandLine='" + Environment.CommandLine + "'.");
+                LauncherLogService.Info("Quyen tien trinh launcher: IsAdministrator=" + IsRunningAsAdministrator() + ".");
 
                 // This is a failure-tolerant setup step. Any exception is only logged and startup
                 // goes on.
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls
                     | SecurityProtocolType.Tls11
                     | SecurityProtocolType.Tls12;
-                RuntimeLog.Info("Da cau hinh TLS.");
+                LauncherLogService.Info("Da cau hinh TLS.");
             }
             catch (Exception ex)
             {
-                RuntimeLog.Error("Khong cau hinh duoc TLS: " + ex);
+                LauncherLogService.Error("Khong cau hinh duoc TLS: " + ex);
             }
 
             try
             {
-                RuntimeLog.Info("Bat dau resolve du lieu launcher.");
+                LauncherLogService.Info("Bat dau resolve du lieu launcher.");
                 ProjectFile embeddedProject = EmbeddedPayload.TryLoadFromCurrentExecutable();
-                RuntimeLog.Info("Ket qua payload nhung: " + (embeddedProject != null ? "Co payload" : "Khong co payload") + ".");
+                LauncherLogService.Info("Ket qua payload nhung: " + (embeddedProject != null ? "Co payload" : "Khong co payload") + ".");
 
                 // Data sources are tried in order: the payload inside the executable, then the
                 // encrypted package, then a command-line or default project file. The package is
@@ -59,13 +60,13 @@ namespace LauncherRuntime472
                 }
                 // Logging is switched on from the chosen project's BATLOG value, so these process
                 // details are logged a second time after Init.
-                RuntimeLog.SetEnabled(IsBatLogEnabled(embeddedProject, projectPath));
-                RuntimeLog.Init();
-                RuntimeLog.Info("Khoi dong launcher net472.");
-                RuntimeLog.Info("BATLOG=" + (RuntimeLog.IsEnabled ? "1" : "0") + ".");
-                RuntimeLog.Info("Thong tin tien trinh launcher: ProcessPath='" + (Process.GetCurrentProcess().MainModule != null ? Process.GetCurrentProcess().MainModule.FileName : string.Empty) + "', BaseDirectory='" + AppContext.BaseDirectory + "', CommandLine='" + Environment.CommandLine + "'.");
-                RuntimeLog.Info("Quyen tien trinh launcher: IsAdministrator=" + IsRunningAsAdministrator() + ".");
-                RuntimeLog.Info("Ket qua file project runtime: '" + projectPath + "'.");
+                LauncherLogService.SetEnabled(IsBatLogEnabled(embeddedProject, projectPath));
+                LauncherLogService.Initialize();
+                LauncherLogService.Info("Khoi dong launcher net472.");
+                LauncherLogService.Info("BATLOG=" + (LauncherLogService.IsEnabled ? "1" : "0") + ".");
+                LauncherLogService.Info("Thong tin tien trinh launcher: ProcessPath='" + (Process.GetCurrentProcess().MainModule != null ? Process.GetCurrentProcess().MainModule.FileName : string.Empty) + "', BaseDirectory='" + AppContext.BaseDirectory + "', CommandLine='" + Environment.CommandLine + "'.");
+                LauncherLogService.Info("Quyen tien trinh launcher: IsAdministrator=" + IsRunningAsAdministrator() + ".");
+                LauncherLogService.Info("Ket qua file project runtime: '" + projectPath + "'.");
 
                 // An embedded project needs no file. Otherwise the resolved path must point to an
                 // existing file.
@@ -79,12 +80,12 @@ namespace LauncherRuntime472
                 // no data still shows the warning.
                 if (!TryAcquireRuntimeSingleInstance())
                 {
-                    RuntimeLog.Info("Da co launcher runtime dang chay. Khong mo them cua so launcher thu hai.");
+                    LauncherLogService.Info("Da co launcher runtime dang chay. Khong mo them cua so launcher thu hai.");
                     return;
                 }
 
                 Application app = new Application();
-                RuntimeLog.Info("Bat dau tao LauncherWindow.");
+                LauncherLogService.Info("Bat dau tao LauncherWindow.");
                 LauncherWindow window = embeddedProject != null
                     ? new LauncherWindow(embeddedProject)
                     : new LauncherWindow(projectPath);
@@ -92,16 +93,16 @@ namespace LauncherRuntime472
                 // Closing the launcher window ends app.Run and then reaches the finally block,
                 // which releases the mutex.
                 app.ShutdownMode = ShutdownMode.OnMainWindowClose;
-                RuntimeLog.Info("Bat dau Show LauncherWindow.");
+                LauncherLogService.Info("Bat dau Show LauncherWindow.");
                 window.Show();
-                RuntimeLog.Info("Da goi Show LauncherWindow thanh cong.");
+                LauncherLogService.Info("Da goi Show LauncherWindow thanh cong.");
                 app.Run();
             }
             catch (Exception ex)
             {
-                RuntimeLog.Error("Loi khoi dong launcher cap cao: " + ex);
+                LauncherLogService.Error("Loi khoi dong launcher cap cao: " + ex);
                 MessageBox.Show(
-                    ex + (RuntimeLog.IsEnabled ? Environment.NewLine + Environment.NewLine + "Log: " + RuntimeLog.LogPath : string.Empty),
+                    ex + (LauncherLogService.IsEnabled ? Environment.NewLine + Environment.NewLine + "Log: " + LauncherLogService.LogFilePath : string.Empty),
                     "Launcher Startup Error",
                     MessageBoxButton.OK,
                     MessageBoxImage.Error);

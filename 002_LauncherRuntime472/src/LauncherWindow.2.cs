@@ -1,4 +1,5 @@
 using System;
+using LauncherEditor;
 using System.IO.Compression;
 using System.Linq;
 using System.Web.Script.Serialization;
@@ -51,10 +52,10 @@ namespace LauncherRuntime472
             var insideStatus = item.ProgressShowStatusText && string.Equals(placement, "Inside", StringComparison.OrdinalIgnoreCase) && !string.IsNullOrEmpty(statusText);
             var outsideStatus = item.ProgressShowStatusText && string.Equals(placement, "Outside", StringComparison.OrdinalIgnoreCase) && !string.IsNullOrEmpty(statusText);
             var insidePercent = item.ProgressShowPercent;
-            var statusAlign = ParseHorizontalAlignment(item.ProgressStatusTextAlignment);
-            var percentAlign = ParseHorizontalAlignment(item.ProgressPercentAlignment);
-            var statusTextAlign = ParseTextAlignment(item.ProgressStatusTextAlignment);
-            var percentTextAlign = ParseTextAlignment(item.ProgressPercentAlignment);
+            var statusAlign = ButtonShapeVisualFactory.ParseHorizontalAlignment(item.ProgressStatusTextAlignment);
+            var percentAlign = ButtonShapeVisualFactory.ParseHorizontalAlignment(item.ProgressPercentAlignment);
+            var statusTextAlign = ButtonShapeVisualFactory.ParseTextAlignment(item.ProgressStatusTextAlignment);
+            var percentTextAlign = ButtonShapeVisualFactory.ParseTextAlignment(item.ProgressPercentAlignment);
 
             // Every text host is collapsed first, so that only the ones chosen below are visible
             // after this call, whatever the previous state was.
@@ -494,7 +495,7 @@ namespace LauncherRuntime472
                 // Offline servers cannot be chosen, and no action runs for them.
                 if (IsOfflineServerButton(item))
                 {
-                    RuntimeLog.Info("Bo qua chon may chu vi server dang offline.");
+                    LauncherLogService.Info("Bo qua chon may chu vi server dang offline.");
                     return;
                 }
 

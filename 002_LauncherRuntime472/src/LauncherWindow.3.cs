@@ -1,4 +1,5 @@
 using System;
+using LauncherEditor;
 using System.IO;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -56,7 +57,7 @@ namespace LauncherRuntime472
         {
             try
             {
-                RuntimeLog.Info(
+                LauncherLogService.Info(
                     "Nhan nut. Role='" + item.ButtonRole +
                     "', Action='" + item.ButtonAction +
                     "', Text='" + item.Text +
@@ -67,7 +68,7 @@ namespace LauncherRuntime472
                 {
                     if (IsOfflineServerButton(item))
                     {
-                        RuntimeLog.Info("Bo qua chon may chu vi server dang offline.");
+                        LauncherLogService.Info("Bo qua chon may chu vi server dang offline.");
                         return;
                     }
 
@@ -79,7 +80,7 @@ namespace LauncherRuntime472
                 // guard. The workflow itself runs only for ButtonAction "StartGame".
                 if (IsStartGameButton(item) && ShouldRequireSelectedServerBeforeStart())
                 {
-                    RuntimeLog.Info("Bo qua StartGame vi chua chon may chu.");
+                    LauncherLogService.Info("Bo qua StartGame vi chua chon may chu.");
                     MessageBox.Show(
                         GetSelectServerRequiredMessage(),
                         "Launcher",
@@ -92,7 +93,7 @@ namespace LauncherRuntime472
                 if (string.Equals(item.ButtonRole, "Update", StringComparison.OrdinalIgnoreCase) &&
                     ShouldRequireSelectedServerBeforeUpdate())
                 {
-                    RuntimeLog.Info("Bo qua Update vi chua chon may chu.");
+                    LauncherLogService.Info("Bo qua Update vi chua chon may chu.");
                     MessageBox.Show(
                         GetSelectServerRequiredMessage(),
                         "Launcher",
@@ -104,7 +105,7 @@ namespace LauncherRuntime472
 
                 if (ShouldBlockForUpdate(item))
                 {
-                    RuntimeLog.Info("Bo qua StartGame vi cau hinh yeu cau cap nhat thu cong truoc khi chay.");
+                    LauncherLogService.Info("Bo qua StartGame vi cau hinh yeu cau cap nhat thu cong truoc khi chay.");
                     MessageBox.Show(
                         "Please update the game before starting.",
                         "Update Required",
@@ -189,7 +190,7 @@ namespace LauncherRuntime472
             }
             catch (Exception ex)
             {
-                RuntimeLog.Error("Loi ExecuteButtonAction: " + ex);
+                LauncherLogService.Error("Loi ExecuteButtonAction: " + ex);
             }
         }
 
@@ -200,13 +201,13 @@ namespace LauncherRuntime472
             // instead of starting another main.exe.
             if (_isStartGameWorkflowRunning)
             {
-                RuntimeLog.Info("Bo qua StartGame vi workflow dang chay. Khong cho click tao them main.exe.");
+                LauncherLogService.Info("Bo qua StartGame vi workflow dang chay. Khong cho click tao them main.exe.");
                 return;
             }
 
             if (IsStartGameCooldownActive())
             {
-                RuntimeLog.Info("Bo qua StartGame vi dang trong thoi gian khoa chong spam. CooldownRemainingMs=" + GetStartGameCooldownRemainingMs() + ".");
+                LauncherLogService.Info("Bo qua StartGame vi dang trong thoi gian khoa chong spam. CooldownRemainingMs=" + GetStartGameCooldownRemainingMs() + ".");
                 return;
             }
 
@@ -216,7 +217,7 @@ namespace LauncherRuntime472
             {
                 // An empty button link falls back to "main.exe".
                 string target = string.IsNullOrEmpty(item.ButtonLink) ? "main.exe" : item.ButtonLink;
-                RuntimeLog.Info(
+                LauncherLogService.Info(
                     "Bat dau StartGame workflow. Target='" + target +
                     "', LauncherUpdateRequired=" + _launcherUpdateRequired +
                     ", GameUpdateRequired=" + _gameUpdateRequired +
@@ -229,7 +230,7 @@ namespace LauncherRuntime472
                 // check.
                 if (!SylaRia.PluginDatSeasonGuard.ValidatePluginDatBesideExecutable(_project != null ? _project.ToolVersion : string.Empty, out pluginDatValidationMessage))
                 {
-                    RuntimeLog.Error("StartGame bi chan vi plugin.dat khong khop launcher: " + pluginDatValidationMessage);
+                    LauncherLogService.Error("StartGame bi chan vi plugin.dat khong khop launcher: " + pluginDatValidationMessage);
                     MessageBox.Show(
                         SylaRia.PluginDatSeasonGuard.BuildLauncherVersionMismatchMessage(_project != null ? _project.ToolVersion : string.Empty, pluginDatValidationMessage),
                         "Launcher",
@@ -239,11 +240,11 @@ namespace LauncherRuntime472
                     return;
                 }
 
-                RuntimeLog.Info("StartGame plugin.dat version check passed.");
+                LauncherLogService.Info("StartGame plugin.dat version check passed.");
 
                 if (!CanStartMoreGameProcesses())
                 {
-                    RuntimeLog.Info("Chan StartGame vi so luong main.exe dang chay da dat gioi han cau hinh.");
+                    LauncherLogService.Info("Chan StartGame vi so luong main.exe dang chay da dat gioi han cau hinh.");
                     MessageBox.Show(
                         GetMainExeLimitMessage(),
                         "Launcher",
@@ -260,7 +261,7 @@ namespace LauncherRuntime472
                     bool gameUpdateReady = await RunStartGameUpdateCheckAsync();
                     if (!gameUpdateReady)
                     {
-                        RuntimeLog.Info("Dung StartGame workflow vi kiem tra/cap nhat game that bai.");
+                        LauncherLogService.Info("Dung StartGame workflow vi kiem tra/cap nhat game that bai.");
                         return;
                     }
                 }
@@ -269,11 +270,11 @@ namespace LauncherRuntime472
                     await CompleteStartGameProgressBeforeLaunchAsync();
                 }
 
-                RuntimeLog.Info("StartGame workflow: chuan bi khoi dong main.exe voi target='" + target + "'.");
+                LauncherLogService.Info("StartGame workflow: chuan bi khoi dong main.exe voi target='" + target + "'.");
                 Process startedProcess;
                 if (!TryLaunchLocalProgram(target, "Start file was not found: " + target, LauncherStartToken, out startedProcess, false))
                 {
-                    RuntimeLog.Info("StartGame workflow: khoi dong main.exe that bai.");
+                    LauncherLogService.Info("StartGame workflow: khoi dong main.exe that bai.");
                     return;
                 }
 
@@ -282,7 +283,7 @@ namespace LauncherRuntime472
                 // button usable again straight away.
                 StartStartGameCooldown(TimeSpan.FromSeconds(8));
                 ApplyUpdateAwareButtonStates();
-                RuntimeLog.Info("StartGame workflow: da khoi dong main.exe thanh cong, khoa nut StartGame tam thoi de chong spam tao nhieu main.exe.");
+                LauncherLogService.Info("StartGame workflow: da khoi dong main.exe thanh cong, khoa nut StartGame tam thoi de chong spam tao nhieu main.exe.");
 
                 // With RunGameOnlyOnce the bring-to-front step is awaited before the launcher
                 // closes. Otherwise it is started and left running while the launcher stays open.
@@ -293,7 +294,7 @@ namespace LauncherRuntime472
                         await BringStartedProcessToFrontAsync(startedProcess, target);
                     }
 
-                    RuntimeLog.Info("Dong launcher sau khi khoi dong game theo cau hinh.");
+                    LauncherLogService.Info("Dong launcher sau khi khoi dong game theo cau hinh.");
                     Close();
                     return;
                 }
@@ -307,7 +308,7 @@ namespace LauncherRuntime472
             {
                 _isStartGameWorkflowRunning = false;
                 ApplyUpdateAwareButtonStates();
-                RuntimeLog.Info("Ket thuc StartGame workflow. CooldownRemainingMs=" + GetStartGameCooldownRemainingMs() + ".");
+                LauncherLogService.Info("Ket thuc StartGame workflow. CooldownRemainingMs=" + GetStartGameCooldownRemainingMs() + ".");
             }
         }
 
@@ -317,7 +318,7 @@ namespace LauncherRuntime472
         /// </summary>
         private async Task CompleteStartGameProgressBeforeLaunchAsync()
         {
-            RuntimeLog.Info("StartGame workflow: day thanh load len 100% truoc khi chay game.");
+            LauncherLogService.Info("StartGame workflow: day thanh load len 100% truoc khi chay game.");
             UpdateProgressVisuals(0, 0, false, null);
             _hasCompletedGameUpdateInSession = true;
             UpdateProgressVisuals(100, 100, true, null);
@@ -331,18 +332,18 @@ namespace LauncherRuntime472
             // caller stops the start silently.
             if (_isGameUpdateRunning)
             {
-                RuntimeLog.Info("Bo qua StartGame vi dang co cap nhat game khac dang chay.");
+                LauncherLogService.Info("Bo qua StartGame vi dang co cap nhat game khac dang chay.");
                 return false;
             }
 
             _isGameUpdateRunning = true;
             ApplyUpdateAwareButtonStates();
-            RuntimeLog.Info("StartGame workflow: bat dau kiem tra/cap nhat theo server dang chon.");
+            LauncherLogService.Info("StartGame workflow: bat dau kiem tra/cap nhat theo server dang chon.");
             UpdateProgressVisuals(0, 0, false, null);
 
             try
             {
-                RuntimeLog.Info("StartGame workflow: bo qua refresh mang truoc khi cap nhat; PerformGameUpdate se doc manifest va tai file can thiet.");
+                LauncherLogService.Info("StartGame workflow: bo qua refresh mang truoc khi cap nhat; PerformGameUpdate se doc manifest va tai file can thiet.");
                 string error = null;
                 // PerformGameUpdate runs on a worker thread. `error` is assigned inside the lambda
                 // and read only after the await, so it holds that run's message.
@@ -354,7 +355,7 @@ namespace LauncherRuntime472
                     _hasCompletedGameUpdateInSession = false;
                     _hasCompletedManualUpdateStepInSession = false;
                     RefreshProgressVisuals();
-                    RuntimeLog.Error("StartGame workflow: kiem tra/cap nhat game that bai. Error='" + error + "'.");
+                    LauncherLogService.Error("StartGame workflow: kiem tra/cap nhat game that bai. Error='" + error + "'.");
                     MessageBox.Show(
                         "Game update failed.\n" + error,
                         "Error",
@@ -369,14 +370,14 @@ namespace LauncherRuntime472
                 _gameUpdateRequired = false;
                 UpdateProgressVisuals(100, 100, true, null);
                 ApplyUpdateAwareButtonStates();
-                RuntimeLog.Info("StartGame workflow: kiem tra/cap nhat game hoan tat 100%. Chuan bi goi main.exe.");
+                LauncherLogService.Info("StartGame workflow: kiem tra/cap nhat game hoan tat 100%. Chuan bi goi main.exe.");
                 return true;
             }
             finally
             {
                 _isGameUpdateRunning = false;
                 ApplyUpdateAwareButtonStates();
-                RuntimeLog.Info("StartGame workflow: ket thuc buoc kiem tra/cap nhat truoc khi chay game.");
+                LauncherLogService.Info("StartGame workflow: ket thuc buoc kiem tra/cap nhat truoc khi chay game.");
             }
         }
 
@@ -391,7 +392,7 @@ namespace LauncherRuntime472
             int index = Math.Max(0, item.ButtonServerIndex);
             if (index >= servers.Count)
             {
-                RuntimeLog.Info("Bo qua chon may chu vi index khong hop le: " + index + ".");
+                LauncherLogService.Info("Bo qua chon may chu vi index khong hop le: " + index + ".");
                 return;
             }
 
@@ -400,7 +401,7 @@ namespace LauncherRuntime472
             // newly chosen server, not the one checked before.
             _hasCompletedGameUpdateInSession = false;
             _hasCompletedManualUpdateStepInSession = false;
-            RuntimeLog.Info("Da chon may chu update index=" + index + ". Lan StartGame tiep theo se refresh va kiem tra update lai tu dau theo server dang chon.");
+            LauncherLogService.Info("Da chon may chu update index=" + index + ". Lan StartGame tiep theo se refresh va kiem tra update lai tu dau theo server dang chon.");
             RefreshSelectedServerButtonVisuals();
             RefreshProgressVisuals();
             ApplyUpdateAwareButtonStates();
@@ -483,7 +484,7 @@ namespace LauncherRuntime472
         private void StartStartGameCooldown(TimeSpan duration)
         {
             _startGameCooldownUntilUtc = DateTime.UtcNow.Add(duration);
-            RuntimeLog.Info("Bat dau khoa StartGame trong " + (int)duration.TotalSeconds + " giay.");
+            LauncherLogService.Info("Bat dau khoa StartGame trong " + (int)duration.TotalSeconds + " giay.");
             // The lambda is queued on the dispatcher, so the code after Task.Delay resumes on the
             // UI thread and can touch button state.
             Dispatcher.BeginInvoke(new Action(async () =>
@@ -492,11 +493,11 @@ namespace LauncherRuntime472
                 {
                     await Task.Delay(duration);
                     ApplyUpdateAwareButtonStates();
-                    RuntimeLog.Info("Het thoi gian khoa StartGame. Co the bam lai, workflow se kiem tra server/update lai tu dau.");
+                    LauncherLogService.Info("Het thoi gian khoa StartGame. Co the bam lai, workflow se kiem tra server/update lai tu dau.");
                 }
                 catch (Exception ex)
                 {
-                    RuntimeLog.Error("Loi khi ket thuc khoa StartGame: " + ex.Message);
+                    LauncherLogService.Error("Loi khi ket thuc khoa StartGame: " + ex.Message);
                 }
             }), DispatcherPriority.Background);
         }
@@ -534,7 +535,7 @@ namespace LauncherRuntime472
             if (ShouldUseDefaultFirstServer())
             {
                 _selectedUpdateServerIndex = 0;
-                RuntimeLog.Info("Mac dinh chon may chu dau tien cho luong mot may chu.");
+                LauncherLogService.Info("Mac dinh chon may chu dau tien cho luong mot may chu.");
             }
         }
 
@@ -793,14 +794,14 @@ namespace LauncherRuntime472
 
                 if (IsDesktopShortcutPromptSuppressed())
                 {
-                    RuntimeLog.Info("Bo qua prompt tao shortcut Desktop vi nguoi dung da chon khong hoi lai.");
+                    LauncherLogService.Info("Bo qua prompt tao shortcut Desktop vi nguoi dung da chon khong hoi lai.");
                     return;
                 }
 
                 string currentExe = Process.GetCurrentProcess().MainModule.FileName;
                 if (string.IsNullOrEmpty(currentExe) || !File.Exists(currentExe))
                 {
-                    RuntimeLog.Error("Khong tao shortcut Desktop vi khong xac dinh duoc launcher hien tai.");
+                    LauncherLogService.Error("Khong tao shortcut Desktop vi khong xac dinh duoc launcher hien tai.");
                     return;
                 }
 
@@ -825,16 +826,16 @@ namespace LauncherRuntime472
 
                 if (!decision.Accepted)
                 {
-                    RuntimeLog.Info("Nguoi dung tu choi tao shortcut Desktop.");
+                    LauncherLogService.Info("Nguoi dung tu choi tao shortcut Desktop.");
                     return;
                 }
 
                 CreateDesktopShortcut(desktopShortcutPath, currentExe);
-                RuntimeLog.Info("Da tao shortcut Desktop: '" + desktopShortcutPath + "' -> '" + currentExe + "'.");
+                LauncherLogService.Info("Da tao shortcut Desktop: '" + desktopShortcutPath + "' -> '" + currentExe + "'.");
             }
             catch (Exception ex)
             {
-                RuntimeLog.Error("Tao shortcut Desktop that bai: " + ex);
+                LauncherLogService.Error("Tao shortcut Desktop that bai: " + ex);
                 MessageBox.Show(
                     "Cannot create Desktop shortcut.\n" + ex.Message,
                     "Launcher",
@@ -1032,7 +1033,7 @@ namespace LauncherRuntime472
             LauncherOptionState state = ReadLauncherOptions();
             state.DesktopShortcutPromptSuppressed = "1";
             SaveLauncherOptions(state);
-            RuntimeLog.Info("Da luu DesktopShortcutPromptSuppressed:1.");
+            LauncherLogService.Info("Da luu DesktopShortcutPromptSuppressed:1.");
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using LauncherEditor;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
@@ -72,7 +73,7 @@ namespace LauncherRuntime472
                 BorderThickness = new Thickness(0),
                 BorderBrush = Brushes.Transparent,
                 Background = item.UseImageBackground
-                    ? (GetImageBrushFromAssetOrPath(item.EmbeddedAssetKey, item.ImagePath) ?? Brushes.Transparent)
+                    ? ((Brush)GetImageBrushFromAssetOrPath(item.EmbeddedAssetKey, item.ImagePath) ?? Brushes.Transparent)
                     : Brushes.Transparent,
                 Cursor = Cursors.Hand,
                 Tag = item
@@ -218,7 +219,7 @@ namespace LauncherRuntime472
             }
 
             SaveLauncherOptions(context.Options);
-            RuntimeLog.Info("Da luu LauncherOption.if tu Settings UI thiet ke.");
+            LauncherLogService.Info("Da luu LauncherOption.if tu Settings UI thiet ke.");
         }
 
         private static bool IsSingleSettingsLanguageMode(ElementData item)

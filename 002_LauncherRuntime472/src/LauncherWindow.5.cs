@@ -1,4 +1,5 @@
 using System;
+using LauncherEditor;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -603,7 +604,7 @@ namespace LauncherRuntime472
             if (version != _serverOnlineCheckVersion) return;
 
             _serverOnlineStates[index] = online;
-            RuntimeLog.Info("Kiem tra server online index=" + index + ", ip='" + server.ServerIp + "', port=" + server.ServerPort + ", online=" + online + ".");
+            LauncherLogService.Info("Kiem tra server online index=" + index + ", ip='" + server.ServerIp + "', port=" + server.ServerPort + ", online=" + online + ".");
             ApplyUpdateAwareButtonStates();
             // The timer is restarted only once every server of the current list has a result, so
             // the next pass never overlaps probes still running; if the list grew meanwhile, the
@@ -659,7 +660,7 @@ namespace LauncherRuntime472
             // Interlocked keeps the version counter consistent when refreshes are queued back to
             // back; the matching read after the await uses VolatileRead for the same reason.
             int version = Interlocked.Increment(ref _updateStateRefreshVersion);
-            RuntimeLog.Info("Dang refresh trang thai update tren background. Version=" + version + ".");
+            LauncherLogService.Info("Dang refresh trang thai update tren background. Version=" + version + ".");
 
             var result = await Task.Run(delegate
             {
@@ -670,12 +671,12 @@ namespace LauncherRuntime472
             // finishes late is logged and discarded so it cannot undo newer update flags.
             if (version != Thread.VolatileRead(ref _updateStateRefreshVersion))
             {
-                RuntimeLog.Info("Bo qua ket qua refresh update cu. Version=" + version + ".");
+                LauncherLogService.Info("Bo qua ket qua refresh update cu. Version=" + version + ".");
                 return;
             }
 
             ApplyUpdateStateResult(result);
-            RuntimeLog.Info("Refresh update xong. Version=" + version +
+            LauncherLogService.Info("Refresh update xong. Version=" + version +
                 ", LauncherUpdateRequired=" + _launcherUpdateRequired +
                 ", GameUpdateRequired=" + _gameUpdateRequired + ".");
         }

@@ -1,4 +1,5 @@
 using System;
+using LauncherEditor;
 using System.Diagnostics;
 using System.IO;
 using System.Windows;
@@ -305,7 +306,7 @@ namespace LauncherRuntime472
             var resolvedPath = ResolveSoundPath(item);
             if (string.IsNullOrEmpty(resolvedPath) || !File.Exists(resolvedPath))
             {
-                RuntimeLog.Info("Khong tim thay file nhac nen de phat.");
+                LauncherLogService.Info("Khong tim thay file nhac nen de phat.");
                 return;
             }
 
@@ -324,7 +325,7 @@ namespace LauncherRuntime472
                 };
                 _backgroundAudioPlayer.MediaFailed += delegate(object sender, System.Windows.Media.ExceptionEventArgs args)
                 {
-                    RuntimeLog.Error("Phat nhac nen that bai: " + args.ErrorException.Message);
+                    LauncherLogService.Error("Phat nhac nen that bai: " + args.ErrorException.Message);
                 };
             }
 
@@ -356,7 +357,7 @@ namespace LauncherRuntime472
                 }
                 catch (Exception ex)
                 {
-                    RuntimeLog.Error("Giai nen nhac nen that bai: " + ex.Message);
+                    LauncherLogService.Error("Giai nen nhac nen that bai: " + ex.Message);
                 }
             }
 
@@ -380,7 +381,7 @@ namespace LauncherRuntime472
                 }
                 catch (Exception ex)
                 {
-                    RuntimeLog.Error("Giai nen video nen that bai: " + ex.Message);
+                    LauncherLogService.Error("Giai nen video nen that bai: " + ex.Message);
                 }
             }
 

@@ -18,6 +18,15 @@ internal static class LauncherLogService
 
     public static string LogFilePath => _logFilePath;
 
+    public static bool IsEnabled
+    {
+        get
+        {
+            lock (SyncRoot)
+                return _enabled;
+        }
+    }
+
     public static void SetEnabled(bool enabled)
     {
         lock (SyncRoot)
