@@ -434,35 +434,33 @@ namespace LauncherRuntime472
         }
 
         /// <summary>
-        /// A button's own window: its title and text, from the button's data.
+        /// A button's own window (as the editor's preview shows it): ButtonWindowTitle, else the
+        /// button's text, and ButtonWindowContent, else the title.
         /// </summary>
         private void ShowButtonDialog(ElementData item, bool showContent)
         {
-            string title = string.IsNullOrWhiteSpace(item.Text) ? "Launcher" : item.Text;
-            var text = new TextBlock
-            {
-                Text = showContent || string.IsNullOrWhiteSpace(item.ButtonLink) ? (item.Text ?? string.Empty) : item.ButtonLink,
-                TextWrapping = TextWrapping.Wrap,
-                Foreground = Brushes.White,
-                Margin = new Thickness(18)
-            };
-            var close = new Button { Content = "OK", Width = 90, Height = 30, Margin = new Thickness(0, 0, 0, 14), HorizontalAlignment = HorizontalAlignment.Center };
-            var panel = new DockPanel { LastChildFill = true };
-            DockPanel.SetDock(close, Dock.Bottom);
-            panel.Children.Add(close);
-            panel.Children.Add(new ScrollViewer { Content = text, VerticalScrollBarVisibility = ScrollBarVisibility.Auto });
+            string title = !string.IsNullOrWhiteSpace(item.ButtonWindowTitle)
+                ? item.ButtonWindowTitle
+                : !showContent && !string.IsNullOrWhiteSpace(item.Text) ? item.Text : "Launcher";
+            string content = !string.IsNullOrWhiteSpace(item.ButtonWindowContent) ? item.ButtonWindowContent : title;
             var dialog = new Window
             {
-                Title = title,
                 Owner = this,
-                Width = 420,
-                Height = 260,
+                Title = title,
+                Width = 520,
+                Height = 360,
                 WindowStartupLocation = WindowStartupLocation.CenterOwner,
-                ResizeMode = ResizeMode.NoResize,
-                Background = new SolidColorBrush(Color.FromRgb(27, 27, 28)),
-                Content = panel
+                Background = new SolidColorBrush(Color.FromRgb(18, 18, 20)),
+                Content = new Border
+                {
+                    Padding = new Thickness(18),
+                    Child = new ScrollViewer
+                    {
+                        VerticalScrollBarVisibility = ScrollBarVisibility.Auto,
+                        Content = new TextBlock { Text = content, Foreground = Brushes.White, TextWrapping = TextWrapping.Wrap }
+                    }
+                }
             };
-            close.Click += (s, e) => dialog.Close();
             dialog.ShowDialog();
         }
 
