@@ -65,6 +65,17 @@ namespace STARTMU.Tests
                     Assert.Equal(0, page.GetLauncherVipOnlineCount("IP", "198.51.100.1", "HW-VIP"));
                     Assert.Equal("777", page.GetLauncherVipOnlinePids("HWID", "", "HW-VIP"));
 
+                    // The VIP login form lists its entries with their live count and PIDs.
+                    string record = "[{\"AccessMode\":\"HWID\",\"Ip\":\"\",\"IpCount\":0,\"HardwareCode\":\"HW-VIP\",\"HardwareCount\":1,\"Status\":1,\"RegisteredAt\":\"2026-12-01\",\"UseDays\":30,\"ExpiresAt\":\"2027-12-01\"}]";
+                    Directory.CreateDirectory(Path.Combine(BaseDir, "vip"));
+                    File.WriteAllText(Path.Combine(BaseDir, "vip", "loginvip.dat"), SecureConfig.Encrypt(record), Encoding.UTF8);
+                    var vip = new frmVipLogin(page);
+                    vip.Show();
+                    DataGridView hardware = UiHarness.Field<DataGridView>(vip, "hardwareGrid");
+                    DataGridViewRow row = hardware.Rows.Cast<DataGridViewRow>().Single(r => !r.IsNewRow);
+                    Assert.Equal("1", Convert.ToString(row.Cells["OnlineCount"].Value));
+                    Assert.Equal("777", Convert.ToString(row.Cells["PID"].Value));
+
                     var list = new frmPlayerList(page, "VIP", page.GetLauncherVipActiveClients("HWID", "", "HW-VIP"), true);
                     DataGridView grid = Grid(list);
                     Assert.Equal("777", grid.Rows[0].Cells["PID"].Value);

@@ -28,7 +28,7 @@ namespace STARTMU.Tests
         {
             File.Delete(SettingIni);
             File.Delete(Path.Combine(BaseDir, "connect.dat"));
-            foreach (string dir in new[] { "Block", "Log" })
+            foreach (string dir in new[] { "Block", "Log", "vip" })
                 if (Directory.Exists(Path.Combine(BaseDir, dir))) Directory.Delete(Path.Combine(BaseDir, dir), true);
             ServerAuthState.Load();
             Lang.SetLanguage("vi");
