@@ -57,7 +57,8 @@ namespace STARTMU.Tests
                 finally
                 {
                     timer.Stop();
-                    foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) f.Dispose();
+                    // Closed first, as a user would close them, so their FormClosed handlers stop their timers.
+                    foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) { f.Close(); f.Dispose(); }
                     finished.Set();
                 }
             });
