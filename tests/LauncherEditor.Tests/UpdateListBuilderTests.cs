@@ -97,10 +97,6 @@ public sealed class UpdateListBuilderTests : IDisposable
             Md5FileListUrl = listUrl,
             UpdateManifestEncryptionKey = "key-1",
             UpdateManifestEncryptionIv = "iv-1",
-            HostingFtpProfiles = new(),
-            UpdateVersions = new(),
-            UpdateVersionInfos = new(),
-            UpdateBuildTasks = new(),
             UpdateServers = new()
             {
                 new UpdateServerConfig

@@ -505,12 +505,10 @@ namespace LauncherEditor
                 UpdateFilesPath = UpdateFilesPath,
                 UpdateServers = GetEffectiveUpdateServers()
             };
-            // Unlike the other lists here, HostingFtpProfiles, UpdateVersions, UpdateVersionInfos
-            // and UpdateBuildTasks are read without a null fallback, so they must be set before
-            // Clone is called; a null list throws here.
-            clone.HostingFtpProfiles = HostingFtpProfiles.Select(profile => profile.Clone()).ToList();
-            clone.UpdateVersions = UpdateVersions.ToList();
-            clone.UpdateVersionInfos = UpdateVersionInfos.Select(info => info.Clone()).ToList();
+            // A new config has no lists yet; a missing list copies as an empty one.
+            clone.HostingFtpProfiles = (HostingFtpProfiles ?? new List<HostingFtpProfileConfig>()).Select(profile => profile.Clone()).ToList();
+            clone.UpdateVersions = (UpdateVersions ?? new List<string>()).ToList();
+            clone.UpdateVersionInfos = (UpdateVersionInfos ?? new List<UpdateVersionConfig>()).Select(info => info.Clone()).ToList();
             clone.EnableVersionedUpdate = EnableVersionedUpdate;
             clone.LauncherExeUploadPath = LauncherExeUploadPath;
             clone.MuExePath = MuExePath;
@@ -528,7 +526,7 @@ namespace LauncherEditor
                 ? StringTable.DefaultManifestEncryptionIv()
                 : UpdateManifestEncryptionIv.Trim();
             clone.DefaultUpdateBuildLocalFolderPath = DefaultUpdateBuildLocalFolderPath;
-            clone.UpdateBuildTasks = UpdateBuildTasks.Select(task => task.Clone()).ToList();
+            clone.UpdateBuildTasks = (UpdateBuildTasks ?? new List<UpdateBuildTaskConfig>()).Select(task => task.Clone()).ToList();
             clone.LauncherExeIconPath = LauncherExeIconPath;
             // Any value other than 1 is stored as 0.
             clone.BATLOG = BATLOG == 1 ? 1 : 0;
