@@ -44,13 +44,6 @@ namespace LauncherRuntime472
                 return BitConverter.ToString(sha.ComputeHash(stored)).Replace("-", string.Empty);
         }
 
-        public static byte[] Encrypt(byte[] plain, string key, string iv)
-        {
-            using (Aes aes = CreateAes(key, iv))
-            using (ICryptoTransform encryptor = aes.CreateEncryptor())
-                return encryptor.TransformFinalBlock(plain, 0, plain.Length);
-        }
-
         public static byte[] Decrypt(byte[] stored, string key, string iv)
         {
             using (Aes aes = CreateAes(key, iv))

@@ -74,6 +74,21 @@ namespace LauncherRuntime472.Tests
         }
 
         /// <summary>
+        /// The list as the editor stores it: AES-256-CBC, key SHA-256 of the key text, IV MD5 of the IV text.
+        /// </summary>
+        private static byte[] Encrypt(byte[] plain)
+        {
+            using (Aes aes = Aes.Create())
+            using (SHA256 sha = SHA256.Create())
+            using (MD5 md5 = MD5.Create())
+            {
+                aes.Key = sha.ComputeHash(Encoding.UTF8.GetBytes(Key));
+                aes.IV = md5.ComputeHash(Encoding.UTF8.GetBytes(Iv));
+                return aes.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length);
+            }
+        }
+
+        /// <summary>
         /// Serves the files and their encrypted list; returns the config a launcher would hold.
         /// </summary>
         private UpdateConfigData Publish(Dictionary<string, byte[]> files, string listLineOverride = null)
@@ -87,7 +102,7 @@ namespace LauncherRuntime472.Tests
                 list.Append(file.Key + "|" + Md5(file.Value) + "|" + file.Value.Length + "\n");
             }
             if (listLineOverride != null) list.Append(listLineOverride + "\n");
-            byte[] stored = GameUpdateEngine.Encrypt(Encoding.UTF8.GetBytes(list.ToString()), Key, Iv);
+            byte[] stored = Encrypt(Encoding.UTF8.GetBytes(list.ToString()));
             File.WriteAllBytes(Path.Combine(served, "list.dat"), stored);
             return new UpdateConfigData
             {
