@@ -1,3 +1,4 @@
+global using UiFactory = Launcher.ControlFactory;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -338,7 +339,7 @@ namespace Launcher
         /// Returns null both on a parse failure and when the text converts to a brush that is not a
         /// solid colour.
         /// </summary>
-        private static Color? ParseColor(string text)
+        internal static Color? ParseColor(string text)
         {
             try
             {
@@ -376,7 +377,7 @@ namespace Launcher
             return chonMauDialog.GetSelectedHex();
         }
 
-        private static Slider CreateSliderRow(Panel panel, string label, byte initialValue, Action<double> valueChanged)
+        internal static Slider CreateSliderRow(Panel panel, string label, byte initialValue, Action<double> valueChanged)
         {
             var grid = new Grid
             {
@@ -429,7 +430,7 @@ namespace Launcher
             return slider;
         }
 
-        private static Brush CreateHueBrush()
+        internal static Brush CreateHueBrush()
         {
             GradientStopCollection gradientStopCollection = [];
             gradientStopCollection.Add(new GradientStop(System.Windows.Media.Colors.Red, 0.0));
@@ -445,7 +446,7 @@ namespace Launcher
             return new LinearGradientBrush(stops, new Point(0.0, 0.0), new Point(1.0, 0.0));
         }
 
-        private static Brush CreateSaturationValueBrush(double hue)
+        internal static Brush CreateSaturationValueBrush(double hue)
         {
             Color color = HsvToColor(hue, 1.0, 1.0);
             DrawingGroup drawingGroup = new();
@@ -464,7 +465,7 @@ namespace Launcher
             };
         }
 
-        private static Color HsvToColor(double hue, double saturation, double value)
+        internal static Color HsvToColor(double hue, double saturation, double value)
         {
             // Wraps any hue, including negatives, into 0..360. Example: -30 becomes (-30 + 360) %
             // 360 = 330, and 720 becomes 0.
@@ -487,7 +488,7 @@ namespace Launcher
             return Color.FromRgb((byte)Math.Round((red + offset) * 255.0), (byte)Math.Round((green + offset) * 255.0), (byte)Math.Round((blue + offset) * 255.0));
         }
 
-        private static double GetHue(Color color)
+        internal static double GetHue(Color color)
         {
             double red = (double)(int)color.R / 255.0;
             double green = (double)(int)color.G / 255.0;
@@ -511,7 +512,7 @@ namespace Launcher
             return hue + 360.0;
         }
 
-        private static double GetSaturation(Color color)
+        internal static double GetSaturation(Color color)
         {
             double red = (double)(int)color.R / 255;
             double green = (double)(int)color.G / 255;
@@ -526,7 +527,7 @@ namespace Launcher
             return (max - Math.Min(red, Math.Min(green, blue))) / max;
         }
 
-        private static double GetBrightness(Color color)
+        internal static double GetBrightness(Color color)
         {
             double red = (double)(int)color.R / 255;
             double green = (double)(int)color.G / 255;
@@ -534,7 +535,7 @@ namespace Launcher
             return Math.Max(red, Math.Max(green, blue));
         }
 
-        private static string ToHex(Color color) => $"{StringTable.aKm()}{color.R.ToString(StringTable.Y())}{color.G.ToString(StringTable.Y())}{color.B.ToString(StringTable.Y())}";
+        internal static string ToHex(Color color) => $"{StringTable.aKm()}{color.R.ToString(StringTable.Y())}{color.G.ToString(StringTable.Y())}{color.B.ToString(StringTable.Y())}";
 
         /// <summary>
         /// A colour string that fails to parse still shows as text, with a white swatch next to it.

@@ -81,7 +81,7 @@ namespace Launcher
         private static TextBlock CreateTextBlock(LauncherElementData element, string text)
         {
             var fontSize = element.FontSize <= 0 ? 24 : element.FontSize;
-            var fontStyle = BlurEffectApplier.GetFontStyle(element.FontStyleKey ?? StringTable.GetString1159());
+            var fontStyle = BlurEffectApplier.ResolveFontStyle(element.FontStyleKey ?? StringTable.GetString1159());
             var textBlock = new TextBlock
             {
                 Text = TextStyles.ChangeCase(text, element.TextCaseMode),
@@ -396,7 +396,7 @@ namespace Launcher
         {
             if (string.IsNullOrEmpty(text)) return 0;
             var fontSize = element.FontSize <= 0 ? 24 : element.FontSize;
-            var fontStyle = BlurEffectApplier.GetFontStyle(element.FontStyleKey ?? StringTable.GetString1159());
+            var fontStyle = BlurEffectApplier.ResolveFontStyle(element.FontStyleKey ?? StringTable.GetString1159());
             var textBlock = new TextBlock
             {
                 Text = text,

@@ -154,7 +154,7 @@ public static class ButtonShapeVisualFactory
             data.ButtonFillMode,
             data.Background ?? "#0E8BD8",
             data.BackgroundSecondary ?? "#35B8FF",
-            UiFactory.BrushFromHex(data.Background ?? "#0E8BD8", Brushes.DodgerBlue));
+            UiFactory.TryParseBrush(data.Background ?? "#0E8BD8", Brushes.DodgerBlue));
     }
 
     public static Brush CreateBorderBrush(LauncherElementData data)
@@ -163,7 +163,7 @@ public static class ButtonShapeVisualFactory
             data.ButtonBorderMode,
             data.ButtonBorderColor ?? "#0B5F9A",
             data.ButtonBorderSecondary ?? "#6EC7FF",
-            UiFactory.BrushFromHex(data.ButtonBorderColor ?? "#0B5F9A", Brushes.Transparent));
+            UiFactory.TryParseBrush(data.ButtonBorderColor ?? "#0B5F9A", Brushes.Transparent));
     }
 
     private static FrameworkElement CreateShape(LauncherElementData data)
@@ -305,13 +305,13 @@ public static class ButtonShapeVisualFactory
         {
             // The casts assume BrushFromHex returns a SolidColorBrush for these fallbacks; a
             // different brush type would throw here.
-            var start = ((SolidColorBrush)UiFactory.BrushFromHex(color, Brushes.DodgerBlue)).Color;
-            var end = ((SolidColorBrush)UiFactory.BrushFromHex(secondaryColor, Brushes.DeepSkyBlue)).Color;
+            var start = ((SolidColorBrush)UiFactory.TryParseBrush(color, Brushes.DodgerBlue)).Color;
+            var end = ((SolidColorBrush)UiFactory.TryParseBrush(secondaryColor, Brushes.DeepSkyBlue)).Color;
             // Diagonal gradient from the top-left to the bottom-right corner of the element.
             return new LinearGradientBrush(start, end, new Point(0, 0), new Point(1, 1));
         }
 
-        return UiFactory.BrushFromHex(color, fallback);
+        return UiFactory.TryParseBrush(color, fallback);
     }
 
     /// <summary>
@@ -372,3 +372,6 @@ public static class ButtonShapeVisualFactory
         _ => TextAlignment.Center
     };
 }
+
+/// <summary>A shape the button editor offers: the shape kind and the text keys of its name and group.</summary>
+public sealed record ButtonShapePreset(string Kind, string NameKey, string GroupKey);

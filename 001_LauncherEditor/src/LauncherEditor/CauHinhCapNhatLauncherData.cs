@@ -12,6 +12,7 @@ public sealed class CauHinhCapNhatLauncherData
     public double ChieuRongCuaSo { get; set; } = 420;
     public double ChieuCaoCuaSo { get; set; } = 180;
     public string IconPath { get; set; } = string.Empty;
+    public string ExeIconPath { get; set; } = string.Empty;
     public string AnhNenPath { get; set; } = string.Empty;
     public string NoiDungCapNhat { get; set; } = string.Empty;
     public string NoiDungFont { get; set; } = string.Empty;

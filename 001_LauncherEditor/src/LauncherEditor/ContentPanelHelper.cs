@@ -20,13 +20,13 @@ public static class ContentPanelHelper
     {
         window.AssetPanel.Children.Clear();
         DockPanel head = new DockPanel { Margin = new Thickness(0, 0, 0, 10) };
-        head.Children.Add(UiFactory.Section(title));
+        head.Children.Add(UiFactory.CreateHeading(title));
         StackPanel actions = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
         // The dock must be set before the title fills the remaining space, so the buttons stay on
         // the right.
         DockPanel.SetDock(actions, Dock.Right);
-        actions.Children.Add(SmallButton(window.Texts.T("AddFile", window.EditorLanguage), addFile));
-        actions.Children.Add(SmallButton(window.Texts.T("AddFolder", window.EditorLanguage), addFolder));
+        actions.Children.Add(SmallButton(window.GetAppSettings().T("AddFile", window.GetCurrentLanguage()), addFile));
+        actions.Children.Add(SmallButton(window.GetAppSettings().T("AddFolder", window.GetCurrentLanguage()), addFolder));
         head.Children.Add(actions);
         window.AssetPanel.Children.Add(head);
         WrapPanel panel = new WrapPanel { Margin = new Thickness(0, 0, 0, 0) };
@@ -80,7 +80,7 @@ public static class ContentPanelHelper
 
     public static IEnumerable<string> PickImages(MainWindow window)
     {
-        OpenFileDialog dialog = new OpenFileDialog { Title = window.Texts.T("SelectImageFile", window.EditorLanguage), Filter = window.Texts.T("ImageFileFilter", window.EditorLanguage), Multiselect = true };
+        OpenFileDialog dialog = new OpenFileDialog { Title = window.GetAppSettings().T("SelectImageFile", window.GetCurrentLanguage()), Filter = window.GetAppSettings().T("ImageFileFilter", window.GetCurrentLanguage()), Multiselect = true };
         if (dialog.ShowDialog() != true)
         {
             return Array.Empty<string>();
@@ -92,7 +92,7 @@ public static class ContentPanelHelper
 
     public static IEnumerable<string> PickImagesFromFolder(MainWindow window)
     {
-        OpenFolderDialog dialog = new OpenFolderDialog { Title = window.Texts.T("OpenFolder", window.EditorLanguage) };
+        OpenFolderDialog dialog = new OpenFolderDialog { Title = window.GetAppSettings().T("OpenFolder", window.GetCurrentLanguage()) };
         if (dialog.ShowDialog() != true)
         {
             return Array.Empty<string>();
@@ -107,7 +107,7 @@ public static class ContentPanelHelper
 
     public static IEnumerable<string> PickAudioFiles(MainWindow window)
     {
-        OpenFileDialog dialog = new OpenFileDialog { Title = window.Texts.T("SelectSound", window.EditorLanguage), Filter = window.Texts.T("AudioFileFilter", window.EditorLanguage), Multiselect = true };
+        OpenFileDialog dialog = new OpenFileDialog { Title = window.GetAppSettings().T("SelectSound", window.GetCurrentLanguage()), Filter = window.GetAppSettings().T("AudioFileFilter", window.GetCurrentLanguage()), Multiselect = true };
         // Unlike image picking, audio files are not filtered again after the dialog.
         return dialog.ShowDialog() == true ? dialog.FileNames : Array.Empty<string>();
     }

@@ -1,3 +1,4 @@
+global using ImageFileFilter = LauncherEditor.ImageFilePicker;
 using System;
 using Microsoft.Win32;
 

@@ -23,7 +23,7 @@ public sealed class ImageTool
 
     public void ShowPanel(LauncherElementType type)
     {
-        var title = type == LauncherElementType.Logo ? _window.Texts.T("AddLogo", _window.EditorLanguage) : _window.Texts.T("AddImage", _window.EditorLanguage);
+        var title = type == LauncherElementType.Logo ? _window.GetAppSettings().T("AddLogo", _window.GetCurrentLanguage()) : _window.GetAppSettings().T("AddImage", _window.GetCurrentLanguage());
         WrapPanel? row = null;
         row = ContentPanelHelper.Begin(
             _window,
@@ -103,13 +103,13 @@ public sealed class ImageTool
         _window.EnsureLauncherArtboard();
         // The undo snapshot is taken before any canvas change so one undo removes the whole
         // insertion.
-        _window.RememberStateForUndo();
+        _window.PushUndoState();
         var bitmap = new BitmapImage(new Uri(path));
         // Logos fit into 300×100, and other images into 260×160.
         int maxWidth = type == LauncherElementType.Logo ? 300 : 260;
         int maxHeight = type == LauncherElementType.Logo ? 100 : 160;
         var size = CalculateFitSize(bitmap.PixelWidth, bitmap.PixelHeight, maxWidth, maxHeight);
-        var defaultPlacement = _window.GetDefaultPlacement(size.Width, size.Height);
+        var defaultPlacement = _window.CenterPosition(size.Width, size.Height);
         var image = new Image
         {
             Source = bitmap,
@@ -125,11 +125,11 @@ public sealed class ImageTool
                 Height = size.Height
             }
         };
-        _window.SetCommonProperties(image, defaultPlacement.X, defaultPlacement.Y, size.Width, size.Height);
-        _window.AttachElementBehavior(image);
-        _window.AddEditorLayer(image);
+        _window.PlaceNewElement(image, defaultPlacement.X, defaultPlacement.Y, size.Width, size.Height);
+        _window.AttachElementHandlers(image);
+        _window.AddDesignElement(image);
         _window.SelectElement(image);
-        _window.ApplyCommonPropertyPanel(_window.Texts.T(type == LauncherElementType.Logo ? "AddLogo" : "AddImage", _window.EditorLanguage), type);
+        _window.ApplyCommonPropertyPanel(_window.GetAppSettings().T(type == LauncherElementType.Logo ? "AddLogo" : "AddImage", _window.GetCurrentLanguage()), type);
     }
 
     public void AddMedia(string path, double left, double top, LauncherElementType type)
@@ -153,34 +153,34 @@ public sealed class ImageTool
     {
         _window.PropertyPanel.Children.Clear();
         var isAnimated = NormalizeMediaKind(data) is MediaKindVideo or MediaKindGif;
-        _window.SetPropertyTitle(_window.Texts.T(isAnimated ? "MediaEffectsTitle" : "AddImage", _window.EditorLanguage));
-        _window.PropertyPanel.Children.Add(UiFactory.Label(_window.Texts.T("Media", _window.EditorLanguage)));
-        var mediaBox = UiFactory.CompactComboBox(240);
-        mediaBox.Items.Add(_window.Texts.T("MediaTypeGif", _window.EditorLanguage));
-        mediaBox.Items.Add(_window.Texts.T("MediaTypeVideo", _window.EditorLanguage));
+        _window.SetPropertyTitle(_window.GetAppSettings().T(isAnimated ? "MediaEffectsTitle" : "AddImage", _window.GetCurrentLanguage()));
+        _window.PropertyPanel.Children.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("Media", _window.GetCurrentLanguage())));
+        var mediaBox = UiFactory.CreateComboBox(240);
+        mediaBox.Items.Add(_window.GetAppSettings().T("MediaTypeGif", _window.GetCurrentLanguage()));
+        mediaBox.Items.Add(_window.GetAppSettings().T("MediaTypeVideo", _window.GetCurrentLanguage()));
         mediaBox.SelectedIndex = NormalizeMediaKind(data) == MediaKindVideo ? 1 : 0;
         mediaBox.SelectionChanged += (_, _) =>
         {
             data.FrameMediaKind = mediaBox.SelectedIndex == 1 ? MediaKindVideo : MediaKindGif;
             // Each edit stores a fresh clone in Tag while the panel keeps mutating its own data.
             // The element therefore never shares an instance with the editing closures.
-            element.Tag = data.Clone();
+            element.Tag = data.CloneElementData();
             // The panel is rebuilt because the pick-button text and the effect options depend on
             // the media kind.
             ShowMediaPropertyPanel(element, data);
         };
         _window.PropertyPanel.Children.Add(mediaBox);
 
-        _window.PropertyPanel.Children.Add(UiFactory.Label(_window.Texts.T("FilePath", _window.EditorLanguage)));
-        var pathBox = UiFactory.TextBox(data.ImagePath ?? string.Empty);
+        _window.PropertyPanel.Children.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("FilePath", _window.GetCurrentLanguage())));
+        var pathBox = UiFactory.CreateTextBox(data.ImagePath ?? string.Empty);
         pathBox.TextChanged += (_, _) =>
         {
             data.ImagePath = pathBox.Text;
-            element.Tag = data.Clone();
+            element.Tag = data.CloneElementData();
         };
         _window.PropertyPanel.Children.Add(pathBox);
 
-        var change = UiFactory.PrimaryButton(GetMediaPickButtonText(NormalizeMediaKind(data), _window.EditorLanguage));
+        var change = UiFactory.CreateButton(GetMediaPickButtonText(NormalizeMediaKind(data), _window.GetCurrentLanguage()));
         change.Width = 240;
         change.MaxWidth = 240;
         change.HorizontalAlignment = HorizontalAlignment.Left;
@@ -188,13 +188,13 @@ public sealed class ImageTool
         {
             // The picker filter follows the current media kind; a cancelled dialog changes nothing
             // and records no undo step.
-            var path = PickMediaFile(NormalizeMediaKind(data), _window.EditorLanguage);
+            var path = PickMediaFile(NormalizeMediaKind(data), _window.GetCurrentLanguage());
             if (string.IsNullOrWhiteSpace(path))
             {
                 return;
             }
 
-            _window.RememberStateForUndo();
+            _window.PushUndoState();
             data.ImagePath = path;
             var size = NormalizeMediaKind(data) == MediaKindVideo ? ReadVideoSize(path) : ReadImageSize(path);
             // An unreadable file leaves the current size unchanged instead of collapsing the
@@ -207,7 +207,7 @@ public sealed class ImageTool
                 element.Height = size.Height;
             }
 
-            element.Tag = data.Clone();
+            element.Tag = data.CloneElementData();
             ReplaceMediaVisual(element, data);
         };
         _window.PropertyPanel.Children.Add(change);
@@ -217,20 +217,20 @@ public sealed class ImageTool
             AddMediaEffectsOptions(element, data);
         }
 
-        WrapCurrentPropertyPanel(_window.Texts.T(isAnimated ? "MediaEffectsTitle" : "Media", _window.EditorLanguage));
+        WrapCurrentPropertyPanel(_window.GetAppSettings().T(isAnimated ? "MediaEffectsTitle" : "Media", _window.GetCurrentLanguage()));
     }
 
     public void PickAndReplaceImage(FrameworkElement element, LauncherElementData data)
     {
-        var path = PickMediaFile(NormalizeMediaKind(data), _window.EditorLanguage);
+        var path = PickMediaFile(NormalizeMediaKind(data), _window.GetCurrentLanguage());
         if (string.IsNullOrWhiteSpace(path))
         {
             return;
         }
 
-        _window.RememberStateForUndo();
+        _window.PushUndoState();
         data.ImagePath = path;
-        element.Tag = data.Clone();
+        element.Tag = data.CloneElementData();
         ReplaceMediaVisual(element, data, showPanel: false);
     }
 
@@ -242,13 +242,13 @@ public sealed class ImageTool
             .Cast<UIElement>()
             .ToArray();
         _window.PropertyPanel.Children.Clear();
-        _window.PropertyPanel.Children.Add(UiFactory.SectionBox(title, children));
+        _window.PropertyPanel.Children.Add(UiFactory.CreateSection(title, children));
     }
 
     private void AddAnimatedMedia(string path, double left, double top, LauncherElementType type, string mediaKind, Size size)
     {
         _window.EnsureLauncherArtboard();
-        _window.RememberStateForUndo();
+        _window.PushUndoState();
         // When the media size could not be read, a 320×180 default is used. The result is then
         // kept to at least 40×30.
         if (size.IsEmpty)
@@ -284,9 +284,9 @@ public sealed class ImageTool
         };
         var element = CreateMediaElement(path, data);
         element.Tag = data;
-        _window.SetCommonProperties(element, position.left, position.top, data.Width, data.Height);
-        _window.AttachElementBehavior(element);
-        _window.AddEditorLayer(element);
+        _window.PlaceNewElement(element, position.left, position.top, data.Width, data.Height);
+        _window.AttachElementHandlers(element);
+        _window.AddDesignElement(element);
         _window.SelectElement(element);
         ShowMediaPropertyPanel(element, data);
     }
@@ -304,33 +304,33 @@ public sealed class ImageTool
         effects.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
         effects.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
 
-        var muted = CreateCheckBox(_window.Texts.T("MediaMuted", _window.EditorLanguage), data.MediaMuted);
+        var muted = CreateCheckBox(_window.GetAppSettings().T("MediaMuted", _window.GetCurrentLanguage()), data.MediaMuted);
         // Mute only applies to video. For GIFs it is collapsed, and the other boxes shift into its
         // grid cells.
         muted.Visibility = isVideo ? Visibility.Visible : Visibility.Collapsed;
-        muted.Checked += (_, _) => { data.MediaMuted = true; element.Tag = data.Clone(); RefreshMediaElement(element, data); };
-        muted.Unchecked += (_, _) => { data.MediaMuted = false; element.Tag = data.Clone(); RefreshMediaElement(element, data); };
+        muted.Checked += (_, _) => { data.MediaMuted = true; element.Tag = data.CloneElementData(); RefreshMediaElement(element, data); };
+        muted.Unchecked += (_, _) => { data.MediaMuted = false; element.Tag = data.CloneElementData(); RefreshMediaElement(element, data); };
         Grid.SetColumn(muted, 0);
         Grid.SetRow(muted, 0);
         effects.Children.Add(muted);
 
-        var autoPlay = CreateCheckBox(_window.Texts.T("MediaAutoPlay", _window.EditorLanguage), data.MediaAutoPlay);
-        autoPlay.Checked += (_, _) => { data.MediaAutoPlay = true; element.Tag = data.Clone(); RefreshMediaElement(element, data); };
-        autoPlay.Unchecked += (_, _) => { data.MediaAutoPlay = false; element.Tag = data.Clone(); RefreshMediaElement(element, data); };
+        var autoPlay = CreateCheckBox(_window.GetAppSettings().T("MediaAutoPlay", _window.GetCurrentLanguage()), data.MediaAutoPlay);
+        autoPlay.Checked += (_, _) => { data.MediaAutoPlay = true; element.Tag = data.CloneElementData(); RefreshMediaElement(element, data); };
+        autoPlay.Unchecked += (_, _) => { data.MediaAutoPlay = false; element.Tag = data.CloneElementData(); RefreshMediaElement(element, data); };
         // Cells are rearranged so the visible boxes fill the 2×2 grid. For video the order is
         // Muted, AutoPlay / Loop, AutoKey; for GIF it is AutoPlay, Loop / AutoKey.
         Grid.SetColumn(autoPlay, isVideo ? 1 : 0);
         Grid.SetRow(autoPlay, 0);
         effects.Children.Add(autoPlay);
 
-        var loop = CreateCheckBox(_window.Texts.T("MediaLoop", _window.EditorLanguage), data.MediaLoop);
-        loop.Checked += (_, _) => { data.MediaLoop = true; element.Tag = data.Clone(); RefreshMediaElement(element, data); };
-        loop.Unchecked += (_, _) => { data.MediaLoop = false; element.Tag = data.Clone(); RefreshMediaElement(element, data); };
+        var loop = CreateCheckBox(_window.GetAppSettings().T("MediaLoop", _window.GetCurrentLanguage()), data.MediaLoop);
+        loop.Checked += (_, _) => { data.MediaLoop = true; element.Tag = data.CloneElementData(); RefreshMediaElement(element, data); };
+        loop.Unchecked += (_, _) => { data.MediaLoop = false; element.Tag = data.CloneElementData(); RefreshMediaElement(element, data); };
         Grid.SetColumn(loop, isVideo ? 0 : 1);
         Grid.SetRow(loop, isVideo ? 1 : 0);
         effects.Children.Add(loop);
 
-        var autoKey = CreateCheckBox(_window.Texts.T("MediaAutoDetectChroma", _window.EditorLanguage), data.MediaAutoDetectChroma);
+        var autoKey = CreateCheckBox(_window.GetAppSettings().T("MediaAutoDetectChroma", _window.GetCurrentLanguage()), data.MediaAutoDetectChroma);
         // Turning on auto-detect clears the manual mode to "None" so the two keying methods are
         // not both active. The panel is rebuilt because the manual controls are hidden under
         // auto-detect.
@@ -338,14 +338,14 @@ public sealed class ImageTool
         {
             data.MediaAutoDetectChroma = true;
             data.FrameChromaKeyMode = ChromaNone;
-            element.Tag = data.Clone();
+            element.Tag = data.CloneElementData();
             RefreshMediaElement(element, data);
             ShowMediaPropertyPanel(element, data);
         };
         autoKey.Unchecked += (_, _) =>
         {
             data.MediaAutoDetectChroma = false;
-            element.Tag = data.Clone();
+            element.Tag = data.CloneElementData();
             RefreshMediaElement(element, data);
             ShowMediaPropertyPanel(element, data);
         };
@@ -354,27 +354,27 @@ public sealed class ImageTool
         effects.Children.Add(autoKey);
         _window.PropertyPanel.Children.Add(effects);
 
-        AddPercentSlider(_window.Texts.T("MediaOpacity", _window.EditorLanguage), Math.Clamp(data.MediaOpacity, 0, 1) * 100, value =>
+        AddPercentSlider(_window.GetAppSettings().T("MediaOpacity", _window.GetCurrentLanguage()), Math.Clamp(data.MediaOpacity, 0, 1) * 100, value =>
         {
             data.MediaOpacity = Math.Clamp(value / 100.0, 0, 1);
-            element.Tag = data.Clone();
+            element.Tag = data.CloneElementData();
             RefreshMediaElement(element, data);
         });
-        AddPercentSlider(_window.Texts.T("MediaEdgeFade", _window.EditorLanguage), Math.Clamp(data.MediaEdgeFade, 0, 1) * 100, value =>
+        AddPercentSlider(_window.GetAppSettings().T("MediaEdgeFade", _window.GetCurrentLanguage()), Math.Clamp(data.MediaEdgeFade, 0, 1) * 100, value =>
         {
             data.MediaEdgeFade = Math.Clamp(value / 100.0, 0, 1);
-            element.Tag = data.Clone();
+            element.Tag = data.CloneElementData();
             RefreshMediaElement(element, data);
         });
         AddPercentSlider(
-            _window.Texts.T("MediaSpeed", _window.EditorLanguage),
+            _window.GetAppSettings().T("MediaSpeed", _window.GetCurrentLanguage()),
             (data.MediaSpeedRatio <= 0 ? 1.0 : data.MediaSpeedRatio) * 100,
             value =>
             {
                 // The clamp matches the slider range of 20–200 percent, which is a ratio of 0.2 to
                 // 2.0.
                 data.MediaSpeedRatio = Math.Clamp(value / 100.0, 0.2, 2.0);
-                element.Tag = data.Clone();
+                element.Tag = data.CloneElementData();
                 RefreshMediaElement(element, data);
             },
             min: 20,
@@ -383,15 +383,15 @@ public sealed class ImageTool
         // With auto-detect on, only a hint is shown and the manual chroma controls are skipped.
         if (data.MediaAutoDetectChroma)
         {
-            _window.PropertyPanel.Children.Add(UiFactory.Muted(_window.Texts.T("MediaAutoDetectHint", _window.EditorLanguage)));
+            _window.PropertyPanel.Children.Add(UiFactory.CreateDescription(_window.GetAppSettings().T("MediaAutoDetectHint", _window.GetCurrentLanguage())));
             return;
         }
 
-        var chromaModeBox = UiFactory.CompactComboBox(240);
-        chromaModeBox.Items.Add(_window.Texts.T("MediaChromaNone", _window.EditorLanguage));
-        chromaModeBox.Items.Add(_window.Texts.T("MediaChromaGreen", _window.EditorLanguage));
-        chromaModeBox.Items.Add(_window.Texts.T("MediaChromaBlack", _window.EditorLanguage));
-        chromaModeBox.Items.Add(_window.Texts.T("MediaChromaCustom", _window.EditorLanguage));
+        var chromaModeBox = UiFactory.CreateComboBox(240);
+        chromaModeBox.Items.Add(_window.GetAppSettings().T("MediaChromaNone", _window.GetCurrentLanguage()));
+        chromaModeBox.Items.Add(_window.GetAppSettings().T("MediaChromaGreen", _window.GetCurrentLanguage()));
+        chromaModeBox.Items.Add(_window.GetAppSettings().T("MediaChromaBlack", _window.GetCurrentLanguage()));
+        chromaModeBox.Items.Add(_window.GetAppSettings().T("MediaChromaCustom", _window.GetCurrentLanguage()));
         chromaModeBox.SelectedIndex = NormalizeChromaMode(data) switch
         {
             ChromaGreen => 1,
@@ -414,34 +414,34 @@ public sealed class ImageTool
                 data.MediaChromaColor = "#00FF00";
             }
 
-            element.Tag = data.Clone();
+            element.Tag = data.CloneElementData();
             RefreshMediaElement(element, data);
             ShowMediaPropertyPanel(element, data);
         };
-        _window.PropertyPanel.Children.Add(UiFactory.Label(_window.Texts.T("MediaChromaMode", _window.EditorLanguage)));
+        _window.PropertyPanel.Children.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("MediaChromaMode", _window.GetCurrentLanguage())));
         _window.PropertyPanel.Children.Add(chromaModeBox);
 
         if (NormalizeChromaMode(data) == "Custom")
         {
-            _window.PropertyPanel.Children.Add(UiFactory.ColorPicker(_window.Texts.T("MediaChromaColor", _window.EditorLanguage), data.MediaChromaColor ?? "#00FF00", value =>
+            _window.PropertyPanel.Children.Add(UiFactory.CreateColorPickerRow(_window.GetAppSettings().T("MediaChromaColor", _window.GetCurrentLanguage()), data.MediaChromaColor ?? "#00FF00", value =>
             {
                 data.MediaChromaColor = value;
-                element.Tag = data.Clone();
+                element.Tag = data.CloneElementData();
                 RefreshMediaElement(element, data);
             }));
         }
 
-        AddPercentSlider(_window.Texts.T("MediaChromaStrength", _window.EditorLanguage), Math.Clamp(data.MediaChromaStrength, 0, 1) * 100, value =>
+        AddPercentSlider(_window.GetAppSettings().T("MediaChromaStrength", _window.GetCurrentLanguage()), Math.Clamp(data.MediaChromaStrength, 0, 1) * 100, value =>
         {
             data.MediaChromaStrength = Math.Clamp(value / 100.0, 0, 1);
-            element.Tag = data.Clone();
+            element.Tag = data.CloneElementData();
             RefreshMediaElement(element, data);
         });
     }
 
     private void AddPercentSlider(string label, double value, Action<double> onChanged, double min = 0, double max = 100, string suffix = "%")
     {
-        _window.PropertyPanel.Children.Add(UiFactory.Label(label));
+        _window.PropertyPanel.Children.Add(UiFactory.CreateCaption(label));
         var panel = new StackPanel
         {
             Width = 240,
@@ -474,7 +474,7 @@ public sealed class ImageTool
 
     private void ReplaceMediaVisual(FrameworkElement element, LauncherElementData data, bool showPanel = true)
     {
-        var canvas = _window.EditorCanvas;
+        var canvas = _window.GetDesignCanvas();
         // An element that is no longer on the canvas is ignored, so a stale panel callback cannot
         // add a detached visual.
         var index = canvas.Children.IndexOf(element);
@@ -508,14 +508,14 @@ public sealed class ImageTool
                 Stretch = Stretch.Fill
             };
 
-        replacement.Tag = data.Clone();
-        _window.SetCommonProperties(replacement, data.X, data.Y, data.Width, data.Height);
-        _window.AttachElementBehavior(replacement);
+        replacement.Tag = data.CloneElementData();
+        _window.PlaceNewElement(replacement, data.X, data.Y, data.Width, data.Height);
+        _window.AttachElementHandlers(replacement);
         // Removing and inserting at the same index keeps the canvas z-order. Appending would move
         // the element to the top.
         canvas.Children.RemoveAt(index);
         canvas.Children.Insert(index, replacement);
-        _window.RefreshPidLayerOrder();
+        _window.RefreshLayers();
         _window.SelectElement(replacement);
         if (showPanel)
         {

@@ -182,6 +182,8 @@ namespace LauncherEditor
         public string LayerName { get; set; }
         public bool IsHidden { get; set; }
         public bool IsLocked { get; set; }
+        public bool IncludeInLauncherExport { get; set; } = true;
+        public bool IncludeInSettingsSafeArea { get; set; } = true;
         /// <summary>
         /// Position and size have no initializer, so they start at 0 and a new element has zero
         /// width and height until they are set.

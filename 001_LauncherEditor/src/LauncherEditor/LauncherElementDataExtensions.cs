@@ -150,6 +150,8 @@ namespace LauncherEditor
                 LayerName = source.LayerName,
                 IsHidden = source.IsHidden,
                 IsLocked = source.IsLocked,
+                IncludeInLauncherExport = source.IncludeInLauncherExport,
+                IncludeInSettingsSafeArea = source.IncludeInSettingsSafeArea,
                 X = source.X,
                 Y = source.Y,
                 Width = source.Width,

@@ -82,7 +82,7 @@ public sealed class LauncherExportService
         return new ExportResult(outputExe, usedFallback, safeExportIconNotice);
     }
 
-    private static void ApplyLauncherIcon(string outputExe, string? iconPath)
+    internal static void ApplyLauncherIcon(string outputExe, string? iconPath)
     {
         if (string.IsNullOrWhiteSpace(iconPath))
         {
@@ -256,7 +256,7 @@ public sealed class LauncherExportService
         }
     }
 
-    private static void CopyRuntimeHost(string outputDirectory, string outputExe)
+    internal static void CopyRuntimeHost(string outputDirectory, string outputExe)
     {
         var stubExe = Path.Combine(AppContext.BaseDirectory, "LauncherRuntime472.exe");
         if (!File.Exists(stubExe))
@@ -383,7 +383,7 @@ public sealed class LauncherExportService
             LauncherExportHeight = project.LauncherExportHeight,
             LauncherExportX = project.LauncherExportX,
             LauncherExportY = project.LauncherExportY,
-            Elements = project.Elements.Select(element => element.Clone()).ToList(),
+            Elements = project.Elements.Select(element => element.CloneElementData()).ToList(),
             SettingsCanvasWidth = project.SettingsCanvasWidth,
             SettingsCanvasHeight = project.SettingsCanvasHeight,
             SettingsExportSizeMode = project.SettingsExportSizeMode,
@@ -393,7 +393,7 @@ public sealed class LauncherExportService
             SettingsExportY = project.SettingsExportY,
             SettingsElements = project.SettingsElements
                 .Where(element => !IsSettingsDesignBackground(element))
-                .Select(element => element.Clone())
+                .Select(element => element.CloneElementData())
                 .ToList(),
             Assets = new Dictionary<string, string>()
         };
@@ -664,7 +664,18 @@ public sealed class LauncherExportService
                (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps);
     }
 
-    public sealed record ExportResult(string OutputPath, bool UsedFallbackPath, string? Message);
+    public sealed record ExportResult(string OutputPath, bool UsedFallbackPath, string? Message)
+    {
+        public string GetOutputPath() => OutputPath;
+
+        /// <summary>The exe was written and the package the runtime reads sits beside it.</summary>
+        public bool IsVerified() =>
+            File.Exists(OutputPath)
+            && File.Exists(Path.Combine(Path.GetDirectoryName(OutputPath) ?? string.Empty, ExportPackageDirectoryName, ExportPackageFileName));
+
+        /// <summary>The text the success dialog shows with the result (the safe-export notice).</summary>
+        public string? LogFilePath => Message;
+    }
 }
 
 public sealed class LauncherHostingUploadOptions

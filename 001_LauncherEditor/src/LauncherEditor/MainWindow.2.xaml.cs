@@ -79,7 +79,7 @@ public partial class MainWindow : Window
 
         string typeName = data.Type switch
         {
-            LauncherElementType.Image => ElementCategoryLookup.GetCategory(data) switch
+            LauncherElementType.Image => ImageTool.NormalizeMediaKind(data) switch
             {
                 "SplashImage" => "SplashImage",
                 "AppBackgroundImage" => StringTable.RegionBackground,
@@ -223,9 +223,9 @@ public partial class MainWindow : Window
         // and its handles, so locked elements cannot be moved with the group.
         if (locked && selectedElements.Contains(element))
         {
-            ClearMultipleSelection();
-            HideElementEditHandles();
-            UpdateGroupArrange();
+            ClearSelection();
+            ClearResizeHandles();
+            RefreshPropertiesPanel();
         }
     }
 
@@ -312,7 +312,7 @@ public partial class MainWindow : Window
 
         return DesignCanvas.Children
             .OfType<FrameworkElement>()
-            .FirstOrDefault(item => item.Tag is LauncherElementData data && data.EditorId == editorId);
+            .FirstOrDefault(item => item.Tag is LauncherElementData data && data.ElementId == editorId);
     }
 
     internal void EnterResizeMode(FrameworkElement? element = null)
@@ -337,7 +337,7 @@ public partial class MainWindow : Window
             target?.Tag is not LauncherElementData targetData ||
             targetData.Type != LauncherElementType.Text ||
             !ReferenceEquals(target, SelectedElement) ||
-            !TextLayout.TryGetTextBounds(targetData, Canvas.GetLeft(target), Canvas.GetTop(target), out TextRect bounds))
+            !TextLayout.TryGetTextBounds(targetData, Canvas.GetLeft(target), Canvas.GetTop(target), out TextCurveCircle bounds))
         {
             HideSelectionOverlay();
             return;
@@ -530,20 +530,20 @@ public partial class MainWindow : Window
                 new PendingOperation(StringTable.Preset2560x1080, 2560d, 1080d),
                 new PendingOperation(StringTable.Preset3840x2160, 3840d, 2160d)
             });
-            clipboard = new ClipboardStore(this);
-            elementInserter = new ElementCategoryLookup(this);
-            gridSnapper = new ElementTextController(this);
-            mediaController = new MediaElementController(this);
+            clipboard = new BackgroundTool(this);
+            elementInserter = new ImageTool(this);
+            gridSnapper = new TextTool(this);
+            mediaController = new QuanLyNut(this);
             progressController = new ProgressEditorPanel(this);
-            alignmentHelper = new AlignmentHelper(this);
-            marqueeSelector = new MarqueeSelector(this, elementInserter, clipboard, progressController, alignmentHelper);
-            textEditorHost = new TextEditorHost(this);
+            alignmentHelper = new SoundTool(this);
+            marqueeSelector = new VideoTool(this, elementInserter, clipboard, progressController, alignmentHelper);
+            textEditorHost = new WebsiteTool(this);
             settingsSurfacePanel = new SettingsSurfacePanel(this);
             elementBuilder = new LauncherProjectStore(this);
             persistenceService = new ElementPropertyPanel(this, elementBuilder);
-            rightGuide.MouseLeftButtonDown += OnRightGuideMouseLeftButtonDown;
-            rightGuide.MouseMove += OnRightGuideMouseMove;
-            rightGuide.MouseLeftButtonUp += OnRightGuideMouseLeftButtonUp;
+            rightGuide.MouseLeftButtonDown += MultiSelectionRect_MouseLeftButtonDown;
+            rightGuide.MouseMove += MultiSelectionRect_MouseMove;
+            rightGuide.MouseLeftButtonUp += MultiSelectionRect_MouseLeftButtonUp;
             Loaded += OnWindowLoaded;
             PreviewKeyDown += OnKeyDown;
             isCanvasDirty = false;

@@ -19,8 +19,8 @@ public partial class MainWindow : Window
     /// </summary>
     private bool HasUnsupportedElements()
     {
-        if (!copiedElements.Any<LauncherElementData>(element => D(element)))
-            return redoStack2.Any<LauncherElementData>(element => D(element));
+        if (!copiedElements.Any<LauncherElementData>(element => IsUpdateElement(element)))
+            return redoStack2.Any<LauncherElementData>(element => IsUpdateElement(element));
         return true;
     }
 
@@ -48,7 +48,7 @@ public partial class MainWindow : Window
     {
         marqueeTop = ba;
         marqueeWidth = bb;
-        redoStack2 = bc.Where<LauncherElementData>(element => element.IsSettingsSafeArea)
+        redoStack2 = bc.Where<LauncherElementData>(element => element.IncludeInSettingsSafeArea)
             .Select<LauncherElementData, LauncherElementData>(element => LauncherElementDataExtensions.CloneElementData(element))
             .ToList<LauncherElementData>();
     }
@@ -169,7 +169,7 @@ public partial class MainWindow : Window
             // reapplied and their overlay refreshed to match the new bounds.
             if (element2.Type == LauncherElementType.Text && ba is Border ba11 && ba11.Child is not TextBox)
             {
-                BlurEffectApplier.A(ba11, element2);
+                BlurEffectApplier.Apply(ba11, element2);
                 UpdateSelectionOverlay(ba11);
             }
 
@@ -177,8 +177,8 @@ public partial class MainWindow : Window
         }
 
         UpdateElementClip(ba);
-        e();
-        ar();
+        UpdateSelectionVisuals();
+        UpdateSizeFields();
     }
 
     internal static bool IsElementHidden(LauncherElementData ba)
@@ -241,9 +241,9 @@ public partial class MainWindow : Window
         double num = NormalizeAngle(bb);
         // Some image elements handle rotation through ImageElementTransformHelper, and the plain
         // center-origin RotateTransform is skipped for them.
-        if (ba.Tag is LauncherElementData tag && ImageElementTransformHelper.A(tag))
+        if (ba.Tag is LauncherElementData tag && ImageElementTransformHelper.CanTransform(tag))
         {
-            ImageElementTransformHelper.A(ba, tag, num);
+            ImageElementTransformHelper.ApplyTransform(ba, tag, num);
             return;
         }
 
@@ -344,7 +344,7 @@ public partial class MainWindow : Window
     /// </summary>
     private void ApplySelection(IEnumerable<FrameworkElement> ba, FrameworkElement primaryElement)
     {
-        c();
+        ClearSelectionVisuals();
         selectedElements.Clear();
         foreach (FrameworkElement bc in ba.Where<FrameworkElement>(element => element != null).Distinct<FrameworkElement>())
             selectedElements.Add(bc);
@@ -353,12 +353,12 @@ public partial class MainWindow : Window
         pendingElement = primaryElement != null && selectedElements.Contains(primaryElement) ? primaryElement : selectedElements.LastOrDefault<FrameworkElement>();
         // A locked primary element is swapped for the last selected element that passes L, but
         // only when at least one element passes k. Otherwise the locked element stays primary.
-        if (pendingElement != null && IsElementLocked(pendingElement) && selectedElements.Any<FrameworkElement>(k))
-            pendingElement = selectedElements.LastOrDefault<FrameworkElement>(L);
+        if (pendingElement != null && IsElementLocked(pendingElement) && selectedElements.Any<FrameworkElement>(IsElementUnlocked))
+            pendingElement = selectedElements.LastOrDefault<FrameworkElement>(IsElementUnlocked);
         if (pendingElement != null)
             lastPrimaryElement = pendingElement;
-        C();
-        ar();
+        UpdateSelectionVisuals();
+        UpdateSizeFields();
         RefreshPropertiesPanel();
         // SelectionChanged is raised after the selection, overlays and properties panel are
         // updated, so handlers see the final state.
@@ -372,7 +372,7 @@ public partial class MainWindow : Window
             compactMode = false;
             BuildDetails((FrameworkElement)null);
             GetLayerStackPanel().Children.Clear();
-            c(GetAppSettings().A(StringTable.hi(), GetCurrentLanguage()));
+            SetPropertyTitle(GetAppSettings().A(StringTable.hi(), GetCurrentLanguage()));
             GetLayerStackPanel().Children.Add(ControlFactory.CreateSection(GetAppSettings().A(StringTable.hi(), GetCurrentLanguage()), new UIElement[] { ControlFactory.CreateDescription(GetAppSettings().A(StringTable.kY(), GetCurrentLanguage())) }));
         }
         else
@@ -382,20 +382,20 @@ public partial class MainWindow : Window
             if (data != null && data.Type is LauncherElementType.Noise or LauncherElementType.Snow or LauncherElementType.Sakura)
             {
                 if (compactMode)
-                    mediaController.a(pendingElement);
+                    mediaController.ShowTextPanel(pendingElement);
                 else
-                    mediaController.A(pendingElement);
+                    mediaController.ShowEditPanel(pendingElement);
             }
             else if ((pendingElement.Tag as LauncherElementData)?.Type == LauncherElementType.Text)
-                gridSnapper.A(pendingElement);
+                gridSnapper.ShowEditPanel(pendingElement);
             else if ((pendingElement.Tag as LauncherElementData)?.Type == LauncherElementType.Sound)
-                alignmentHelper.cui(pendingElement);
+                alignmentHelper.ShowEditPanel(pendingElement);
             else if ((pendingElement.Tag as LauncherElementData)?.Type == LauncherElementType.Website)
-                textEditorHost.A(pendingElement);
+                textEditorHost.ShowEditPanel(pendingElement);
             else if ((pendingElement.Tag as LauncherElementData)?.Type == LauncherElementType.Progress)
                 progressController.ShowElementEditor(pendingElement);
             else
-                A(GetAppSettings().A(StringTable.hi(), GetCurrentLanguage()), LauncherElementType.Image);
+                ApplyCommonPropertyPanel(GetAppSettings().A(StringTable.hi(), GetCurrentLanguage()), LauncherElementType.Image);
         }
     }
 
@@ -421,14 +421,14 @@ public partial class MainWindow : Window
     private void CaptureBounds(Dictionary<FrameworkElement, System.Windows.Rect> ba)
     {
         ba.Clear();
-        foreach (FrameworkElement frameworkElement in selectedElements.Where<FrameworkElement>(L))
+        foreach (FrameworkElement frameworkElement in selectedElements.Where<FrameworkElement>(IsElementUnlocked))
             ba[frameworkElement] = new System.Windows.Rect(System.Windows.Controls.Canvas.GetLeft(frameworkElement), System.Windows.Controls.Canvas.GetTop(frameworkElement), frameworkElement.Width, frameworkElement.Height);
     }
 
     private void CaptureBounds(Dictionary<FrameworkElement, double> ba)
     {
         ba.Clear();
-        foreach (FrameworkElement frameworkElement in selectedElements.Where<FrameworkElement>(k))
+        foreach (FrameworkElement frameworkElement in selectedElements.Where<FrameworkElement>(IsElementUnlocked))
             ba[frameworkElement] = GetRotation(frameworkElement);
     }
 
@@ -469,7 +469,7 @@ public partial class MainWindow : Window
 
     private void MoveSelectedElements(double ba, double bb)
     {
-        foreach (FrameworkElement ba4 in selectedElements.Where<FrameworkElement>(L))
+        foreach (FrameworkElement ba4 in selectedElements.Where<FrameworkElement>(IsElementUnlocked))
             PlaceElement(ba4, System.Windows.Controls.Canvas.GetLeft(ba4) + ba, System.Windows.Controls.Canvas.GetTop(ba4) + bb, ba4.Width, ba4.Height);
     }
 
@@ -483,9 +483,9 @@ public partial class MainWindow : Window
                 BorderEffects.AttachHoverHandlers(ba8);
         }
 
-        ba.PreviewMouseLeftButtonDown += A;
-        ba.PreviewMouseMove += A;
-        ba.PreviewMouseLeftButtonUp += a;
+        ba.PreviewMouseLeftButtonDown += Element_MouseLeftButtonDown;
+        ba.PreviewMouseMove += Element_MouseMove;
+        ba.PreviewMouseLeftButtonUp += Element_MouseLeftButtonUp;
         ba.Focusable = true;
     }
 
@@ -512,13 +512,13 @@ public partial class MainWindow : Window
     /// </summary>
     internal void RebuildElementLists()
     {
-        a();
+        CommitActiveEdit();
         List<LauncherElementData> ba = elementBuilder.ReadCanvasElements();
         if (editorMode == EditorMode.a)
         {
             marqueeTop = GetDesignCanvas().Width;
             marqueeWidth = GetDesignCanvas().Height;
-            redoStack2 = ba.Where<LauncherElementData>(element => element.IsSettingsSafeArea).ToList<LauncherElementData>();
+            redoStack2 = ba.Where<LauncherElementData>(element => element.IncludeInSettingsSafeArea).ToList<LauncherElementData>();
             ReapplyCurrentSize();
         }
         else
@@ -639,7 +639,7 @@ public partial class MainWindow : Window
     /// </summary>
     private void RenderElements(double ba, double bb, IEnumerable<LauncherElementData> bc)
     {
-        c();
+        ClearSelectionVisuals();
         selectedElements.Clear();
         pendingElement = null;
         DesignCanvas.Children.Clear();
@@ -647,8 +647,8 @@ public partial class MainWindow : Window
         foreach (LauncherElementData ba2 in bc.Select<LauncherElementData, LauncherElementData>(element => LauncherElementDataExtensions.CloneElementData(element)))
             DesignCanvas.Children.Add(elementBuilder.CreateCanvasElement(ba2));
         RefreshLayers();
-        aS();
-        @as();
+        UpdateElementClips();
+        UpdateHistoryButtons();
         FitZoomToViewport();
         UpdateToggleButtonStyle();
     }
@@ -662,7 +662,7 @@ public partial class MainWindow : Window
         if (isHistoryLocked)
             return;
         EditorSnapshot ba = CaptureProjectState();
-        if (undoStack.Count > 0 && undoStack.Peek().A() == ba.A())
+        if (undoStack.Count > 0 && undoStack.Peek().ProjectJson == ba.ProjectJson)
             return;
         undoStack.Push(ba);
         redoStack.Clear();

@@ -26,32 +26,32 @@ namespace LauncherEditor
             // Dropped files are checked by kind in priority order: raster first, then vector, then
             // filtered images, then media. Only the first match is inserted, and every other
             // dropped file is ignored.
-            string rasterFile = files.FirstOrDefault(ElementCategoryLookup.IsRasterImage);
+            string rasterFile = files.FirstOrDefault(ImageTool.IsSupportedGif);
             if (rasterFile != null)
             {
                 PushUndoState();
-                elementInserter.InsertImage(rasterFile, position.X, position.Y, LauncherElementType.Image);
+                elementInserter.AddMedia(rasterFile, position.X, position.Y, LauncherElementType.Image);
                 return;
             }
-            string vectorFile = files.FirstOrDefault(ElementCategoryLookup.IsVectorImage);
+            string vectorFile = files.FirstOrDefault(ImageTool.IsSupportedVideo);
             if (vectorFile != null)
             {
                 PushUndoState();
-                elementInserter.InsertImage(vectorFile, position.X, position.Y, LauncherElementType.Image);
+                elementInserter.AddMedia(vectorFile, position.X, position.Y, LauncherElementType.Image);
                 return;
             }
-            string filteredFile = files.FirstOrDefault(ImageFileFilter.IsSupported);
+            string filteredFile = files.FirstOrDefault(ImageFileFilter.IsSupportedImage);
             if (filteredFile != null)
             {
                 PushUndoState();
-                elementInserter.InsertFilteredImage(filteredFile, position.X, position.Y, LauncherElementType.Image);
+                elementInserter.AddImage(filteredFile, position.X, position.Y, LauncherElementType.Image);
                 return;
             }
             string mediaFile = files.FirstOrDefault(IsMediaFile);
             if (mediaFile != null)
             {
                 PushUndoState();
-                alignmentHelper.AddMediaElement(
+                alignmentHelper.AddSound(
                     mediaFile,
                     StringTable.AutoSizeMode(),
                     true,
@@ -83,7 +83,7 @@ namespace LauncherEditor
         {
             if (isDragging2 && e.LeftButton == MouseButtonState.Pressed)
             {
-                UpdateDrag(e.GetPosition(DesignCanvas));
+                MoveBackgroundImageLayer(e.GetPosition(DesignCanvas));
                 e.Handled = true;
             }
         }
@@ -95,7 +95,7 @@ namespace LauncherEditor
                 // Mouse capture is released before the drag is completed, so later mouse events go
                 // back to their normal targets.
                 DesignCanvas.ReleaseMouseCapture();
-                CompleteDrag();
+                FinishBackgroundImageMove();
                 e.Handled = true;
             }
         }
@@ -111,14 +111,14 @@ namespace LauncherEditor
             {
                 PresetMenuHandler handler = new PresetMenuHandler();
                 handler.Owner = this;
-                handler.Preset = preset;
+                handler.Operation = preset;
                 MenuItem item = new MenuItem
                 {
-                    Header = handler.Preset.GetLabel(),
+                    Header = handler.Operation.Name,
                     IsCheckable = true,
                     IsChecked =
-                        Math.Abs(DesignCanvas.Width - handler.Preset.GetWidth()) < 0.1
-                        && Math.Abs(DesignCanvas.Height - handler.Preset.GetHeight()) < 0.1,
+                        Math.Abs(DesignCanvas.Width - handler.Operation.Width) < 0.1
+                        && Math.Abs(DesignCanvas.Height - handler.Operation.Height) < 0.1,
                 };
                 item.Click += handler.OnClick;
                 menu.Items.Add(item);
@@ -252,9 +252,9 @@ namespace LauncherEditor
                 // After moving, the selection outline, handles, size fields and property editors
                 // are all refreshed to the new positions.
                 UpdateSelectionVisuals();
-                UpdateHandles();
+                RenderSelectionBoundingBox();
                 UpdateSizeFields();
-                SyncPropertyEditors();
+                RefreshStyleControlsFromSelection();
                 e.Handled = true;
                 return;
             }
@@ -315,7 +315,7 @@ namespace LauncherEditor
         {
             // Select-all skips elements that are locked or hidden. The last one found becomes the
             // primary selection.
-            List<FrameworkElement> elements = GetDesignElements()
+            List<FrameworkElement> elements = GetEditableLauncherElements()
                 .Where(
                     (FrameworkElement element) =>
                         element.Tag is LauncherElementData data && !data.IsLocked
@@ -467,7 +467,7 @@ namespace LauncherEditor
             DesignCanvas.Width = width;
             DesignCanvas.Height = height;
             UpdateElementClips();
-            UpdateHandles();
+            RenderSelectionBoundingBox();
             RefreshCanvasState();
         }
 

@@ -17,20 +17,20 @@ namespace LauncherEditor
         {
             /// <summary>
             /// Pushes one undo state on the first change of an edit session, so a whole typing run
-            /// undoes as one step; clx stays set so later keystrokes add no more undo entries.
+            /// undoes as one step; Committed stays set so later keystrokes add no more undo entries.
             /// </summary>
             internal void OnTextChanged(object sender, TextChangedEventArgs e)
             {
-                if (!clx)
+                if (!Committed)
                 {
-                    clw.PushUndoState();
-                    clx = true;
+                    Owner.PushUndoState();
+                    Committed = true;
                 }
                 // Mirrors the editor box into the canvas element on every keystroke, so the canvas
                 // shows live text before the edit is committed.
-                clu.Text = clv.Text;
-                clw.EditingElement = clu;
-                A();
+                Data.Text = Editor.Text;
+                Owner.EditingElement = Data;
+                FitToText();
             }
 
             /// <summary>
@@ -39,21 +39,21 @@ namespace LauncherEditor
             /// </summary>
             internal void OnLostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
             {
-                clw.CommitActiveEdit();
+                Owner.CommitActiveEdit();
             }
 
             internal void OnKeyDown(object sender, KeyEventArgs e)
             {
-                // Escape puts back the text saved in cly and clears the active edit without
-                // committing, then hands focus back to clt.
+                // Escape puts back the text saved in OriginalText and clears the active edit without
+                // committing, then hands focus back to TargetBorder.
                 if (e.Key == Key.Escape)
                 {
-                    clu.Text = cly;
-                    clw.ClearActiveEdit();
+                    Data.Text = OriginalText;
+                    Owner.ClearActiveEdit();
                     // Runs after the text is restored, so the effect is applied to the original
                     // text and not the discarded edit.
-                    BlurEffectApplier.A(clt, clu);
-                    clt.Focus();
+                    BlurEffectApplier.Apply(TargetBorder, Data);
+                    TargetBorder.Focus();
                     e.Handled = true;
                 }
             }
@@ -120,7 +120,7 @@ namespace LauncherEditor
                     bool hidden = !data.IsHidden;
                     // Captures the old and new hidden and locked flags before the change, so undo
                     // can restore the prior visibility.
-                    Owner.B(Owner.CaptureElementStyle(Element, data.IsHidden, data.IsLocked, hidden, data.IsLocked));
+                    Owner.PushSnapshot(Owner.CaptureElementStyle(Element, data.IsHidden, data.IsLocked, hidden, data.IsLocked));
                     Owner.SetElementHidden(Element, hidden);
                 }
                 // The sidebar is rebuilt even when the tag holds no element data, so the row
@@ -170,7 +170,7 @@ namespace LauncherEditor
                 {
                     bool locked = !data.IsLocked;
                     // Only the locked flag changes here; hidden is passed in as both old and new.
-                    Owner.B(Owner.CaptureElementStyle(Element, data.IsHidden, data.IsLocked, data.IsHidden, locked));
+                    Owner.PushSnapshot(Owner.CaptureElementStyle(Element, data.IsHidden, data.IsLocked, data.IsHidden, locked));
                     Owner.SetElementLocked(Element, locked);
                     // The lock icon and tooltip are updated in place with no sidebar rebuild, so
                     // the row keeps its drag state.
@@ -329,7 +329,7 @@ namespace LauncherEditor
 
             internal void OnClick(object sender, RoutedEventArgs e)
             {
-                Owner.SetCanvasSize(Operation.a(), Operation.B());
+                Owner.SetCanvasSize(Operation.Width, Operation.Height);
             }
         }
 
@@ -343,7 +343,7 @@ namespace LauncherEditor
             {
                 if (e.ClickCount == 2)
                 {
-                    Owner.E(AssetPath);
+                    Owner.elementInserter.AddMedia(AssetPath, 100d, 100d, LauncherElementType.Image);
                 }
             }
 
@@ -367,42 +367,42 @@ namespace LauncherEditor
             {
                 // Sizes here are in the canvas's device-independent units; 100 by 100 is the
                 // default placement size.
-                Owner.elementInserter.a(AssetPath, 100d, 100d, LauncherElementType.Image);
+                Owner.elementInserter.AddImage(AssetPath, 100d, 100d, LauncherElementType.Image);
             }
 
             internal void SendToClipboard()
             {
-                Owner.clipboard.a(AssetPath);
+                Owner.clipboard.AddBackground(AssetPath);
             }
 
             internal void InsertAtDefaultSize()
             {
-                Owner.B(AssetPath, 100d, 100d);
+                Owner.elementInserter.AddMedia(AssetPath, 100d, 100d, LauncherElementType.Image);
             }
 
             internal void InsertSmall()
             {
-                Owner.b(AssetPath, 60d, 40d);
+                Owner.elementInserter.AddImage(AssetPath, 60d, 40d, LauncherElementType.Logo);
             }
 
             internal void InsertFullSize()
             {
-                Owner.C(AssetPath, 980d, 620d);
+                Owner.elementInserter.AddImage(AssetPath, 980d, 620d, LauncherElementType.Image);
             }
 
             internal void InsertProgress()
             {
-                Owner.progressController.A(AssetPath, StringTable.IF());
+                Owner.progressController.AddFileProgressElement(AssetPath, StringTable.IF());
             }
 
             internal void InsertWithMarquee()
             {
-                Owner.marqueeSelector.A(AssetPath, 120d, 120d);
+                Owner.marqueeSelector.AddVideo(AssetPath, 120d, 120d);
             }
 
             internal void InsertAligned()
             {
-                Owner.alignmentHelper.cui(AssetPath, StringTable.Wz(), true, true, false, null, 1d, 40d, 40d);
+                Owner.alignmentHelper.AddSound(AssetPath, StringTable.Wz(), true, true, false, null, 1d, 40d, 40d);
             }
         }
 
@@ -447,7 +447,7 @@ namespace LauncherEditor
 
             internal void Refresh()
             {
-                Owner.A(Owner.GetAppSettings().A(StringTable.hi(), Owner.GetCurrentLanguage()), Data.Type);
+                Owner.ApplyCommonPropertyPanel(Owner.GetAppSettings().A(StringTable.hi(), Owner.GetCurrentLanguage()), Data.Type);
             }
         }
 
@@ -543,12 +543,12 @@ namespace LauncherEditor
 
             internal void EditElement()
             {
-                Owner.elementInserter.a(Element, Data);
+                Owner.elementInserter.ShowMediaPropertyPanel(Element, Data);
             }
 
             internal void Refresh()
             {
-                Owner.A(Owner.GetAppSettings().A(StringTable.GK(), Owner.GetCurrentLanguage()), Data.Type);
+                Owner.ApplyCommonPropertyPanel(Owner.GetAppSettings().A(StringTable.GK(), Owner.GetCurrentLanguage()), Data.Type);
             }
 
             internal void ShowArrange()
@@ -575,37 +575,37 @@ namespace LauncherEditor
 
             internal void EditMedia1()
             {
-                Owner.elementInserter.A(Element, Data);
+                Owner.elementInserter.PickAndReplaceImage(Element, Data);
             }
 
             internal void EditMedia2()
             {
-                Owner.elementInserter.A(Element, Data);
+                Owner.elementInserter.PickAndReplaceImage(Element, Data);
             }
 
             internal void EditMedia3()
             {
-                Owner.elementInserter.A(Element, Data);
+                Owner.elementInserter.PickAndReplaceImage(Element, Data);
             }
 
             internal void EditMedia4()
             {
-                Owner.elementInserter.A(Element, Data);
+                Owner.elementInserter.PickAndReplaceImage(Element, Data);
             }
 
             internal void EditMedia5()
             {
-                Owner.elementInserter.A(Element, Data);
+                Owner.elementInserter.PickAndReplaceImage(Element, Data);
             }
 
             internal void EditMedia6()
             {
-                Owner.elementInserter.A(Element, Data);
+                Owner.elementInserter.PickAndReplaceImage(Element, Data);
             }
 
             internal void Refresh()
             {
-                Owner.A(Owner.GetAppSettings().A(StringTable.hi(), Owner.GetCurrentLanguage()), Data.Type);
+                Owner.ApplyCommonPropertyPanel(Owner.GetAppSettings().A(StringTable.hi(), Owner.GetCurrentLanguage()), Data.Type);
             }
         }
 
@@ -616,7 +616,7 @@ namespace LauncherEditor
 
             internal void RunPrimary()
             {
-                Owner.mediaController.B(Element);
+                Owner.mediaController.ShowEditVisualPanel(Element);
             }
 
             /// <summary>
@@ -626,23 +626,23 @@ namespace LauncherEditor
             internal void EnterCompactMode()
             {
                 Owner.compactMode = true;
-                Owner.mediaController.a(Element);
+                Owner.mediaController.ShowTextPanel(Element);
                 Owner.BuildDetails(Element);
             }
 
             internal void RunSecondary()
             {
-                Owner.mediaController.b(Element);
+                Owner.mediaController.ShowSettingsPanel(Element);
             }
 
             internal void RunTertiary()
             {
-                Owner.mediaController.C(Element);
+                Owner.mediaController.ShowEffectPanel(Element);
             }
 
             internal void RunQuaternary()
             {
-                Owner.mediaController.d(Element);
+                Owner.mediaController.ShowLayoutPanel(Element);
             }
         }
 
@@ -653,19 +653,19 @@ namespace LauncherEditor
 
             internal void RunPrimary()
             {
-                Owner.mediaController.B(Element);
+                Owner.mediaController.ShowEditVisualPanel(Element);
             }
 
             internal void EnterCompactMode()
             {
                 Owner.compactMode = true;
-                Owner.mediaController.a(Element);
+                Owner.mediaController.ShowTextPanel(Element);
                 Owner.BuildDetails(Element);
             }
 
             internal void RunTertiary()
             {
-                Owner.mediaController.C(Element);
+                Owner.mediaController.ShowEffectPanel(Element);
             }
         }
 
@@ -740,7 +740,7 @@ namespace LauncherEditor
             internal void ExitCompactMode()
             {
                 Owner.compactMode = false;
-                Owner.mediaController.B(Element);
+                Owner.mediaController.ShowEditVisualPanel(Element);
                 Owner.BuildDetails(Element);
             }
         }
@@ -780,6 +780,13 @@ namespace LauncherEditor
         {
             Select = 0,
             Pan = 1,
+            Artboard,
+            A,
+            a,
+            Selection,
+            Layout,
+            Canvas,
+            Background,
         }
 
         /// <summary>
@@ -806,6 +813,9 @@ namespace LauncherEditor
             None = 0,
             Move = 1,
             Resize = 2,
+            StyleA,
+            StyleB,
+            StyleC,
         }
 
         private enum HandlePosition

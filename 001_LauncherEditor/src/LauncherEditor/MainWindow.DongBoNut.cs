@@ -15,14 +15,14 @@ namespace LauncherEditor
             window.EnsureLauncherArtboard();
 
             // Item1 and Item2 are the left and top coordinates chosen for an element of this size.
-            var vitri = window.GetDefaultPlacement(data.Width, data.Height);
+            var vitri = window.CenterPosition(data.Width, data.Height);
             data.X = vitri.Item1;
             data.Y = vitri.Item2;
 
             FrameworkElement element = ButtonElementFactory.Create(data);
-            window.SetCommonProperties(element, data.X, data.Y, data.Width, data.Height);
-            window.AttachElementBehavior(element);
-            window.AddEditorLayer(element);
+            window.PlaceNewElement(element, data.X, data.Y, data.Width, data.Height);
+            window.AttachElementHandlers(element);
+            window.AddDesignElement(element);
             window.SelectElement(element);
         }
 
@@ -34,7 +34,7 @@ namespace LauncherEditor
         {
             data.Width = element.Width;
             data.Height = element.Height;
-            element.Tag = data.Clone();
+            element.Tag = data.CloneElementData();
         }
 
         public static void ApDungDuLieu(FrameworkElement element, LauncherElementData data)
@@ -66,7 +66,7 @@ namespace LauncherEditor
             {
                 if (System.Windows.Window.GetWindow(cha) is MainWindow window)
                 {
-                    window.ApplyEditorVisibility(element, data);
+                    window.UpdateVisibility(element, data);
                 }
 
                 return;
@@ -89,10 +89,10 @@ namespace LauncherEditor
 
             if (System.Windows.Window.GetWindow(cha) is MainWindow cuaSo)
             {
-                cuaSo.SetCommonProperties(thayThe, viTriX, viTriY, chieuRong, chieuCao);
-                cuaSo.AttachElementBehavior(thayThe);
-                cuaSo.ApplyEditorVisibility(thayThe, data);
-                cuaSo.RefreshPidLayerOrder();
+                cuaSo.PlaceNewElement(thayThe, viTriX, viTriY, chieuRong, chieuCao);
+                cuaSo.AttachElementHandlers(thayThe);
+                cuaSo.UpdateVisibility(thayThe, data);
+                cuaSo.RefreshLayers();
                 cuaSo.SelectedElement = thayThe;
             }
         }
@@ -104,7 +104,7 @@ namespace LauncherEditor
         /// </summary>
         private static bool ThuCapNhatTaiCho(FrameworkElement currentElement, FrameworkElement newElement, LauncherElementData data)
         {
-            currentElement.Tag = data.Clone();
+            currentElement.Tag = data.CloneElementData();
 
             // The Select dropdown must be tested before the generic Border case below, which would
             // otherwise swap its ComboBox and lose the current selection.

@@ -12,18 +12,18 @@ namespace LauncherEditor;
 
 public partial class MainWindow
 {
-    private void BuildDetails(FrameworkElement? el)
+    internal void BuildDetails(FrameworkElement? el)
     {
         var refresh = new DetailsRefreshContext();
-        refresh.cmz = this;
+        refresh.Owner = this;
         // Without the details border or panel there is nowhere to build into, so the method
         // returns before touching either.
         if (DetailBorder == null || DetailPanel == null) return;
         // Clearing happens before the element checks, so every call starts from an empty panel
         // even when it ends by hiding it.
         DetailPanel.Children.Clear();
-        refresh.cna = el?.Tag as LauncherElementData;
-        var d = refresh.cna;
+        refresh.Data = el?.Tag as LauncherElementData;
+        var d = refresh.Data;
         // A null or non-element tag and the background element both hide the panel and leave
         // resize mode; the children were already cleared, so nothing stale stays behind the
         // collapsed border.
@@ -35,7 +35,7 @@ public partial class MainWindow
         {
             BuildTextDetails(el!, d);
         }
-        else if (ElementCategoryLookup.A(d) == StringTable.GL())
+        else if (ImageTool.NormalizeMediaKind(d) == StringTable.GL())
         {
             ExitResizeMode();
             BuildMediaDetails(el!, d);
@@ -58,7 +58,7 @@ public partial class MainWindow
         else
         {
             ExitResizeMode();
-            DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.hi(), GetCurrentLanguage()), refresh.A, 76));
+            DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.hi(), GetCurrentLanguage()), refresh.Refresh, 76));
             AddSeparator();
             AddInfoButton();
         }
@@ -66,36 +66,36 @@ public partial class MainWindow
     private void BuildTextDetails(FrameworkElement el, LauncherElementData d)
     {
         var handlers = new TextDetailsHandlers();
-        handlers.cnb = this;
-        handlers.cnc = el;
-        DetailPanel.Children.Add(CreateTextButton(ShortenFontFamily(string.IsNullOrWhiteSpace(d.FontFamily) ? StringTable.Cl() : d.FontFamily), handlers.A, 118));
-        DetailPanel.Children.Add(CreateTextButton(StringTable.afX(), handlers.a, 26));
+        handlers.Owner = this;
+        handlers.Element = el;
+        DetailPanel.Children.Add(CreateTextButton(ShortenFontFamily(string.IsNullOrWhiteSpace(d.FontFamily) ? StringTable.Cl() : d.FontFamily), handlers.ShowFont, 118));
+        DetailPanel.Children.Add(CreateTextButton(StringTable.afX(), handlers.DecreaseFontSize, 26));
         // A size of zero or less is shown as 24 here, while the compact layout falls back to 16
         // for the same value.
         DetailPanel.Children.Add(CreateValueBox(el, d.FontSize <= 0 ? 24 : d.FontSize));
-        DetailPanel.Children.Add(CreateTextButton(StringTable.aIq(), handlers.B, 26));
+        DetailPanel.Children.Add(CreateTextButton(StringTable.aIq(), handlers.IncreaseFontSize, 26));
         AddSeparator();
-        DetailPanel.Children.Add(CreateColorSwatchButton(d, handlers.b));
-        DetailPanel.Children.Add(CreateTextButton(StringTable.aIR(), handlers.C, 28, FontWeights.Bold, active: IsBoldStyle(d.FontStyleKey)));
-        DetailPanel.Children.Add(CreateTextButton(StringTable.aIr(), handlers.c, 28, FontWeights.SemiBold, FontStyles.Italic, IsItalicStyle(d.FontStyleKey)));
-        DetailPanel.Children.Add(CreateIconButton(CreateLabelGrid(StringTable.aIS(), true, false), handlers.D, 28, TextStyles.HasUnderline(d.TextDecorationStyle)));
-        DetailPanel.Children.Add(CreateIconButton(CreateLabelGrid(StringTable.aIs(), false, true), handlers.d, 28, TextStyles.HasStrikethrough(d.TextDecorationStyle)));
+        DetailPanel.Children.Add(CreateColorSwatchButton(d, handlers.ShowColor));
+        DetailPanel.Children.Add(CreateTextButton(StringTable.aIR(), handlers.ApplyPrimaryStyle, 28, FontWeights.Bold, active: IsBoldStyle(d.FontStyleKey)));
+        DetailPanel.Children.Add(CreateTextButton(StringTable.aIr(), handlers.ApplySecondaryStyle, 28, FontWeights.SemiBold, FontStyles.Italic, IsItalicStyle(d.FontStyleKey)));
+        DetailPanel.Children.Add(CreateIconButton(CreateLabelGrid(StringTable.aIS(), true, false), handlers.EnableDecoration, 28, TextStyles.HasUnderline(d.TextDecorationStyle)));
+        DetailPanel.Children.Add(CreateIconButton(CreateLabelGrid(StringTable.aIs(), false, true), handlers.DisableDecoration, 28, TextStyles.HasStrikethrough(d.TextDecorationStyle)));
         // The case button is active only when a case mode is set and differs from the
         // StringTable.BP() value; null, empty or whitespace modes count as inactive.
-        DetailPanel.Children.Add(CreateTextButton(StringTable.aIT(), handlers.E, 34, FontWeights.SemiBold, active: !string.IsNullOrWhiteSpace(d.TextCaseMode) && d.TextCaseMode != StringTable.BP()));
-        DetailPanel.Children.Add(CreateIconButton(CreateAlignmentIcon(d.TextAlignment), handlers.e, 28, false));
+        DetailPanel.Children.Add(CreateTextButton(StringTable.aIT(), handlers.ToggleCase, 34, FontWeights.SemiBold, active: !string.IsNullOrWhiteSpace(d.TextCaseMode) && d.TextCaseMode != StringTable.BP()));
+        DetailPanel.Children.Add(CreateIconButton(CreateAlignmentIcon(d.TextAlignment), handlers.Align, 28, false));
         // The spacing and opacity buttons are kept on the handler object, unlike the other
         // buttons, so its handlers can reach these two buttons after the panel is built. Spacing
         // counts as changed when letter spacing is more than 0.1 from zero or line spacing is more
         // than 0.01 from 1.2.
-        handlers.cnd = CreateIconButton(CreateCrossIcon(), handlers.F, 28, Math.Abs(d.TextLetterSpacing) > .1 || Math.Abs(d.TextLineSpacing - 1.2) > .01);
-        DetailPanel.Children.Add(handlers.cnd);
+        handlers.SpacingButton = CreateIconButton(CreateCrossIcon(), handlers.ShowSpacing, 28, Math.Abs(d.TextLetterSpacing) > .1 || Math.Abs(d.TextLineSpacing - 1.2) > .01);
+        DetailPanel.Children.Add(handlers.SpacingButton);
         // Opacity reads as changed only below 99.9 percent after clamping, so 99.95 still shows
         // the button as inactive.
-        handlers.cne = CreateIconButton(CreateCheckerIcon(), handlers.f, 28, TextStyles.ClampPercent(d.TextOpacity) < 99.9);
-        DetailPanel.Children.Add(handlers.cne);
-        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.HA(), GetCurrentLanguage()), handlers.G, 66));
-        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.aCN(), GetCurrentLanguage()), handlers.g, 76));
+        handlers.OpacityButton = CreateIconButton(CreateCheckerIcon(), handlers.ShowOpacity, 28, TextStyles.ClampPercent(d.TextOpacity) < 99.9);
+        DetailPanel.Children.Add(handlers.OpacityButton);
+        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.HA(), GetCurrentLanguage()), handlers.ShowEffects, 66));
+        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.aCN(), GetCurrentLanguage()), handlers.ShowMotion, 76));
         AddSeparator();
         AddInfoButton();
     }
@@ -107,85 +107,85 @@ public partial class MainWindow
     private void BuildCardDetails(FrameworkElement el, LauncherElementData d)
     {
         var handlers = new CardDetailsHandlers();
-        handlers.cnf = this;
-        handlers.cng = el;
-        handlers.cnh = d;
-        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.adF(), GetCurrentLanguage()), handlers.A, 82));
-        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.adG(), GetCurrentLanguage()), handlers.a, 72));
+        handlers.Owner = this;
+        handlers.Element = el;
+        handlers.Data = d;
+        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.adF(), GetCurrentLanguage()), handlers.EditElement, 82));
+        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.adG(), GetCurrentLanguage()), handlers.Refresh, 72));
         AddSeparator();
-        handlers.cni = CreateTextButton(GetAppSettings().A(StringTable.adI(), GetCurrentLanguage()), handlers.B, 44);
+        handlers.ArrangeButton = CreateTextButton(GetAppSettings().A(StringTable.adI(), GetCurrentLanguage()), handlers.ShowArrange, 44);
         // This button also reacts to the mouse entering it, not only to clicks.
-        handlers.cni.MouseEnter += new MouseEventHandler(handlers.A);
-        DetailPanel.Children.Add(handlers.cni);
-        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.aCN(), GetCurrentLanguage()), handlers.b, 92));
+        handlers.ArrangeButton.MouseEnter += new MouseEventHandler(handlers.OnArrangeMouseEnter);
+        DetailPanel.Children.Add(handlers.ArrangeButton);
+        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.aCN(), GetCurrentLanguage()), handlers.ShowMotion, 92));
         AddSeparator();
         AddInfoButton();
     }
     private void BuildMediaDetails(FrameworkElement el, LauncherElementData d)
     {
         var handlers = new MediaDetailsHandlers();
-        handlers.cnj = this;
-        handlers.cnk = el;
-        handlers.cnl = d;
-        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.adF(), GetCurrentLanguage()), handlers.A, 82));
-        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.adn(), GetCurrentLanguage()), handlers.a, 44));
-        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.adP(), GetCurrentLanguage()), handlers.B, 70));
-        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.adG(), GetCurrentLanguage()), handlers.b, 72));
-        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.bW(), GetCurrentLanguage()), handlers.C, 68));
+        handlers.Owner = this;
+        handlers.Element = el;
+        handlers.Data = d;
+        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.adF(), GetCurrentLanguage()), handlers.EditMedia1, 82));
+        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.adn(), GetCurrentLanguage()), handlers.EditMedia2, 44));
+        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.adP(), GetCurrentLanguage()), handlers.EditMedia3, 70));
+        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.adG(), GetCurrentLanguage()), handlers.EditMedia4, 72));
+        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.bW(), GetCurrentLanguage()), handlers.EditMedia5, 68));
         AddSeparator();
-        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.aCN(), GetCurrentLanguage()), handlers.c, 92));
-        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.XH(), GetCurrentLanguage()), handlers.D, 64));
+        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.aCN(), GetCurrentLanguage()), handlers.EditMedia6, 92));
+        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.XH(), GetCurrentLanguage()), handlers.Refresh, 64));
         AddSeparator();
         AddInfoButton();
     }
     private void BuildSummaryDetails(FrameworkElement el)
     {
         var handlers = new SummaryDetailsHandlers();
-        handlers.cnm = this;
-        handlers.cnn = el;
-        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.bD(), GetCurrentLanguage()), handlers.A, 42));
-        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.dF(), GetCurrentLanguage()), handlers.a, 42));
-        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.cb(), GetCurrentLanguage()), handlers.B, 76));
-        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.bS(), GetCurrentLanguage()), handlers.b, 68));
-        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.Xg(), GetCurrentLanguage()), handlers.C, 52));
+        handlers.Owner = this;
+        handlers.Element = el;
+        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.bD(), GetCurrentLanguage()), handlers.RunPrimary, 42));
+        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.dF(), GetCurrentLanguage()), handlers.EnterCompactMode, 42));
+        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.cb(), GetCurrentLanguage()), handlers.RunSecondary, 76));
+        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.bS(), GetCurrentLanguage()), handlers.RunTertiary, 68));
+        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.Xg(), GetCurrentLanguage()), handlers.RunQuaternary, 52));
         AddSeparator();
         AddInfoButton();
     }
     private void BuildShortDetails(FrameworkElement el, LauncherElementData d)
     {
         var handlers = new ShortDetailsHandlers();
-        handlers.cno = this;
-        handlers.cnp = el;
-        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.bD(), GetCurrentLanguage()), handlers.A, 42));
-        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.dF(), GetCurrentLanguage()), handlers.a, 42));
-        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.bS(), GetCurrentLanguage()), handlers.B, 68));
+        handlers.Owner = this;
+        handlers.Element = el;
+        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.bD(), GetCurrentLanguage()), handlers.RunPrimary, 42));
+        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.dF(), GetCurrentLanguage()), handlers.EnterCompactMode, 42));
+        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.bS(), GetCurrentLanguage()), handlers.RunTertiary, 68));
         AddSeparator();
         AddInfoButton();
     }
     private void BuildCompactTextDetails(FrameworkElement el, LauncherElementData d)
     {
         var handlers = new CompactTextDetailsHandlers();
-        handlers.cnq = this;
-        handlers.cnr = el;
-        DetailPanel.Children.Add(CreateTextButton(ShortenFontFamily(string.IsNullOrWhiteSpace(d.FontFamily) ? StringTable.Cl() : d.FontFamily), handlers.A, 118));
-        DetailPanel.Children.Add(CreateTextButton(StringTable.afX(), handlers.a, 26));
+        handlers.Owner = this;
+        handlers.Element = el;
+        DetailPanel.Children.Add(CreateTextButton(ShortenFontFamily(string.IsNullOrWhiteSpace(d.FontFamily) ? StringTable.Cl() : d.FontFamily), handlers.ShowFont, 118));
+        DetailPanel.Children.Add(CreateTextButton(StringTable.afX(), handlers.DecreaseFontSize, 26));
         DetailPanel.Children.Add(CreateValueBox(el, d.FontSize <= 0 ? 16 : d.FontSize));
-        DetailPanel.Children.Add(CreateTextButton(StringTable.aIq(), handlers.B, 26));
+        DetailPanel.Children.Add(CreateTextButton(StringTable.aIq(), handlers.IncreaseFontSize, 26));
         AddSeparator();
-        DetailPanel.Children.Add(CreateColorSwatchButton(d, handlers.b));
+        DetailPanel.Children.Add(CreateColorSwatchButton(d, handlers.ShowColor));
         // Compact mode shows its own reduced text panel for any button, image or panel element,
         // ahead of the special-button and summary checks; turning compact mode on hides those two
         // layouts for these element kinds.
-        DetailPanel.Children.Add(CreateTextButton(StringTable.aIR(), handlers.C, 28, FontWeights.Bold, active: IsBoldStyle(d.FontStyleKey)));
-        DetailPanel.Children.Add(CreateTextButton(StringTable.aIr(), handlers.c, 28, FontWeights.SemiBold, FontStyles.Italic, IsItalicStyle(d.FontStyleKey)));
-        DetailPanel.Children.Add(CreateIconButton(CreateLabelGrid(StringTable.aIS(), true, false), handlers.D, 28, TextStyles.HasUnderline(d.TextDecorationStyle)));
-        DetailPanel.Children.Add(CreateIconButton(CreateLabelGrid(StringTable.aIs(), false, true), handlers.d, 28, TextStyles.HasStrikethrough(d.TextDecorationStyle)));
-        DetailPanel.Children.Add(CreateTextButton(StringTable.aIT(), handlers.E, 34, FontWeights.SemiBold, active: !string.IsNullOrWhiteSpace(d.TextCaseMode) && d.TextCaseMode != StringTable.BP()));
-        DetailPanel.Children.Add(CreateIconButton(CreateAlignmentIcon(d.TextAlignment), handlers.e, 28, false));
-        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.HA(), GetCurrentLanguage()), handlers.F, 66));
-        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.aCN(), GetCurrentLanguage()), handlers.f, 76));
+        DetailPanel.Children.Add(CreateTextButton(StringTable.aIR(), handlers.ApplyPrimaryStyle, 28, FontWeights.Bold, active: IsBoldStyle(d.FontStyleKey)));
+        DetailPanel.Children.Add(CreateTextButton(StringTable.aIr(), handlers.ApplySecondaryStyle, 28, FontWeights.SemiBold, FontStyles.Italic, IsItalicStyle(d.FontStyleKey)));
+        DetailPanel.Children.Add(CreateIconButton(CreateLabelGrid(StringTable.aIS(), true, false), handlers.EnableDecoration, 28, TextStyles.HasUnderline(d.TextDecorationStyle)));
+        DetailPanel.Children.Add(CreateIconButton(CreateLabelGrid(StringTable.aIs(), false, true), handlers.DisableDecoration, 28, TextStyles.HasStrikethrough(d.TextDecorationStyle)));
+        DetailPanel.Children.Add(CreateTextButton(StringTable.aIT(), handlers.ToggleCase, 34, FontWeights.SemiBold, active: !string.IsNullOrWhiteSpace(d.TextCaseMode) && d.TextCaseMode != StringTable.BP()));
+        DetailPanel.Children.Add(CreateIconButton(CreateAlignmentIcon(d.TextAlignment), handlers.Align, 28, false));
+        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.HA(), GetCurrentLanguage()), handlers.ShowEffects, 66));
+        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.aCN(), GetCurrentLanguage()), handlers.ShowMotion, 76));
         AddSeparator();
-        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.bD(), GetCurrentLanguage()), handlers.G, 42));
+        DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.bD(), GetCurrentLanguage()), handlers.ExitCompactMode, 42));
         AddInfoButton();
     }
     /// <summary>
@@ -285,7 +285,7 @@ public partial class MainWindow
     {
         // The icon comes from path markup parsed at run time, so markup Geometry.Parse rejects
         // fails when the button is built.
-        var button = CreateIconButton(new Viewbox { Width = 13, Height = 13, Child = new Path { Data = Geometry.Parse(StringTable.aIu()), Fill = Brushes.Black, Stretch = Stretch.Uniform } }, Bp);
+        var button = CreateIconButton(new Viewbox { Width = 13, Height = 13, Child = new Path { Data = Geometry.Parse(StringTable.aIu()), Fill = Brushes.Black, Stretch = Stretch.Uniform } }, ShowElementInfo);
         button.ToolTip = GetAppSettings().A(StringTable.adT(), GetCurrentLanguage());
         return button;
     }

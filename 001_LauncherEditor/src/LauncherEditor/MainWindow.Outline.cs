@@ -54,8 +54,8 @@ namespace LauncherEditor
                 elementBuilder.ApplyProject(project);
                 elementBuilder.ResolveUpdateConfigPaths(updateConfig);
 
-                RefreshLanguageUi();
-                RefreshEffectiveBannerImage();
+                RefreshLocalizedText();
+                ApplyStoredBackgroundImageSource();
 
                 List<FrameworkElement> candidates = DesignCanvas.Children
                     .OfType<FrameworkElement>()
@@ -356,7 +356,7 @@ namespace LauncherEditor
         private void RebuildSidebar()
         {
             GetLayerStackPanel().Children.Clear();
-            SetSidebarTitle(GetAppSettings().Translate(StringTable.LayersTitle(), GetCurrentLanguage()));
+            SetPropertyTitle(GetAppSettings().Translate(StringTable.LayersTitle(), GetCurrentLanguage()));
 
             StackPanel outlinePanel = new();
             outlinePanel.Margin = new Thickness(0, 0, 0, 8);
@@ -411,10 +411,10 @@ namespace LauncherEditor
         {
             SidebarRowBuilder dragState = new();
             dragState.Element = element;
-            dragState.Editor = this;
-            dragState.OutlinePanel = outlinePanel;
+            dragState.Owner = this;
+            dragState.LayerPanel = outlinePanel;
             dragState.Data = (LauncherElementData)dragState.Element.Tag;
-            dragState.ItemBorder = new Border
+            dragState.Row = new Border
             {
                 Tag = dragState.Element,
                 Height = 32,
@@ -441,19 +441,19 @@ namespace LauncherEditor
             labelGrid.Height = 24;
             labelGrid.Margin = new Thickness(0);
             TextBlock nameTextBlock = new TextBlock { Text = BuildElementLabel(dragState.Element), Foreground = Brushes.White, VerticalAlignment = VerticalAlignment.Center, Padding = new Thickness(5, 0, 5, 0), TextTrimming = TextTrimming.CharacterEllipsis, IsHitTestVisible = false };
-            dragState.NameEditBox = global::Launcher.ControlFactory.CreateTextBox(BuildElementLabel(dragState.Element));
-            dragState.NameEditBox.Height = 24;
-            dragState.NameEditBox.Margin = new Thickness(0);
-            dragState.NameEditBox.Padding = new Thickness(5, 0, 5, 0);
-            dragState.NameEditBox.Background = new SolidColorBrush(Color.FromRgb(52, 58, 68));
-            dragState.NameEditBox.Foreground = Brushes.White;
-            dragState.NameEditBox.BorderBrush = new SolidColorBrush(Color.FromRgb(91, 182, 243));
-            dragState.NameEditBox.Visibility = Visibility.Collapsed;
-            dragState.NameEditBox.LostFocus += dragState.OnNameEditBoxLostFocus;
-            dragState.NameEditBox.KeyDown += dragState.OnNameEditBoxKeyDown;
+            dragState.NameBox = global::Launcher.ControlFactory.CreateTextBox(BuildElementLabel(dragState.Element));
+            dragState.NameBox.Height = 24;
+            dragState.NameBox.Margin = new Thickness(0);
+            dragState.NameBox.Padding = new Thickness(5, 0, 5, 0);
+            dragState.NameBox.Background = new SolidColorBrush(Color.FromRgb(52, 58, 68));
+            dragState.NameBox.Foreground = Brushes.White;
+            dragState.NameBox.BorderBrush = new SolidColorBrush(Color.FromRgb(91, 182, 243));
+            dragState.NameBox.Visibility = Visibility.Collapsed;
+            dragState.NameBox.LostFocus += dragState.OnNameBoxLostFocus;
+            dragState.NameBox.KeyDown += dragState.OnNameBoxKeyDown;
             labelGrid.Children.Add(nameTextBlock);
-            labelGrid.Children.Add(dragState.NameEditBox);
-            labelGrid.MouseLeftButtonDown += dragState.OnLabelMouseLeftButtonDown;
+            labelGrid.Children.Add(dragState.NameBox);
+            labelGrid.MouseLeftButtonDown += dragState.OnNameDoubleClick;
             Grid.SetColumn(labelGrid, 1);
             itemGrid.Children.Add(labelGrid);
 
@@ -462,12 +462,12 @@ namespace LauncherEditor
             Grid.SetColumn(dragState.LockButton, 2);
             itemGrid.Children.Add(dragState.LockButton);
 
-            dragState.ItemBorder.Child = itemGrid;
-            dragState.ItemBorder.PreviewMouseLeftButtonDown += dragState.OnRowPreviewMouseLeftButtonDown;
-            dragState.ItemBorder.PreviewMouseMove += dragState.OnRowPreviewMouseMove;
-            dragState.ItemBorder.PreviewMouseLeftButtonUp += dragState.OnRowPreviewMouseLeftButtonUp;
-            dragState.ItemBorder.LostMouseCapture += dragState.OnRowLostMouseCapture;
-            return dragState.ItemBorder;
+            dragState.Row.Child = itemGrid;
+            dragState.Row.PreviewMouseLeftButtonDown += dragState.OnRowMouseDown;
+            dragState.Row.PreviewMouseMove += dragState.OnRowMouseMove;
+            dragState.Row.PreviewMouseLeftButtonUp += dragState.OnRowMouseUp;
+            dragState.Row.LostMouseCapture += dragState.OnRowMouseLeave;
+            return dragState.Row;
         }
 
         /// <summary>
@@ -557,20 +557,20 @@ namespace LauncherEditor
 
             List<Border> rowBorders = outline.Children
                 .OfType<Border>()
-                .Where(context.IsRowBorder)
+                .Where(context.IsLayerRow)
                 .ToList();
             List<Border> otherRowBorders = rowBorders
-                .Where(context.IsOtherRow)
+                .Where(context.IsOtherThanDragTarget)
                 .ToList();
             int targetIndex = otherRowBorders.Count;
             int insertIndex = outline.Children.Count;
-            context.HoveredBorder = FindBorderAtPoint(outline, position, rowBorders);
+            context.ExcludedBorder = FindBorderAtPoint(outline, position, rowBorders);
 
-            if (context.HoveredBorder is not null
-                && context.HoveredBorder.Tag is FrameworkElement hoveredElement)
+            if (context.ExcludedBorder is not null
+                && context.ExcludedBorder.Tag is FrameworkElement hoveredElement)
             {
-                int hoveredIndex = rowBorders.IndexOf(context.HoveredBorder);
-                int draggedIndex = rowBorders.FindIndex(context.IsDraggedRow);
+                int hoveredIndex = rowBorders.IndexOf(context.ExcludedBorder);
+                int draggedIndex = rowBorders.FindIndex(context.IsDragTarget);
                 // Hovering the dragged row itself, or the row just below it, would leave the order
                 // unchanged, so no marker is shown.
                 if (draggedIndex >= 0
@@ -580,8 +580,8 @@ namespace LauncherEditor
                     return;
                 }
 
-                targetIndex = otherRowBorders.TakeWhile(context.IsBeforeHoveredRow).Count();
-                insertIndex = outline.Children.IndexOf(context.HoveredBorder);
+                targetIndex = otherRowBorders.TakeWhile(context.IsNotExcluded).Count();
+                insertIndex = outline.Children.IndexOf(context.ExcludedBorder);
             }
             else if (rowBorders.Count > 0
                 && position.Y < rowBorders[0].TranslatePoint(new Point(0, 0), outline).Y)

@@ -97,7 +97,7 @@ namespace LauncherEditor
             => data.ButtonAction ??= "None";
         public void ThemDieuKhien(List<UIElement> controls, NguCanhVaiTroNut nguCanh)
         {
-            controls.Add(UiFactory.Label(nguCanh.Window.Texts.T("ButtonActionLabel", nguCanh.Window.EditorLanguage)));
+            controls.Add(UiFactory.CreateCaption(nguCanh.Window.GetAppSettings().T("ButtonActionLabel", nguCanh.Window.GetCurrentLanguage())));
             controls.Add(nguCanh.HopHanhDong);
             ThemTheoHanhDong(controls, nguCanh);
             // The forced-update checkbox appears only for StartGame, placed after the link field
@@ -109,20 +109,20 @@ namespace LauncherEditor
         }
         public (string, string)[] TaoLuaChonAnHien(MainWindow window) => new[]
         {
-            ("Always", window.Texts.T("ButtonVisibilityAlways", window.EditorLanguage)),
-            ("AlwaysHidden", window.Texts.T("ButtonVisibilityAlwaysHidden", window.EditorLanguage))
+            ("Always", window.GetAppSettings().T("ButtonVisibilityAlways", window.GetCurrentLanguage())),
+            ("AlwaysHidden", window.GetAppSettings().T("ButtonVisibilityAlwaysHidden", window.GetCurrentLanguage()))
         };
         public (string, string)[] TaoLuaChonHanhDong(MainWindow window) => new[]
         {
-            ("None", window.Texts.T("ButtonActionNone", window.EditorLanguage)),
-            ("OpenUrl", window.Texts.T("ButtonActionOpenUrl", window.EditorLanguage)),
-            ("RunProgram", window.Texts.T("ButtonActionRunProgram", window.EditorLanguage)),
-            ("OpenWindow", window.Texts.T("ButtonActionOpenWindow", window.EditorLanguage)),
-            ("OpenSettings", window.Texts.T("ButtonActionOpenSettings", window.EditorLanguage)),
-            ("CloseLauncher", window.Texts.T("ButtonActionClose", window.EditorLanguage)),
-            ("MinimizeLauncher", window.Texts.T("ButtonActionMinimizeLauncher", window.EditorLanguage)),
-            ("StartGame", window.Texts.T("ButtonActionStartGame", window.EditorLanguage)),
-            ("SwitchGroupState", window.Texts.T("ButtonActionSwitchState", window.EditorLanguage))
+            ("None", window.GetAppSettings().T("ButtonActionNone", window.GetCurrentLanguage())),
+            ("OpenUrl", window.GetAppSettings().T("ButtonActionOpenUrl", window.GetCurrentLanguage())),
+            ("RunProgram", window.GetAppSettings().T("ButtonActionRunProgram", window.GetCurrentLanguage())),
+            ("OpenWindow", window.GetAppSettings().T("ButtonActionOpenWindow", window.GetCurrentLanguage())),
+            ("OpenSettings", window.GetAppSettings().T("ButtonActionOpenSettings", window.GetCurrentLanguage())),
+            ("CloseLauncher", window.GetAppSettings().T("ButtonActionClose", window.GetCurrentLanguage())),
+            ("MinimizeLauncher", window.GetAppSettings().T("ButtonActionMinimizeLauncher", window.GetCurrentLanguage())),
+            ("StartGame", window.GetAppSettings().T("ButtonActionStartGame", window.GetCurrentLanguage())),
+            ("SwitchGroupState", window.GetAppSettings().T("ButtonActionSwitchState", window.GetCurrentLanguage()))
         };
         /// <summary>
         /// StartGame, OpenUrl, OpenWindow, OpenSettings and SwitchGroupState are left out here, so
@@ -139,23 +139,23 @@ namespace LauncherEditor
         {
             if (nguCanh.HanhDongDangChon is "OpenUrl" or "RunProgram" or "StartGame")
             {
-                controls.Add(UiFactory.Label(nguCanh.Window.Texts.T("ButtonLinkPath", nguCanh.Window.EditorLanguage)));
+                controls.Add(UiFactory.CreateCaption(nguCanh.Window.GetAppSettings().T("ButtonLinkPath", nguCanh.Window.GetCurrentLanguage())));
                 controls.Add(nguCanh.OLienKet);
             }
 
             if (nguCanh.HanhDongDangChon == "OpenWindow")
             {
-                controls.Add(UiFactory.Label(nguCanh.Window.Texts.T("ButtonWindowTitle", nguCanh.Window.EditorLanguage)));
+                controls.Add(UiFactory.CreateCaption(nguCanh.Window.GetAppSettings().T("ButtonWindowTitle", nguCanh.Window.GetCurrentLanguage())));
                 controls.Add(nguCanh.OTieuDeCuaSo);
-                controls.Add(UiFactory.Label(nguCanh.Window.Texts.T("ButtonWindowContent", nguCanh.Window.EditorLanguage)));
+                controls.Add(UiFactory.CreateCaption(nguCanh.Window.GetAppSettings().T("ButtonWindowContent", nguCanh.Window.GetCurrentLanguage())));
                 controls.Add(nguCanh.ONoiDungCuaSo);
             }
 
             if (nguCanh.HanhDongDangChon == "SwitchGroupState")
             {
-                controls.Add(UiFactory.Label(nguCanh.Window.Texts.T("ButtonTargetGroup", nguCanh.Window.EditorLanguage)));
+                controls.Add(UiFactory.CreateCaption(nguCanh.Window.GetAppSettings().T("ButtonTargetGroup", nguCanh.Window.GetCurrentLanguage())));
                 controls.Add(nguCanh.ONhomDich);
-                controls.Add(UiFactory.Label(nguCanh.Window.Texts.T("ButtonTargetState", nguCanh.Window.EditorLanguage)));
+                controls.Add(UiFactory.CreateCaption(nguCanh.Window.GetAppSettings().T("ButtonTargetState", nguCanh.Window.GetCurrentLanguage())));
                 controls.Add(nguCanh.OTrangThaiDich);
             }
         }
@@ -173,19 +173,19 @@ namespace LauncherEditor
         {
             data.ButtonAction = "StartGame";
             if (string.IsNullOrWhiteSpace(data.Text))
-                data.Text = window.Texts.T("ButtonStartDefaultText", window.EditorLanguage);
+                data.Text = window.GetAppSettings().T("ButtonStartDefaultText", window.GetCurrentLanguage());
             if (string.IsNullOrWhiteSpace(data.ButtonLink))
                 data.ButtonLink = "main.exe";
         }
         public void ThemDieuKhien(List<UIElement> controls, NguCanhVaiTroNut nguCanh)
         {
-            controls.Add(UiFactory.Label(nguCanh.Window.Texts.T("ButtonLinkPath", nguCanh.Window.EditorLanguage)));
+            controls.Add(UiFactory.CreateCaption(nguCanh.Window.GetAppSettings().T("ButtonLinkPath", nguCanh.Window.GetCurrentLanguage())));
             controls.Add(nguCanh.OLienKet);
         }
         public (string, string)[] TaoLuaChonAnHien(MainWindow window) => new[]
         {
-            ("Always", window.Texts.T("ButtonVisibilityAlways", window.EditorLanguage)),
-            ("AlwaysHidden", window.Texts.T("ButtonVisibilityAlwaysHidden", window.EditorLanguage))
+            ("Always", window.GetAppSettings().T("ButtonVisibilityAlways", window.GetCurrentLanguage())),
+            ("AlwaysHidden", window.GetAppSettings().T("ButtonVisibilityAlwaysHidden", window.GetCurrentLanguage()))
         };
         /// <summary>
         /// The list is empty because the action is fixed by the role.
@@ -207,22 +207,22 @@ namespace LauncherEditor
         {
             data.ButtonAction = "UpdateWorkflow";
             if (string.IsNullOrWhiteSpace(data.Text))
-                data.Text = window.Texts.T("ButtonUpdateDefaultText", window.EditorLanguage);
+                data.Text = window.GetAppSettings().T("ButtonUpdateDefaultText", window.GetCurrentLanguage());
             data.UpdateGameWithButton = true;
             data.ButtonLink = string.Empty;
             data.UpdateLauncherExecutable = string.Empty;
         }
         public void ThemDieuKhien(List<UIElement> controls, NguCanhVaiTroNut nguCanh)
-            => controls.Add(UiFactory.Muted(nguCanh.Window.Texts.T("ButtonUpdateSectionHint", nguCanh.Window.EditorLanguage)));
+            => controls.Add(UiFactory.CreateDescription(nguCanh.Window.GetAppSettings().T("ButtonUpdateSectionHint", nguCanh.Window.GetCurrentLanguage())));
         /// <summary>
         /// This is the only role whose visibility choices depend on whether an update is required.
         /// </summary>
         public (string, string)[] TaoLuaChonAnHien(MainWindow window) => new[]
         {
-            ("Always", window.Texts.T("ButtonVisibilityAlways", window.EditorLanguage)),
-            ("ShowWithStartButton", window.Texts.T("ButtonVisibilityShowWithStart", window.EditorLanguage)),
-            ("OnlyWhenUpdateRequired", window.Texts.T("ButtonVisibilityOnlyWhenUpdateRequired", window.EditorLanguage)),
-            ("HideWhenUpdateRequired", window.Texts.T("ButtonVisibilityHideWhenUpdateRequired", window.EditorLanguage))
+            ("Always", window.GetAppSettings().T("ButtonVisibilityAlways", window.GetCurrentLanguage())),
+            ("ShowWithStartButton", window.GetAppSettings().T("ButtonVisibilityShowWithStart", window.GetCurrentLanguage())),
+            ("OnlyWhenUpdateRequired", window.GetAppSettings().T("ButtonVisibilityOnlyWhenUpdateRequired", window.GetCurrentLanguage())),
+            ("HideWhenUpdateRequired", window.GetAppSettings().T("ButtonVisibilityHideWhenUpdateRequired", window.GetCurrentLanguage()))
         };
         public (string, string)[] TaoLuaChonHanhDong(MainWindow window) => Array.Empty<(string, string)>();
         public bool PhuHopVoiHanhDong(string action) => action == "UpdateWorkflow";
@@ -238,21 +238,21 @@ namespace LauncherEditor
             // A free server index is picked only when the index is 0 or less and the text is
             // blank, so a button that already has a name keeps index 0.
             if (data.ButtonServerIndex <= 0 && string.IsNullOrWhiteSpace(data.Text))
-                data.ButtonServerIndex = window.LayChiSoMayChuConTrong();
+                data.ButtonServerIndex = window.GetNextFreeIndex();
             // Runs after any new index is picked, so the label uses it. The label is 1-based, e.g.
             // index 2 gives "Server 3".
             if (string.IsNullOrWhiteSpace(data.Text))
-                data.Text = $"{window.Texts.T("Server", window.EditorLanguage)} {data.ButtonServerIndex + 1}";
+                data.Text = $"{window.GetAppSettings().T("Server", window.GetCurrentLanguage())} {data.ButtonServerIndex + 1}";
         }
         public void ThemDieuKhien(List<UIElement> controls, NguCanhVaiTroNut nguCanh)
         {
-            controls.Add(UiFactory.Label(nguCanh.Window.Texts.T("Server", nguCanh.Window.EditorLanguage)));
+            controls.Add(UiFactory.CreateCaption(nguCanh.Window.GetAppSettings().T("Server", nguCanh.Window.GetCurrentLanguage())));
             controls.Add(nguCanh.HopMayChu);
         }
         public (string, string)[] TaoLuaChonAnHien(MainWindow window) => new[]
         {
-            ("Always", window.Texts.T("ButtonVisibilityAlways", window.EditorLanguage)),
-            ("AlwaysHidden", window.Texts.T("ButtonVisibilityAlwaysHidden", window.EditorLanguage))
+            ("Always", window.GetAppSettings().T("ButtonVisibilityAlways", window.GetCurrentLanguage())),
+            ("AlwaysHidden", window.GetAppSettings().T("ButtonVisibilityAlwaysHidden", window.GetCurrentLanguage()))
         };
         public (string, string)[] TaoLuaChonHanhDong(MainWindow window) => Array.Empty<(string, string)>();
         public bool PhuHopVoiHanhDong(string action) => action == "SelectServer";
@@ -269,15 +269,15 @@ namespace LauncherEditor
             => data.ButtonAction = "SwitchGroupState";
         public void ThemDieuKhien(List<UIElement> controls, NguCanhVaiTroNut nguCanh)
         {
-            controls.Add(UiFactory.Label(nguCanh.Window.Texts.T("ButtonTargetGroup", nguCanh.Window.EditorLanguage)));
+            controls.Add(UiFactory.CreateCaption(nguCanh.Window.GetAppSettings().T("ButtonTargetGroup", nguCanh.Window.GetCurrentLanguage())));
             controls.Add(nguCanh.ONhomDich);
-            controls.Add(UiFactory.Label(nguCanh.Window.Texts.T("ButtonTargetState", nguCanh.Window.EditorLanguage)));
+            controls.Add(UiFactory.CreateCaption(nguCanh.Window.GetAppSettings().T("ButtonTargetState", nguCanh.Window.GetCurrentLanguage())));
             controls.Add(nguCanh.OTrangThaiDich);
         }
         public (string, string)[] TaoLuaChonAnHien(MainWindow window) => new[]
         {
-            ("Always", window.Texts.T("ButtonVisibilityAlways", window.EditorLanguage)),
-            ("AlwaysHidden", window.Texts.T("ButtonVisibilityAlwaysHidden", window.EditorLanguage))
+            ("Always", window.GetAppSettings().T("ButtonVisibilityAlways", window.GetCurrentLanguage())),
+            ("AlwaysHidden", window.GetAppSettings().T("ButtonVisibilityAlwaysHidden", window.GetCurrentLanguage()))
         };
         public (string, string)[] TaoLuaChonHanhDong(MainWindow window) => Array.Empty<(string, string)>();
         public bool PhuHopVoiHanhDong(string action) => action == "SwitchGroupState";
@@ -291,13 +291,13 @@ namespace LauncherEditor
             => data.ButtonAction = "OpenUrl";
         public void ThemDieuKhien(List<UIElement> controls, NguCanhVaiTroNut nguCanh)
         {
-            controls.Add(UiFactory.Label(nguCanh.Window.Texts.T("ButtonLinkPath", nguCanh.Window.EditorLanguage)));
+            controls.Add(UiFactory.CreateCaption(nguCanh.Window.GetAppSettings().T("ButtonLinkPath", nguCanh.Window.GetCurrentLanguage())));
             controls.Add(nguCanh.OLienKet);
         }
         public (string, string)[] TaoLuaChonAnHien(MainWindow window) => new[]
         {
-            ("Always", window.Texts.T("ButtonVisibilityAlways", window.EditorLanguage)),
-            ("AlwaysHidden", window.Texts.T("ButtonVisibilityAlwaysHidden", window.EditorLanguage))
+            ("Always", window.GetAppSettings().T("ButtonVisibilityAlways", window.GetCurrentLanguage())),
+            ("AlwaysHidden", window.GetAppSettings().T("ButtonVisibilityAlwaysHidden", window.GetCurrentLanguage()))
         };
         public (string, string)[] TaoLuaChonHanhDong(MainWindow window) => Array.Empty<(string, string)>();
         public bool PhuHopVoiHanhDong(string action) => action == "OpenUrl";
@@ -311,19 +311,19 @@ namespace LauncherEditor
         {
             data.ButtonAction = "OpenWindow";
             if (string.IsNullOrWhiteSpace(data.Text))
-                data.Text = window.Texts.T("ButtonOpenWindowDefaultText", window.EditorLanguage);
+                data.Text = window.GetAppSettings().T("ButtonOpenWindowDefaultText", window.GetCurrentLanguage());
         }
         public void ThemDieuKhien(List<UIElement> controls, NguCanhVaiTroNut nguCanh)
         {
-            controls.Add(UiFactory.Label(nguCanh.Window.Texts.T("ButtonWindowTitle", nguCanh.Window.EditorLanguage)));
+            controls.Add(UiFactory.CreateCaption(nguCanh.Window.GetAppSettings().T("ButtonWindowTitle", nguCanh.Window.GetCurrentLanguage())));
             controls.Add(nguCanh.OTieuDeCuaSo);
-            controls.Add(UiFactory.Label(nguCanh.Window.Texts.T("ButtonWindowContent", nguCanh.Window.EditorLanguage)));
+            controls.Add(UiFactory.CreateCaption(nguCanh.Window.GetAppSettings().T("ButtonWindowContent", nguCanh.Window.GetCurrentLanguage())));
             controls.Add(nguCanh.ONoiDungCuaSo);
         }
         public (string, string)[] TaoLuaChonAnHien(MainWindow window) => new[]
         {
-            ("Always", window.Texts.T("ButtonVisibilityAlways", window.EditorLanguage)),
-            ("AlwaysHidden", window.Texts.T("ButtonVisibilityAlwaysHidden", window.EditorLanguage))
+            ("Always", window.GetAppSettings().T("ButtonVisibilityAlways", window.GetCurrentLanguage())),
+            ("AlwaysHidden", window.GetAppSettings().T("ButtonVisibilityAlwaysHidden", window.GetCurrentLanguage()))
         };
         public (string, string)[] TaoLuaChonHanhDong(MainWindow window) => Array.Empty<(string, string)>();
         public bool PhuHopVoiHanhDong(string action) => action == "OpenWindow";
@@ -341,7 +341,7 @@ namespace LauncherEditor
         {
             data.ButtonAction = "OpenSettings";
             if (string.IsNullOrWhiteSpace(data.Text))
-                data.Text = window.Texts.T("ButtonOpenSettingsDefaultText", window.EditorLanguage);
+                data.Text = window.GetAppSettings().T("ButtonOpenSettingsDefaultText", window.GetCurrentLanguage());
             data.ButtonWindowTitle = string.Empty;
             data.ButtonWindowContent = string.Empty;
         }
@@ -351,8 +351,8 @@ namespace LauncherEditor
         }
         public (string, string)[] TaoLuaChonAnHien(MainWindow window) => new[]
         {
-            ("Always", window.Texts.T("ButtonVisibilityAlways", window.EditorLanguage)),
-            ("AlwaysHidden", window.Texts.T("ButtonVisibilityAlwaysHidden", window.EditorLanguage))
+            ("Always", window.GetAppSettings().T("ButtonVisibilityAlways", window.GetCurrentLanguage())),
+            ("AlwaysHidden", window.GetAppSettings().T("ButtonVisibilityAlwaysHidden", window.GetCurrentLanguage()))
         };
         public (string, string)[] TaoLuaChonHanhDong(MainWindow window) => Array.Empty<(string, string)>();
         public bool PhuHopVoiHanhDong(string action) => action == "OpenSettings";

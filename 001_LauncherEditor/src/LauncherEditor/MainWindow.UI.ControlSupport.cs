@@ -20,7 +20,7 @@ internal sealed class CongCuDieuKhienNut
 
     public TextBox TaoOTextSong(string value, Action<string> changed, Func<bool> dangXayDungPanel)
     {
-        TextBox box = UiFactory.TextBox(value);
+        TextBox box = UiFactory.CreateTextBox(value);
         // The guard stops the initial value and other updates made while the panel is built from
         // being reported back as user edits.
         box.TextChanged += (_, _) =>
@@ -36,7 +36,7 @@ internal sealed class CongCuDieuKhienNut
 
     public TextBox TaoOTextNhieuDong(string value, Action<string> changed, Func<bool> dangXayDungPanel)
     {
-        TextBox box = UiFactory.TextBox(value);
+        TextBox box = UiFactory.CreateTextBox(value);
         // Fixed height with its own scrollbar, so long text scrolls inside the box and does not
         // grow the panel.
         box.Height = 110;
@@ -60,7 +60,7 @@ internal sealed class CongCuDieuKhienNut
 
     public TextBox TaoOSoSong(double value, Action<double> changed, Func<bool> dangXayDungPanel)
     {
-        TextBox box = UiFactory.NumberBox(value);
+        TextBox box = UiFactory.CreateNumberBox(value);
         box.TextChanged += (_, _) =>
         {
             if (dangXayDungPanel())
@@ -79,7 +79,7 @@ internal sealed class CongCuDieuKhienNut
 
     public ComboBox TaoHopFont(string selectedFont)
     {
-        ComboBox comboBox = UiFactory.CompactComboBox(240);
+        ComboBox comboBox = UiFactory.CreateComboBox(240);
         foreach (string fontName in LayDanhSachFont())
         {
             comboBox.Items.Add(fontName);
@@ -96,7 +96,7 @@ internal sealed class CongCuDieuKhienNut
 
     public ComboBox TaoHopLuaChon((string Value, string Text)[] options, string selectedValue)
     {
-        ComboBox comboBox = UiFactory.CompactComboBox(240);
+        ComboBox comboBox = UiFactory.CreateComboBox(240);
         foreach ((string value, string text) in options)
         {
             // Tag holds the stored value and Content the shown text; LuaChonDuocChon reads the Tag

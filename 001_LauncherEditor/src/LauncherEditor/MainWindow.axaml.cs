@@ -248,7 +248,7 @@ namespace LauncherEditor
             {
                 allowLockedEdit = true;
                 SelectElement(frameworkElement);
-                ShowElementStatus(GetAppSettings().Translate(StringTable.BackgroundText(), GetCurrentLanguage()), LauncherElementType.Background);
+                ApplyCommonPropertyPanel(GetAppSettings().Translate(StringTable.BackgroundText(), GetCurrentLanguage()), LauncherElementType.Background);
             }
             // Clips and button style are refreshed on every branch except Background mode, which
             // returns early. EnsureBackgroundElement refreshes the button style itself.
@@ -319,13 +319,13 @@ namespace LauncherEditor
         private void OnZipExportClick(object sender, RoutedEventArgs e)
         {
             ShowFilePanel();
-            gridSnapper.Open();
+            gridSnapper.ShowPanel();
         }
 
         private void OnDesignToolClick(object sender, RoutedEventArgs e)
         {
             ShowFilePanel();
-            mediaController.Open();
+            mediaController.ShowPanel();
         }
 
         private void OnBuildClick(object sender, RoutedEventArgs e)
@@ -337,18 +337,18 @@ namespace LauncherEditor
         private void OnPublishClick(object sender, RoutedEventArgs e)
         {
             ShowFilePanel();
-            alignmentHelper.Start();
+            alignmentHelper.ShowPanel();
         }
 
         private void OnCloseDialogClick(object sender, RoutedEventArgs e)
         {
-            marqueeSelector.Open();
+            marqueeSelector.ShowPanel();
         }
 
         private void OnCheckClick(object sender, RoutedEventArgs e)
         {
             ShowFilePanel();
-            textEditorHost.Open();
+            textEditorHost.ShowPanel();
         }
 
         private void OnReloadClick(object sender, RoutedEventArgs e)
@@ -447,7 +447,7 @@ namespace LauncherEditor
             }
             try
             {
-                LauncherExporter.ExportResult result = new LauncherExporter().Export(folderDialog.FolderName, project, currentFilePath);
+                LauncherExportService.ExportResult result = new LauncherExportService().Export(folderDialog.FolderName, project, currentFilePath);
                 FileLogger.LogInfo(StringTable.ExportResultLog() + result.GetOutputPath() + StringTable.VerifyLabel() + result.IsVerified() + StringTable.LogFileLabel() + (result.LogFilePath ?? StringTable.NoneText()) + StringTable.SentenceEnd());
                 string text = result.LogFilePath;
                 // Auto-upload runs inside its own try block. A failure there is logged and
@@ -463,7 +463,7 @@ namespace LauncherEditor
                         // locations.
                         updateConfig.LauncherExeLocalPath = result.GetOutputPath();
                         project.UpdateConfig.LauncherExeLocalPath = result.GetOutputPath();
-                        MuExporter.MuExportResult muBinaryResult = new MuExporter().Export(folderDialog.FolderName, updateConfig, GetCurrentLanguage());
+                        LauncherUpdaterExporter.UpdaterExportResult muBinaryResult = new LauncherUpdaterExporter().Export(folderDialog.FolderName, updateConfig, GetCurrentLanguage());
                         updateConfig.MuExeLocalPath = muBinaryResult.GetOutputPath();
                         project.UpdateConfig.MuExeLocalPath = muBinaryResult.GetOutputPath();
                         FileLogger.LogInfo(StringTable.MuExportResultLog() + muBinaryResult.GetOutputPath() + StringTable.VerifyLabel() + muBinaryResult.IsVerified() + StringTable.LogFileLabel() + (muBinaryResult.LogFilePath ?? StringTable.NoneText()) + StringTable.SentenceEnd());
@@ -473,15 +473,15 @@ namespace LauncherEditor
                         string text2 = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(result.GetOutputPath()) ?? string.Empty, StringTable.ManifestFileName());
                         // The progress callback ignores all reports. Upload progress is not shown
                         // while this call blocks the UI thread.
-                        NameList summary = new ManifestBuilder().BuildAndUpload(updateConfig, result.GetOutputPath(), text2, new Progress<ProgressReport>(_ => { }), muBinaryResult.GetOutputPath());
+                        LauncherHostingUploadResult summary = new LauncherHostingUploadService().Upload(updateConfig, result.GetOutputPath(), text2, new Progress<LauncherHostingUploadProgress>(_ => { }), muBinaryResult.GetOutputPath());
                         // The manifest signature is copied from the project's config into
                         // updateConfig after the upload.
                         updateConfig.ManifestSignature = project.UpdateConfig.ManifestSignature;
-                        FileLogger.LogInfo(StringTable.UploadedCountLog() + summary.Names.Count + StringTable.FilesSuffix());
+                        FileLogger.LogInfo(StringTable.UploadedCountLog() + summary.UploadedRemotePaths.Count + StringTable.FilesSuffix());
                         // The upload count is appended to the exporter's log path text, or used
                         // alone when there is no log path. The dialog then shows both lines. For
                         // example, a log path plus 12 uploaded files gives two lines.
-                        text = (string.IsNullOrWhiteSpace(text) ? string.Format(GetAppSettings().Translate(StringTable.UploadedCountMessage(), GetCurrentLanguage()), summary.Names.Count) : (text + StringTable.LineSeparator() + string.Format(GetAppSettings().Translate(StringTable.UploadedCountMessage(), GetCurrentLanguage()), summary.Names.Count)));
+                        text = (string.IsNullOrWhiteSpace(text) ? string.Format(GetAppSettings().Translate(StringTable.UploadedCountMessage(), GetCurrentLanguage()), summary.UploadedRemotePaths.Count) : (text + StringTable.LineSeparator() + string.Format(GetAppSettings().Translate(StringTable.UploadedCountMessage(), GetCurrentLanguage()), summary.UploadedRemotePaths.Count)));
                     }
                     catch (Exception ex3)
                     {
@@ -523,7 +523,7 @@ namespace LauncherEditor
 
         private void OnNewProjectClick(object sender, RoutedEventArgs e)
         {
-            FinishEditing();
+            CommitActiveEdit();
             editorMode = EditorMode.Layout;
             canvasWidth = 1280;
             canvasHeight = 720;
@@ -546,7 +546,7 @@ namespace LauncherEditor
             redoStack2 = new List<LauncherElementData>();
             DesignCanvas.Children.Clear();
             RefreshLayers();
-            ResetCanvasView();
+            FitZoomToViewport();
             SelectedElement = null;
             updateConfig = new UpdateConfigData();
             // Clearing the path and snapshot makes HasUnsavedChanges return false for the new
@@ -566,7 +566,7 @@ namespace LauncherEditor
 
         private void OnOpenProjectClick(object sender, RoutedEventArgs e)
         {
-            FinishEditing();
+            CommitActiveEdit();
             OpenFileDialog fileDialog = new OpenFileDialog
             {
                 Title = GetAppSettings().Translate(StringTable.OpenProjectTitle(), GetCurrentLanguage()),
@@ -762,14 +762,14 @@ namespace LauncherEditor
         {
             isScaling = !isScaling;
             ApplyScalingMode();
-            UpdateToggleButtons();
+            UpdateToggleButtonStyle();
         }
 
         private void OnGuidesToggleClick(object sender, RoutedEventArgs e)
         {
             isDragStarted = !isDragStarted;
             RefreshCanvasOverlay();
-            UpdateToggleButtons();
+            UpdateToggleButtonStyle();
         }
 
         private void OnPanelToggleClick(object sender, RoutedEventArgs e)
@@ -783,7 +783,7 @@ namespace LauncherEditor
             {
                 RefreshPropertiesPanel();
             }
-            UpdateToggleButtons();
+            UpdateToggleButtonStyle();
         }
 
         private void RemoveSelectedElements()

@@ -56,14 +56,14 @@ namespace LauncherEditor
         private const double SidebarWidth = 190;
         private const double ToolbarHeight = 60;
         private LaunchProfile layoutEngine;
-        private readonly ClipboardStore clipboard;
-        private readonly ElementCategoryLookup elementInserter;
-        private readonly ElementTextController gridSnapper;
-        private readonly MediaElementController mediaController;
+        private readonly BackgroundTool clipboard;
+        private readonly ImageTool elementInserter;
+        private readonly TextTool gridSnapper;
+        private readonly QuanLyNut mediaController;
         private readonly ProgressEditorPanel progressController;
-        private readonly AlignmentHelper alignmentHelper;
-        private readonly MarqueeSelector marqueeSelector;
-        private readonly TextEditorHost textEditorHost;
+        private readonly SoundTool alignmentHelper;
+        private readonly VideoTool marqueeSelector;
+        private readonly WebsiteTool textEditorHost;
         private readonly SettingsSurfacePanel settingsSurfacePanel;
         private readonly ElementPropertyPanel persistenceService;
         private readonly LauncherProjectStore elementBuilder;
@@ -213,7 +213,7 @@ namespace LauncherEditor
             RefreshPreviewAfterThemeOffset();
             UpdateSizeInputs();
 
-            UpdateExportExitButtonState();
+            RefreshExportModeButtonTheme();
             FitZoomToViewport();
         }
 
@@ -240,7 +240,7 @@ namespace LauncherEditor
             UpdateElementClips();
             RefreshPreviewAfterThemeOffset();
             UpdateSizeInputs();
-            UpdateExportExitButtonState();
+            RefreshExportModeButtonTheme();
             FitZoomToViewport();
         }
 
@@ -358,7 +358,7 @@ namespace LauncherEditor
             {
                 CommitActiveEdit();
                 SelectedElement = null;
-                UpdatePropertyPanel();
+                RefreshPropertiesPanel();
                 e.Handled = true;
                 return;
             }
@@ -487,7 +487,7 @@ namespace LauncherEditor
 
                     // The undo state is recorded before the offset changes, so undo returns to the
                     // position from before the drag.
-                    rememberTransformUndo();
+                    RememberDragUndo();
                     progressData.ProgressTextOffsetX += pointerDelta.X;
                     progressData.ProgressTextOffsetY += pointerDelta.Y;
                     ProgressElementFactory.ApplyProgressElement(progressTextHost, progressData);

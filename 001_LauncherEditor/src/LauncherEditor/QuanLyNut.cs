@@ -58,7 +58,7 @@ public sealed class QuanLyNut
     public void ShowPanel()
     {
         _window.ToolPanel.Children.Clear();
-        _window.SetPropertyTitle(_window.Texts.T("AddButton", _window.EditorLanguage));
+        _window.SetPropertyTitle(_window.GetAppSettings().T("AddButton", _window.GetCurrentLanguage()));
 
         // The draft is created once for each call to ShowPanel. Rebuilding the inner panel keeps
         // the draft, so edits survive when the role, feature or kind changes.
@@ -171,7 +171,7 @@ public sealed class QuanLyNut
             // Negative server indexes are shown as 0, so the selection always matches an option.
             var selectedServerIndex = Math.Max(0, draft.ButtonServerIndex);
             var serverBox = _congCu.TaoHopLuaChon(
-                _window.LayLuaChonMayChuCapNhat(),
+                _window.GetUpdateServerOptions(),
                 selectedServerIndex.ToString());
             serverBox.SelectionChanged += (_, _) =>
             {
@@ -186,7 +186,7 @@ public sealed class QuanLyNut
                     if (string.Equals(draft.ButtonRole, "SelectServer", StringComparison.OrdinalIgnoreCase))
                     {
                         // The label is 1-based. For example, index 0 is shown as "Server 1".
-                        draft.Text = $"{_window.Texts.T("Server", _window.EditorLanguage)} {draft.ButtonServerIndex + 1}";
+                        draft.Text = $"{_window.GetAppSettings().T("Server", _window.GetCurrentLanguage())} {draft.ButtonServerIndex + 1}";
                     }
                 }
             };
@@ -200,25 +200,25 @@ public sealed class QuanLyNut
 
                 draft.UpdateVisibilityMode = _congCu.LuaChonDuocChon(visibilityBox);
             };
-            var requireUpdateBeforeActionCheck = TaoCheckBoxThem(_window.Texts.T("ButtonRequireUpdateBeforeAction", _window.EditorLanguage), draft.RequireUpdateBeforeAction, value => draft.RequireUpdateBeforeAction = value);
-            var updateLauncherAutoCheck = TaoCheckBoxThem(_window.Texts.T("ButtonUpdateLauncherAuto", _window.EditorLanguage), draft.UpdateLauncherAutomatically, value => draft.UpdateLauncherAutomatically = value);
-            var updateLauncherWithButtonCheck = TaoCheckBoxThem(_window.Texts.T("ButtonUpdateLauncherWithButton", _window.EditorLanguage), draft.UpdateLauncherWithButton, value => draft.UpdateLauncherWithButton = value);
+            var requireUpdateBeforeActionCheck = TaoCheckBoxThem(_window.GetAppSettings().T("ButtonRequireUpdateBeforeAction", _window.GetCurrentLanguage()), draft.RequireUpdateBeforeAction, value => draft.RequireUpdateBeforeAction = value);
+            var updateLauncherAutoCheck = TaoCheckBoxThem(_window.GetAppSettings().T("ButtonUpdateLauncherAuto", _window.GetCurrentLanguage()), draft.UpdateLauncherAutomatically, value => draft.UpdateLauncherAutomatically = value);
+            var updateLauncherWithButtonCheck = TaoCheckBoxThem(_window.GetAppSettings().T("ButtonUpdateLauncherWithButton", _window.GetCurrentLanguage()), draft.UpdateLauncherWithButton, value => draft.UpdateLauncherWithButton = value);
             // This box always shows as checked and cannot be changed, and no handler is attached
             // to it.
             var updateGameWithButtonCheck = new CheckBox
             {
-                Content = _window.Texts.T("ButtonUpdateGameWithButton", _window.EditorLanguage),
+                Content = _window.GetAppSettings().T("ButtonUpdateGameWithButton", _window.GetCurrentLanguage()),
                 Foreground = Brushes.White,
                 IsChecked = true,
                 IsEnabled = false,
                 Margin = new Thickness(0, 4, 0, 8)
             };
 
-            var selectOptionsBox = _congCu.TaoOTextSong(draft.SelectOptions ?? _window.Texts.T("ButtonSelectPlaceholder", _window.EditorLanguage), value => draft.SelectOptions = value, () => _isBuildingPanel);
-            var checkedStateCheck = TaoCheckBoxThem(_window.Texts.T("ButtonChecked", _window.EditorLanguage), draft.IsChecked, value => draft.IsChecked = value);
+            var selectOptionsBox = _congCu.TaoOTextSong(draft.SelectOptions ?? _window.GetAppSettings().T("ButtonSelectPlaceholder", _window.GetCurrentLanguage()), value => draft.SelectOptions = value, () => _isBuildingPanel);
+            var checkedStateCheck = TaoCheckBoxThem(_window.GetAppSettings().T("ButtonChecked", _window.GetCurrentLanguage()), draft.IsChecked, value => draft.IsChecked = value);
             var groupNameBox = _congCu.TaoOTextSong(draft.GroupName ?? string.Empty, value => draft.GroupName = value, () => _isBuildingPanel);
             var stateNameBox = _congCu.TaoOTextSong(draft.GroupState ?? string.Empty, value => draft.GroupState = value, () => _isBuildingPanel);
-            var defaultStateCheck = TaoCheckBoxThem(_window.Texts.T("ButtonDefaultState", _window.EditorLanguage), draft.IsDefaultGroupState, value => draft.IsDefaultGroupState = value);
+            var defaultStateCheck = TaoCheckBoxThem(_window.GetAppSettings().T("ButtonDefaultState", _window.GetCurrentLanguage()), draft.IsDefaultGroupState, value => draft.IsDefaultGroupState = value);
             var imagePathBox = TaoOAnhNutThem(draft.ImagePath ?? string.Empty, value => draft.ImagePath = value, true);
             var hoverImagePathBox = TaoOAnhNutThem(draft.HoverImagePath ?? string.Empty, value => draft.HoverImagePath = value);
             var pressedImagePathBox = TaoOAnhNutThem(draft.PressedImagePath ?? string.Empty, value => draft.PressedImagePath = value);
@@ -247,15 +247,15 @@ public sealed class QuanLyNut
             };
             // The solid field and the first gradient field are two separate instances. A WPF
             // element can have only one parent, and both can be placed in the tree.
-            var backgroundField = UiFactory.Field(
-                _window.Texts.T("ButtonBackgroundColor1", _window.EditorLanguage),
-                UiFactory.ColorPicker(_window.Texts.T("ButtonBackgroundColor", _window.EditorLanguage), draft.Background ?? "#0E8BD8", value => draft.Background = value), 240);
-            var backgroundGradientFields = UiFactory.Field(
-                _window.Texts.T("ButtonBackgroundColor1", _window.EditorLanguage),
-                UiFactory.ColorPicker(_window.Texts.T("ButtonBackgroundColor", _window.EditorLanguage), draft.Background ?? "#0E8BD8", value => draft.Background = value), 240);
-            var backgroundSecondaryField = UiFactory.Field(
-                _window.Texts.T("ButtonBackgroundColor2", _window.EditorLanguage),
-                UiFactory.ColorPicker(_window.Texts.T("ButtonFillGradientColor", _window.EditorLanguage), draft.BackgroundSecondary ?? "#35B8FF", value => draft.BackgroundSecondary = value), 240);
+            var backgroundField = UiFactory.CreateLabeledRow(
+                _window.GetAppSettings().T("ButtonBackgroundColor1", _window.GetCurrentLanguage()),
+                UiFactory.CreateColorPickerRow(_window.GetAppSettings().T("ButtonBackgroundColor", _window.GetCurrentLanguage()), draft.Background ?? "#0E8BD8", value => draft.Background = value), 240);
+            var backgroundGradientFields = UiFactory.CreateLabeledRow(
+                _window.GetAppSettings().T("ButtonBackgroundColor1", _window.GetCurrentLanguage()),
+                UiFactory.CreateColorPickerRow(_window.GetAppSettings().T("ButtonBackgroundColor", _window.GetCurrentLanguage()), draft.Background ?? "#0E8BD8", value => draft.Background = value), 240);
+            var backgroundSecondaryField = UiFactory.CreateLabeledRow(
+                _window.GetAppSettings().T("ButtonBackgroundColor2", _window.GetCurrentLanguage()),
+                UiFactory.CreateColorPickerRow(_window.GetAppSettings().T("ButtonFillGradientColor", _window.GetCurrentLanguage()), draft.BackgroundSecondary ?? "#35B8FF", value => draft.BackgroundSecondary = value), 240);
             var backgroundGradientFields2 = TaoHangHaiMauNenNutThem(backgroundGradientFields, backgroundSecondaryField);
             var cornerBox = _congCu.TaoOSoSong(draft.CornerRadius, value => draft.CornerRadius = Math.Max(0, value), () => _isBuildingPanel);
             var borderModeBox = _congCu.TaoHopLuaChon(TaoLuaChonVienNutThem(), draft.ButtonBorderThickness > 0 ? "Enabled" : "None");
@@ -288,20 +288,20 @@ public sealed class QuanLyNut
                 draft.ButtonBorderMode = _congCu.LuaChonDuocChon(borderColorModeBox);
                 BuildBasicPanel();
             };
-            var borderColorField = UiFactory.Field(
-                _window.Texts.T("ButtonBorderColor", _window.EditorLanguage),
-                UiFactory.ColorPicker(_window.Texts.T("ButtonBorderColor", _window.EditorLanguage), draft.ButtonBorderColor ?? "#0B5F9A", value => draft.ButtonBorderColor = value), 240);
+            var borderColorField = UiFactory.CreateLabeledRow(
+                _window.GetAppSettings().T("ButtonBorderColor", _window.GetCurrentLanguage()),
+                UiFactory.CreateColorPickerRow(_window.GetAppSettings().T("ButtonBorderColor", _window.GetCurrentLanguage()), draft.ButtonBorderColor ?? "#0B5F9A", value => draft.ButtonBorderColor = value), 240);
             // This is a separate instance from the solid border field, for the same single-parent
             // reason as above.
-            var borderGradientFieldsHost = UiFactory.Field(
-                _window.Texts.T("ButtonBorderColor", _window.EditorLanguage),
-                UiFactory.ColorPicker(_window.Texts.T("ButtonBorderColor", _window.EditorLanguage), draft.ButtonBorderColor ?? "#0B5F9A", value => draft.ButtonBorderColor = value), 240);
-            var borderGradientSecondaryField = UiFactory.Field(
-                _window.Texts.T("ButtonBorderGradientColor", _window.EditorLanguage),
-                UiFactory.ColorPicker(_window.Texts.T("ButtonBorderGradientColor", _window.EditorLanguage), draft.ButtonBorderSecondary ?? "#6EC7FF", value => draft.ButtonBorderSecondary = value), 240);
+            var borderGradientFieldsHost = UiFactory.CreateLabeledRow(
+                _window.GetAppSettings().T("ButtonBorderColor", _window.GetCurrentLanguage()),
+                UiFactory.CreateColorPickerRow(_window.GetAppSettings().T("ButtonBorderColor", _window.GetCurrentLanguage()), draft.ButtonBorderColor ?? "#0B5F9A", value => draft.ButtonBorderColor = value), 240);
+            var borderGradientSecondaryField = UiFactory.CreateLabeledRow(
+                _window.GetAppSettings().T("ButtonBorderGradientColor", _window.GetCurrentLanguage()),
+                UiFactory.CreateColorPickerRow(_window.GetAppSettings().T("ButtonBorderGradientColor", _window.GetCurrentLanguage()), draft.ButtonBorderSecondary ?? "#6EC7FF", value => draft.ButtonBorderSecondary = value), 240);
             var borderGradientFields = TaoHangHaiMauNenNutThem(borderGradientFieldsHost, borderGradientSecondaryField);
 
-            basicHost.Children.Add(UiFactory.Label(_window.Texts.T("ButtonRole", _window.EditorLanguage)));
+            basicHost.Children.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("ButtonRole", _window.GetCurrentLanguage())));
             basicHost.Children.Add(roleBox);
             // The feature picker is shown only on the settings surface, and only for the
             // OpenSettings role.
@@ -309,7 +309,7 @@ public sealed class QuanLyNut
                 && string.Equals(draft.ButtonRole, "OpenSettings", StringComparison.OrdinalIgnoreCase);
             if (showSettingsFeature)
             {
-                basicHost.Children.Add(UiFactory.Label(_window.Texts.T("SettingsFeaturePanel", _window.EditorLanguage)));
+                basicHost.Children.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("SettingsFeaturePanel", _window.GetCurrentLanguage())));
                 basicHost.Children.Add(settingsFeatureBox);
             }
             // The role controls are hidden when a settings preset other than the plain open button
@@ -334,7 +334,7 @@ public sealed class QuanLyNut
                     basicHost.Children.Add(roleControl);
                 }
             }
-            basicHost.Children.Add(UiFactory.Label(_window.Texts.T("ButtonVisibilityMode", _window.EditorLanguage)));
+            basicHost.Children.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("ButtonVisibilityMode", _window.GetCurrentLanguage())));
             basicHost.Children.Add(visibilityBox);
             if (selectedSettingsFeature == "LanguageSelect")
             {
@@ -342,19 +342,19 @@ public sealed class QuanLyNut
             }
             ThemDieuKhienLoaiNutThem(basicHost, draft, displayModeBox, fillModeBox, backgroundField, backgroundGradientFields2, cornerBox, borderModeBox, borderThicknessBox, borderColorModeBox, borderColorField, borderGradientFields, selectOptionsBox, ChoPhepSuaKieuHienThiThem(draft, selectedSettingsFeature), ChoPhepSuaDanhSachLuaChonThem(draft, selectedSettingsFeature), imagePathBox, hoverImagePathBox, pressedImagePathBox, checkedStateCheck, groupNameBox, stateNameBox, defaultStateCheck);
 
-            var addButton = UiFactory.PrimaryButton(_window.Texts.T("AddButton", _window.EditorLanguage));
+            var addButton = UiFactory.CreateButton(_window.GetAppSettings().T("AddButton", _window.GetCurrentLanguage()));
             addButton.Width = 240;
             addButton.Click += (_, _) =>
             {
                 // Clones the draft, so later edits in the panel do not change buttons that were
                 // already added.
-                var added = draft.Clone();
+                var added = draft.CloneElementData();
                 added.ButtonRole = _boXuLyVaiTro.ChuanHoaVaiTro(added.ButtonRole, added.ButtonAction);
                 if (string.Equals(added.ButtonRole, "SelectServer", StringComparison.OrdinalIgnoreCase))
                 {
                     // A new server button gets the next free server index and empty text, whatever
                     // the draft held.
-                    added.ButtonServerIndex = _window.LayChiSoMayChuConTrong();
+                    added.ButtonServerIndex = _window.GetNextFreeIndex();
                     added.Text = string.Empty;
                 }
                 // Role defaults are skipped for settings presets, because they would overwrite the
@@ -371,7 +371,7 @@ public sealed class QuanLyNut
                 // Makes sure the launcher artboard exists before adding the element to the current
                 // surface.
                 _window.EnsureLauncherArtboard();
-                _window.AddElementDataToCurrentSurface(added);
+                _window.AddNewElement(added);
             };
             basicHost.Children.Add(addButton);
             // The add button's handler runs later, outside this rebuild, so the flag does not
@@ -381,7 +381,7 @@ public sealed class QuanLyNut
 
         BuildBasicPanel();
 
-        _window.ToolPanel.Children.Add(UiFactory.SectionBox(_window.Texts.T("ButtonBasicSection", _window.EditorLanguage), basicHost));
+        _window.ToolPanel.Children.Add(UiFactory.CreateSection(_window.GetAppSettings().T("ButtonBasicSection", _window.GetCurrentLanguage()), basicHost));
         _window.ToolPanel.Children.Add(_trinhTaoDanhSachNut.Tao(null));
     }
 
@@ -389,16 +389,16 @@ public sealed class QuanLyNut
     {
         return
         [
-            ("OpenSettingsButton", _window.Texts.T("ButtonRoleOpenSettings", _window.EditorLanguage)),
-            ("ResolutionSelect", _window.Texts.T("SettingsResolutionSelect", _window.EditorLanguage)),
-            ("LanguageSelect", _window.Texts.T("SettingsLanguageSelect", _window.EditorLanguage)),
-            ("AccountInput", _window.Texts.T("SettingsAccountInput", _window.EditorLanguage)),
-            ("WindowModeCheck", _window.Texts.T("SettingsWindowModeCheck", _window.EditorLanguage)),
-            ("Fps60Check", _window.Texts.T("SettingsFps60Check", _window.EditorLanguage)),
-            ("HideGameCheck", _window.Texts.T("SettingsHideGameCheck", _window.EditorLanguage)),
-            ("Camera3DCheck", _window.Texts.T("SettingsCamera3DCheck", _window.EditorLanguage)),
-            ("SaveButton", _window.Texts.T("SettingsSaveButton", _window.EditorLanguage)),
-            ("CancelButton", _window.Texts.T("SettingsCancelButton", _window.EditorLanguage))
+            ("OpenSettingsButton", _window.GetAppSettings().T("ButtonRoleOpenSettings", _window.GetCurrentLanguage())),
+            ("ResolutionSelect", _window.GetAppSettings().T("SettingsResolutionSelect", _window.GetCurrentLanguage())),
+            ("LanguageSelect", _window.GetAppSettings().T("SettingsLanguageSelect", _window.GetCurrentLanguage())),
+            ("AccountInput", _window.GetAppSettings().T("SettingsAccountInput", _window.GetCurrentLanguage())),
+            ("WindowModeCheck", _window.GetAppSettings().T("SettingsWindowModeCheck", _window.GetCurrentLanguage())),
+            ("Fps60Check", _window.GetAppSettings().T("SettingsFps60Check", _window.GetCurrentLanguage())),
+            ("HideGameCheck", _window.GetAppSettings().T("SettingsHideGameCheck", _window.GetCurrentLanguage())),
+            ("Camera3DCheck", _window.GetAppSettings().T("SettingsCamera3DCheck", _window.GetCurrentLanguage())),
+            ("SaveButton", _window.GetAppSettings().T("SettingsSaveButton", _window.GetCurrentLanguage())),
+            ("CancelButton", _window.GetAppSettings().T("SettingsCancelButton", _window.GetCurrentLanguage()))
         ];
     }
 
@@ -435,10 +435,10 @@ public sealed class QuanLyNut
                 ApDungMauNut(data, TaoCheckboxCamera3D());
                 break;
             case "SaveButton":
-                ApDungMauNut(data, TaoNutHanhDong(_window.Texts.T("Save", _window.EditorLanguage), "SaveSettings", "#0E8BD8"));
+                ApDungMauNut(data, TaoNutHanhDong(_window.GetAppSettings().T("Save", _window.GetCurrentLanguage()), "SaveSettings", "#0E8BD8"));
                 break;
             case "CancelButton":
-                ApDungMauNut(data, TaoNutHanhDong(_window.Texts.T("Cancel", _window.EditorLanguage), "CloseSettings", "#333333"));
+                ApDungMauNut(data, TaoNutHanhDong(_window.GetAppSettings().T("Cancel", _window.GetCurrentLanguage()), "CloseSettings", "#333333"));
                 break;
             default:
                 data.Type = LauncherElementType.Button;
@@ -494,18 +494,18 @@ public sealed class QuanLyNut
         {
             return
             [
-                ("Standard", _window.Texts.T("ButtonTypeStandard", _window.EditorLanguage)),
-                ("Image", _window.Texts.T("ButtonTypeImage", _window.EditorLanguage))
+                ("Standard", _window.GetAppSettings().T("ButtonTypeStandard", _window.GetCurrentLanguage())),
+                ("Image", _window.GetAppSettings().T("ButtonTypeImage", _window.GetCurrentLanguage()))
             ];
         }
 
         return
         [
-            ("Standard", _window.Texts.T("ButtonTypeStandard", _window.EditorLanguage)),
-            ("Image", _window.Texts.T("ButtonTypeImage", _window.EditorLanguage)),
-            ("Checkbox", _window.Texts.T("ButtonTypeCheckbox", _window.EditorLanguage)),
-            ("Select", _window.Texts.T("ButtonTypeSelect", _window.EditorLanguage)),
-            ("Group", _window.Texts.T("ButtonTypeGroup", _window.EditorLanguage))
+            ("Standard", _window.GetAppSettings().T("ButtonTypeStandard", _window.GetCurrentLanguage())),
+            ("Image", _window.GetAppSettings().T("ButtonTypeImage", _window.GetCurrentLanguage())),
+            ("Checkbox", _window.GetAppSettings().T("ButtonTypeCheckbox", _window.GetCurrentLanguage())),
+            ("Select", _window.GetAppSettings().T("ButtonTypeSelect", _window.GetCurrentLanguage())),
+            ("Group", _window.GetAppSettings().T("ButtonTypeGroup", _window.GetCurrentLanguage()))
         ];
     }
 
@@ -513,9 +513,9 @@ public sealed class QuanLyNut
     {
             return
             [
-                ("Transparent", _window.Texts.T("ButtonColorModeTransparent", _window.EditorLanguage)),
-                ("Solid", _window.Texts.T("ButtonColorModeSolid", _window.EditorLanguage)),
-                ("Gradient", _window.Texts.T("ButtonColorModeGradient", _window.EditorLanguage))
+                ("Transparent", _window.GetAppSettings().T("ButtonColorModeTransparent", _window.GetCurrentLanguage())),
+                ("Solid", _window.GetAppSettings().T("ButtonColorModeSolid", _window.GetCurrentLanguage())),
+                ("Gradient", _window.GetAppSettings().T("ButtonColorModeGradient", _window.GetCurrentLanguage()))
             ];
     }
 
@@ -523,8 +523,8 @@ public sealed class QuanLyNut
     {
         return
         [
-            ("None", _window.Texts.T("ButtonBorderNone", _window.EditorLanguage)),
-            ("Enabled", _window.Texts.T("ButtonBorderEnabled", _window.EditorLanguage))
+            ("None", _window.GetAppSettings().T("ButtonBorderNone", _window.GetCurrentLanguage())),
+            ("Enabled", _window.GetAppSettings().T("ButtonBorderEnabled", _window.GetCurrentLanguage()))
         ];
     }
 
@@ -532,8 +532,8 @@ public sealed class QuanLyNut
     {
             return
             [
-                ("Solid", _window.Texts.T("ButtonColorModeSolid", _window.EditorLanguage)),
-                ("Gradient", _window.Texts.T("ButtonColorModeGradient", _window.EditorLanguage))
+                ("Solid", _window.GetAppSettings().T("ButtonColorModeSolid", _window.GetCurrentLanguage())),
+                ("Gradient", _window.GetAppSettings().T("ButtonColorModeGradient", _window.GetCurrentLanguage()))
             ];
     }
 
@@ -642,12 +642,12 @@ public sealed class QuanLyNut
         var kind = ChuanHoaLoaiNutThem(data.ButtonKind);
         if (showDisplayMode)
         {
-            root.Children.Add(UiFactory.Label(_window.Texts.T("ButtonDisplayMode", _window.EditorLanguage)));
+            root.Children.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("ButtonDisplayMode", _window.GetCurrentLanguage())));
             root.Children.Add(displayModeBox);
         }
         if (kind is "Standard" or "Checkbox" or "Select" or "Input" or "Group")
         {
-            root.Children.Add(UiFactory.Label(_window.Texts.T("ButtonColorMode", _window.EditorLanguage)));
+            root.Children.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("ButtonColorMode", _window.GetCurrentLanguage())));
             root.Children.Add(fillModeBox);
             // The gradient row replaces the single background field, so only one colour input is
             // shown for each mode.
@@ -663,16 +663,16 @@ public sealed class QuanLyNut
             // Checkbox has no corner radius control.
             if (kind is "Standard" or "Select" or "Input" or "Group")
             {
-                root.Children.Add(UiFactory.Label(_window.Texts.T("ButtonCornerRadius", _window.EditorLanguage)));
+                root.Children.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("ButtonCornerRadius", _window.GetCurrentLanguage())));
                 root.Children.Add(cornerBox);
             }
-            root.Children.Add(UiFactory.Label(_window.Texts.T("ButtonBorderToggle", _window.EditorLanguage)));
+            root.Children.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("ButtonBorderToggle", _window.GetCurrentLanguage())));
             root.Children.Add(borderModeBox);
             if (data.ButtonBorderThickness > 0)
             {
-                root.Children.Add(UiFactory.Label(_window.Texts.T("ButtonBorderThickness", _window.EditorLanguage)));
+                root.Children.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("ButtonBorderThickness", _window.GetCurrentLanguage())));
                 root.Children.Add(borderThicknessBox);
-                root.Children.Add(UiFactory.Label(_window.Texts.T("ButtonColorMode", _window.EditorLanguage)));
+                root.Children.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("ButtonColorMode", _window.GetCurrentLanguage())));
                 root.Children.Add(borderColorModeBox);
                 if (ChuanHoaCheDoMauVienNutThem(data.ButtonBorderMode) == "Gradient")
                 {
@@ -690,27 +690,27 @@ public sealed class QuanLyNut
         }
         if (kind == "Select" && showSelectOptions)
         {
-            root.Children.Add(UiFactory.Label(_window.Texts.T("ButtonSelectOptions", _window.EditorLanguage)));
+            root.Children.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("ButtonSelectOptions", _window.GetCurrentLanguage())));
             root.Children.Add(selectOptionsBox);
         }
         if (kind == "Image")
         {
-            root.Children.Add(UiFactory.Label(_window.Texts.T("ButtonImageNormal", _window.EditorLanguage)));
+            root.Children.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("ButtonImageNormal", _window.GetCurrentLanguage())));
             root.Children.Add(imagePathBox);
-            root.Children.Add(UiFactory.Label(_window.Texts.T("ButtonImageHover", _window.EditorLanguage)));
+            root.Children.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("ButtonImageHover", _window.GetCurrentLanguage())));
             root.Children.Add(hoverImagePathBox);
-            root.Children.Add(UiFactory.Label(_window.Texts.T("ButtonImageClick", _window.EditorLanguage)));
+            root.Children.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("ButtonImageClick", _window.GetCurrentLanguage())));
             root.Children.Add(pressedImagePathBox);
         }
         if (kind == "Input")
         {
-            root.Children.Add(UiFactory.Muted(_window.Texts.T("SettingsAccountInput", _window.EditorLanguage)));
+            root.Children.Add(UiFactory.CreateDescription(_window.GetAppSettings().T("SettingsAccountInput", _window.GetCurrentLanguage())));
         }
         if (kind == "Group")
         {
-            root.Children.Add(UiFactory.Label(_window.Texts.T("ButtonGroupName", _window.EditorLanguage)));
+            root.Children.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("ButtonGroupName", _window.GetCurrentLanguage())));
             root.Children.Add(groupNameBox);
-            root.Children.Add(UiFactory.Label(_window.Texts.T("ButtonStateName", _window.EditorLanguage)));
+            root.Children.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("ButtonStateName", _window.GetCurrentLanguage())));
             root.Children.Add(stateNameBox);
             root.Children.Add(defaultStateCheck);
         }
@@ -741,17 +741,17 @@ public sealed class QuanLyNut
         var panel = new StackPanel { Width = 240, Margin = new Thickness(0, 0, 0, 12) };
         data.SettingsLanguageMode = NormalizeSettingsLanguageMode(data);
         data.SelectOptions = NormalizeSettingsLanguageSelection(data);
-        panel.Children.Add(UiFactory.Label(_window.Texts.T("SettingsLanguageModeLabel", _window.EditorLanguage)));
+        panel.Children.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("SettingsLanguageModeLabel", _window.GetCurrentLanguage())));
         var modeBox = _congCu.TaoHopLuaChon(
             new[]
             {
-                ("Single", _window.Texts.T("SettingsLanguageModeSingle", _window.EditorLanguage)),
-                ("Multi", _window.Texts.T("SettingsLanguageModeMulti", _window.EditorLanguage))
+                ("Single", _window.GetAppSettings().T("SettingsLanguageModeSingle", _window.GetCurrentLanguage())),
+                ("Multi", _window.GetAppSettings().T("SettingsLanguageModeMulti", _window.GetCurrentLanguage()))
             },
             data.SettingsLanguageMode ?? "Single");
         panel.Children.Add(modeBox);
-        panel.Children.Add(UiFactory.Muted(_window.Texts.T("SettingsLanguageModeHelp", _window.EditorLanguage)));
-        panel.Children.Add(UiFactory.Label(_window.Texts.T("SettingsLanguageCheck", _window.EditorLanguage)));
+        panel.Children.Add(UiFactory.CreateDescription(_window.GetAppSettings().T("SettingsLanguageModeHelp", _window.GetCurrentLanguage())));
+        panel.Children.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("SettingsLanguageCheck", _window.GetCurrentLanguage())));
         var list = new WrapPanel { Margin = new Thickness(0, 2, 0, 2) };
         panel.Children.Add(list);
         var selected = DocMaNgonNguDaChon(data);
@@ -840,8 +840,8 @@ public sealed class QuanLyNut
             checkBoxes[language.Code] = checkBox;
             list.Children.Add(checkBox);
         }
-        panel.Children.Add(UiFactory.Muted(_window.Texts.T("SettingsLanguageIdHint", _window.EditorLanguage)));
-        return UiFactory.SectionBox(_window.Texts.T("SettingsLanguageSelect", _window.EditorLanguage), panel);
+        panel.Children.Add(UiFactory.CreateDescription(_window.GetAppSettings().T("SettingsLanguageIdHint", _window.GetCurrentLanguage())));
+        return UiFactory.CreateSection(_window.GetAppSettings().T("SettingsLanguageSelect", _window.GetCurrentLanguage()), panel);
     }
 
     /// <summary>
@@ -969,7 +969,7 @@ public sealed class QuanLyNut
     private UIElement TaoOAnhNutThem(string value, Action<string> changed, bool applySize = false)
     {
         var box = _congCu.TaoOTextSong(value, changed, () => _isBuildingPanel);
-        var browse = UiFactory.PrimaryButton(_window.Texts.T("Browse", _window.EditorLanguage));
+        var browse = UiFactory.CreateButton(_window.GetAppSettings().T("Browse", _window.GetCurrentLanguage()));
         browse.Click += (_, _) =>
         {
             var path = ImageFilePicker.PickImage();
@@ -996,7 +996,7 @@ public sealed class QuanLyNut
             }
         };
 
-        return UiFactory.InputWithButton(box, browse, 240, 68);
+        return UiFactory.CreateTextWithButtonRow(box, browse, 240, 68);
     }
 
     /// <summary>
@@ -1013,7 +1013,7 @@ public sealed class QuanLyNut
             data.UseImageBackground = true;
             DongBoNut.ApDungDuLieu(element, data);
         }, () => _isBuildingPanel);
-        var browse = UiFactory.PrimaryButton(_window.Texts.T("Browse", _window.EditorLanguage));
+        var browse = UiFactory.CreateButton(_window.GetAppSettings().T("Browse", _window.GetCurrentLanguage()));
         browse.Click += (_, _) =>
         {
             var path = ImageFilePicker.PickImage();
@@ -1044,32 +1044,32 @@ public sealed class QuanLyNut
             }
         };
 
-        return UiFactory.InputWithButton(box, browse, 240, 68);
+        return UiFactory.CreateTextWithButtonRow(box, browse, 240, 68);
     }
 
     private Border TaoPanelPresetCaiDat()
     {
         var panel = new StackPanel();
-        panel.Children.Add(TaoNutPresetCaiDat(_window.Texts.T("ButtonRoleOpenSettings", _window.EditorLanguage), TaoNutMoCaiDat));
-        panel.Children.Add(TaoNutPresetCaiDat(_window.Texts.T("SettingsResolutionSelect", _window.EditorLanguage), TaoSelectPhanGiai));
-        panel.Children.Add(TaoNutPresetCaiDat(_window.Texts.T("SettingsLanguageSelect", _window.EditorLanguage), TaoSelectNgonNgu));
-        panel.Children.Add(TaoNutPresetCaiDat(_window.Texts.T("SettingsAccountInput", _window.EditorLanguage), TaoInputTaiKhoan));
-        panel.Children.Add(TaoNutPresetCaiDat(_window.Texts.T("SettingsWindowModeCheck", _window.EditorLanguage), TaoCheckboxCuaSo));
-        panel.Children.Add(TaoNutPresetCaiDat(_window.Texts.T("SettingsFps60Check", _window.EditorLanguage), TaoCheckbox60Fps));
-        panel.Children.Add(TaoNutPresetCaiDat(_window.Texts.T("SettingsHideGameCheck", _window.EditorLanguage), TaoCheckboxAnTroChoi));
-        panel.Children.Add(TaoNutPresetCaiDat(_window.Texts.T("SettingsCamera3DCheck", _window.EditorLanguage), TaoCheckboxCamera3D));
-        panel.Children.Add(TaoNutPresetCaiDat(_window.Texts.T("SettingsSaveButton", _window.EditorLanguage), () => TaoNutHanhDong(_window.Texts.T("Save", _window.EditorLanguage), "SaveSettings", "#0E8BD8")));
-        panel.Children.Add(TaoNutPresetCaiDat(_window.Texts.T("SettingsCancelButton", _window.EditorLanguage), () => TaoNutHanhDong(_window.Texts.T("Cancel", _window.EditorLanguage), "CloseSettings", "#333333")));
-        return UiFactory.SectionBox(_window.Texts.T("SettingsFeaturePanel", _window.EditorLanguage), panel);
+        panel.Children.Add(TaoNutPresetCaiDat(_window.GetAppSettings().T("ButtonRoleOpenSettings", _window.GetCurrentLanguage()), TaoNutMoCaiDat));
+        panel.Children.Add(TaoNutPresetCaiDat(_window.GetAppSettings().T("SettingsResolutionSelect", _window.GetCurrentLanguage()), TaoSelectPhanGiai));
+        panel.Children.Add(TaoNutPresetCaiDat(_window.GetAppSettings().T("SettingsLanguageSelect", _window.GetCurrentLanguage()), TaoSelectNgonNgu));
+        panel.Children.Add(TaoNutPresetCaiDat(_window.GetAppSettings().T("SettingsAccountInput", _window.GetCurrentLanguage()), TaoInputTaiKhoan));
+        panel.Children.Add(TaoNutPresetCaiDat(_window.GetAppSettings().T("SettingsWindowModeCheck", _window.GetCurrentLanguage()), TaoCheckboxCuaSo));
+        panel.Children.Add(TaoNutPresetCaiDat(_window.GetAppSettings().T("SettingsFps60Check", _window.GetCurrentLanguage()), TaoCheckbox60Fps));
+        panel.Children.Add(TaoNutPresetCaiDat(_window.GetAppSettings().T("SettingsHideGameCheck", _window.GetCurrentLanguage()), TaoCheckboxAnTroChoi));
+        panel.Children.Add(TaoNutPresetCaiDat(_window.GetAppSettings().T("SettingsCamera3DCheck", _window.GetCurrentLanguage()), TaoCheckboxCamera3D));
+        panel.Children.Add(TaoNutPresetCaiDat(_window.GetAppSettings().T("SettingsSaveButton", _window.GetCurrentLanguage()), () => TaoNutHanhDong(_window.GetAppSettings().T("Save", _window.GetCurrentLanguage()), "SaveSettings", "#0E8BD8")));
+        panel.Children.Add(TaoNutPresetCaiDat(_window.GetAppSettings().T("SettingsCancelButton", _window.GetCurrentLanguage()), () => TaoNutHanhDong(_window.GetAppSettings().T("Cancel", _window.GetCurrentLanguage()), "CloseSettings", "#333333")));
+        return UiFactory.CreateSection(_window.GetAppSettings().T("SettingsFeaturePanel", _window.GetCurrentLanguage()), panel);
     }
 
     private Button TaoNutPresetCaiDat(string text, Func<LauncherElementData> create)
     {
-        var button = UiFactory.PrimaryButton(text);
+        var button = UiFactory.CreateButton(text);
         button.Width = 240;
         button.Margin = new Thickness(0, 0, 0, 8);
         // Each click calls the factory again, so every added element is a new, separate instance.
-        button.Click += (_, _) => _window.AddElementDataToCurrentSurface(create());
+        button.Click += (_, _) => _window.AddNewElement(create());
         return button;
     }
 
@@ -1292,9 +1292,9 @@ public sealed class QuanLyNut
             };
             // Picking a colour also sets the fill mode to match the field, so the mode and the
             // colours stay in agreement.
-            var backgroundField = UiFactory.Field(_window.Texts.T("ButtonBackgroundColor1", _window.EditorLanguage), UiFactory.ColorPicker(_window.Texts.T("ButtonBackgroundColor", _window.EditorLanguage), data.Background ?? "#0E8BD8", value => { data.Background = value; data.ButtonFillMode = "Solid"; DongBoNut.ApDungDuLieu(element, data); }), 240);
-            var backgroundGradientField1 = UiFactory.Field(_window.Texts.T("ButtonBackgroundColor1", _window.EditorLanguage), UiFactory.ColorPicker(_window.Texts.T("ButtonBackgroundColor", _window.EditorLanguage), data.Background ?? "#0E8BD8", value => { data.Background = value; data.ButtonFillMode = "Gradient"; DongBoNut.ApDungDuLieu(element, data); }), 240);
-            var backgroundGradientField2 = UiFactory.Field(_window.Texts.T("ButtonBackgroundColor2", _window.EditorLanguage), UiFactory.ColorPicker(_window.Texts.T("ButtonFillGradientColor", _window.EditorLanguage), data.BackgroundSecondary ?? "#35B8FF", value => { data.BackgroundSecondary = value; data.ButtonFillMode = "Gradient"; DongBoNut.ApDungDuLieu(element, data); }), 240);
+            var backgroundField = UiFactory.CreateLabeledRow(_window.GetAppSettings().T("ButtonBackgroundColor1", _window.GetCurrentLanguage()), UiFactory.CreateColorPickerRow(_window.GetAppSettings().T("ButtonBackgroundColor", _window.GetCurrentLanguage()), data.Background ?? "#0E8BD8", value => { data.Background = value; data.ButtonFillMode = "Solid"; DongBoNut.ApDungDuLieu(element, data); }), 240);
+            var backgroundGradientField1 = UiFactory.CreateLabeledRow(_window.GetAppSettings().T("ButtonBackgroundColor1", _window.GetCurrentLanguage()), UiFactory.CreateColorPickerRow(_window.GetAppSettings().T("ButtonBackgroundColor", _window.GetCurrentLanguage()), data.Background ?? "#0E8BD8", value => { data.Background = value; data.ButtonFillMode = "Gradient"; DongBoNut.ApDungDuLieu(element, data); }), 240);
+            var backgroundGradientField2 = UiFactory.CreateLabeledRow(_window.GetAppSettings().T("ButtonBackgroundColor2", _window.GetCurrentLanguage()), UiFactory.CreateColorPickerRow(_window.GetAppSettings().T("ButtonFillGradientColor", _window.GetCurrentLanguage()), data.BackgroundSecondary ?? "#35B8FF", value => { data.BackgroundSecondary = value; data.ButtonFillMode = "Gradient"; DongBoNut.ApDungDuLieu(element, data); }), 240);
             var backgroundGradientRow = TaoHangHaiMauNenNutThem(backgroundGradientField1, backgroundGradientField2);
             var cornerBox = _congCu.TaoOSoSong(data.CornerRadius, value => { data.CornerRadius = Math.Max(0, value); DongBoNut.ApDungDuLieu(element, data); }, () => _isBuildingPanel);
             var borderModeBox = _congCu.TaoHopLuaChon(TaoLuaChonVienNutThem(), data.ButtonBorderThickness > 0 ? "Enabled" : "None");
@@ -1314,23 +1314,23 @@ public sealed class QuanLyNut
                 DongBoNut.ApDungDuLieu(element, data);
                 BuildRoot();
             };
-            var borderColorField = UiFactory.Field(_window.Texts.T("ButtonBorderColor", _window.EditorLanguage), UiFactory.ColorPicker(_window.Texts.T("ButtonBorderColor", _window.EditorLanguage), data.ButtonBorderColor ?? "#0B5F9A", value => { data.ButtonBorderColor = value; data.ButtonBorderMode = "Solid"; DongBoNut.ApDungDuLieu(element, data); }), 240);
-            var borderGradientField1 = UiFactory.Field(_window.Texts.T("ButtonBorderColor", _window.EditorLanguage), UiFactory.ColorPicker(_window.Texts.T("ButtonBorderColor", _window.EditorLanguage), data.ButtonBorderColor ?? "#0B5F9A", value => { data.ButtonBorderColor = value; data.ButtonBorderMode = "Gradient"; DongBoNut.ApDungDuLieu(element, data); }), 240);
-            var borderGradientField2 = UiFactory.Field(_window.Texts.T("ButtonBorderGradientColor", _window.EditorLanguage), UiFactory.ColorPicker(_window.Texts.T("ButtonBorderGradientColor", _window.EditorLanguage), data.ButtonBorderSecondary ?? "#6EC7FF", value => { data.ButtonBorderSecondary = value; data.ButtonBorderMode = "Gradient"; DongBoNut.ApDungDuLieu(element, data); }), 240);
+            var borderColorField = UiFactory.CreateLabeledRow(_window.GetAppSettings().T("ButtonBorderColor", _window.GetCurrentLanguage()), UiFactory.CreateColorPickerRow(_window.GetAppSettings().T("ButtonBorderColor", _window.GetCurrentLanguage()), data.ButtonBorderColor ?? "#0B5F9A", value => { data.ButtonBorderColor = value; data.ButtonBorderMode = "Solid"; DongBoNut.ApDungDuLieu(element, data); }), 240);
+            var borderGradientField1 = UiFactory.CreateLabeledRow(_window.GetAppSettings().T("ButtonBorderColor", _window.GetCurrentLanguage()), UiFactory.CreateColorPickerRow(_window.GetAppSettings().T("ButtonBorderColor", _window.GetCurrentLanguage()), data.ButtonBorderColor ?? "#0B5F9A", value => { data.ButtonBorderColor = value; data.ButtonBorderMode = "Gradient"; DongBoNut.ApDungDuLieu(element, data); }), 240);
+            var borderGradientField2 = UiFactory.CreateLabeledRow(_window.GetAppSettings().T("ButtonBorderGradientColor", _window.GetCurrentLanguage()), UiFactory.CreateColorPickerRow(_window.GetAppSettings().T("ButtonBorderGradientColor", _window.GetCurrentLanguage()), data.ButtonBorderSecondary ?? "#6EC7FF", value => { data.ButtonBorderSecondary = value; data.ButtonBorderMode = "Gradient"; DongBoNut.ApDungDuLieu(element, data); }), 240);
             var borderGradientRow = TaoHangHaiMauNenNutThem(borderGradientField1, borderGradientField2);
-            var selectOptionsBox = _congCu.TaoOTextSong(data.SelectOptions ?? _window.Texts.T("ButtonSelectPlaceholder", _window.EditorLanguage), value => { data.SelectOptions = value; DongBoNut.ApDungDuLieu(element, data); }, () => _isBuildingPanel);
+            var selectOptionsBox = _congCu.TaoOTextSong(data.SelectOptions ?? _window.GetAppSettings().T("ButtonSelectPlaceholder", _window.GetCurrentLanguage()), value => { data.SelectOptions = value; DongBoNut.ApDungDuLieu(element, data); }, () => _isBuildingPanel);
             var languageWidget = TaoBangChonNgonNgu(data, () => DongBoNut.ApDungDuLieu(element, data));
-            var checkedStateCheck = TaoCheckBoxThem(_window.Texts.T("ButtonChecked", _window.EditorLanguage), data.IsChecked, value => { data.IsChecked = value; DongBoNut.ApDungDuLieu(element, data); });
+            var checkedStateCheck = TaoCheckBoxThem(_window.GetAppSettings().T("ButtonChecked", _window.GetCurrentLanguage()), data.IsChecked, value => { data.IsChecked = value; DongBoNut.ApDungDuLieu(element, data); });
             var groupNameBox = _congCu.TaoOTextSong(data.GroupName ?? string.Empty, value => { data.GroupName = value; DongBoNut.ApDungDuLieu(element, data); }, () => _isBuildingPanel);
             var stateNameBox = _congCu.TaoOTextSong(data.GroupState ?? string.Empty, value => { data.GroupState = value; DongBoNut.ApDungDuLieu(element, data); }, () => _isBuildingPanel);
-            var defaultStateCheck = TaoCheckBoxThem(_window.Texts.T("ButtonDefaultState", _window.EditorLanguage), data.IsDefaultGroupState, value => { data.IsDefaultGroupState = value; DongBoNut.ApDungDuLieu(element, data); });
+            var defaultStateCheck = TaoCheckBoxThem(_window.GetAppSettings().T("ButtonDefaultState", _window.GetCurrentLanguage()), data.IsDefaultGroupState, value => { data.IsDefaultGroupState = value; DongBoNut.ApDungDuLieu(element, data); });
             var imagePathBox = TaoOAnhNutSua(element, data, () => data.ImagePath, value => data.ImagePath = value, true);
             var hoverImagePathBox = TaoOAnhNutSua(element, data, () => data.HoverImagePath, value => data.HoverImagePath = value);
             var pressedImagePathBox = TaoOAnhNutSua(element, data, () => data.PressedImagePath, value => data.PressedImagePath = value);
 
-            root.Children.Add(UiFactory.Label(_window.Texts.T("ButtonRole", _window.EditorLanguage))); root.Children.Add(roleBox);
-            root.Children.Add(UiFactory.Label(_window.Texts.T("SettingsFeaturePanel", _window.EditorLanguage))); root.Children.Add(settingsFeatureBox);
-            root.Children.Add(UiFactory.Label(_window.Texts.T("ButtonVisibilityMode", _window.EditorLanguage))); root.Children.Add(visibilityBox);
+            root.Children.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("ButtonRole", _window.GetCurrentLanguage()))); root.Children.Add(roleBox);
+            root.Children.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("SettingsFeaturePanel", _window.GetCurrentLanguage()))); root.Children.Add(settingsFeatureBox);
+            root.Children.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("ButtonVisibilityMode", _window.GetCurrentLanguage()))); root.Children.Add(visibilityBox);
             if (selectedSettingsFeature == "LanguageSelect") root.Children.Add(languageWidget);
             ThemDieuKhienLoaiNutThem(root, data, displayModeBox, fillModeBox, backgroundField, backgroundGradientRow, cornerBox, borderModeBox, borderThicknessBox, borderColorModeBox, borderColorField, borderGradientRow, selectOptionsBox, ChoPhepSuaKieuHienThiThem(data, selectedSettingsFeature), ChoPhepSuaDanhSachLuaChonThem(data, selectedSettingsFeature), imagePathBox, hoverImagePathBox, pressedImagePathBox, checkedStateCheck, groupNameBox, stateNameBox, defaultStateCheck);
             _isBuildingPanel = false;
@@ -1338,7 +1338,7 @@ public sealed class QuanLyNut
 
         BuildRoot();
 
-        _window.ToolPanel.Children.Add(UiFactory.SectionBox(_window.Texts.T("ButtonBasicSection", _window.EditorLanguage), root));
+        _window.ToolPanel.Children.Add(UiFactory.CreateSection(_window.GetAppSettings().T("ButtonBasicSection", _window.GetCurrentLanguage()), root));
         // The edit-table builder sets initial values while it runs, so the flag suppresses its
         // handlers.
         _isBuildingPanel = true;
@@ -1571,7 +1571,7 @@ public sealed class QuanLyNut
 
         _isBuildingPanel = true;
         _window.ToolPanel.Children.Clear();
-        _window.SetPropertyTitle(_window.Texts.T("AddButton", _window.EditorLanguage));
+        _window.SetPropertyTitle(_window.GetAppSettings().T("AddButton", _window.GetCurrentLanguage()));
         if (edited.Type == LauncherElementType.Input)
         {
             // An Input element always edits with the Input kind, whatever kind was stored.
@@ -1619,7 +1619,7 @@ public sealed class QuanLyNut
 
     private void AddEffectPanel(FrameworkElement element, LauncherElementData data, BangChinhSuaNut bang)
     {
-        _window.ToolPanel.Children.Add(_buttonEffectPanel.Tao(element, data, bang.ButtonKind));
+        _window.ToolPanel.Children.Add(_buttonEffectPanel.Tao(bang.IdleEffectBox, bang.HoverCategoryBox, bang.HoverBox, bang.ClickBox));
     }
 
     private void AddImageStatePanel(FrameworkElement element, LauncherElementData data)
@@ -1630,7 +1630,7 @@ public sealed class QuanLyNut
 
     private void AddCustomizePanel(FrameworkElement element, LauncherElementData data, BangChinhSuaNut bang)
     {
-        _window.ToolPanel.Children.Add(_buttonCustomizePanel.Tao(
+        _window.ToolPanel.Children.Add(_buttonCustomizePanel.Build(
             element,
             data,
             bang.DisplayModeBox,
@@ -1704,8 +1704,8 @@ public sealed class QuanLyNut
         // The server role uses the plain "Server" text. Every other role uses a "ButtonRole" key
         // with the role name appended.
         return role == "SelectServer"
-            ? _window.Texts.T("Server", _window.EditorLanguage) ?? string.Empty
-            : _window.Texts.T($"ButtonRole{role}", _window.EditorLanguage);
+            ? _window.GetAppSettings().T("Server", _window.GetCurrentLanguage()) ?? string.Empty
+            : _window.GetAppSettings().T($"ButtonRole{role}", _window.GetCurrentLanguage());
     }
 
     private enum ButtonPanelKind

@@ -20,7 +20,7 @@ internal sealed class SettingsSurfacePanel
 	public void Rebuild()
 	{
 		((Panel)window.GetLayerStack()).Children.Clear();
-		window.c(window.GetAppSettings().A(StringTable.ju(), window.GetCurrentLanguage()));
+		window.SetPropertyTitle(window.GetAppSettings().A(StringTable.ju(), window.GetCurrentLanguage()));
 		StackPanel stackPanel = new StackPanel();
 		((Panel)stackPanel).Children.Add((UIElement)ControlFactory.CreateDescription(window.GetAppSettings().A(StringTable.jw(), window.GetCurrentLanguage())));
 		((Panel)stackPanel).Children.Add((UIElement)CreateAddButton(window.GetAppSettings().A(StringTable.vC(), window.GetCurrentLanguage()), CreateBackground));
@@ -59,7 +59,7 @@ internal sealed class SettingsSurfacePanel
 	{
 		// The values set here must match what ButtonKindNormalizer enforces (kind, action,
 		// options), or the normalizer will rewrite them on the next pass.
-		LauncherElementData launcherElementData = LauncherButtonFactory.CreateButton(StringTable.Bz());
+		LauncherElementData launcherElementData = CauHinhNutChung.TaoDuLieuMacDinh(StringTable.Bz());
 		launcherElementData.ButtonKind = StringTable.BV();
 		launcherElementData.ButtonAction = StringTable.agt();
 		launcherElementData.Text = StringTable.Bz();
@@ -73,7 +73,7 @@ internal sealed class SettingsSurfacePanel
 	private LauncherElementData CreateBackground()
 	{
 		// An empty path means no image was chosen, so nothing is added.
-		string path = ImageFileFilter.A();
+		string path = ImageFileFilter.PickImage();
 		if (string.IsNullOrWhiteSpace(path))
 		{
 			return null;
@@ -106,7 +106,7 @@ internal sealed class SettingsSurfacePanel
 
 	private static LauncherElementData CreateLanguageSelect()
 	{
-		LauncherElementData launcherElementData = LauncherButtonFactory.CreateButton(StringTable.bA());
+		LauncherElementData launcherElementData = CauHinhNutChung.TaoDuLieuMacDinh(StringTable.bA());
 		launcherElementData.ButtonKind = StringTable.BV();
 		launcherElementData.ButtonAction = StringTable.agT();
 		launcherElementData.Text = StringTable.bA();
@@ -138,7 +138,7 @@ internal sealed class SettingsSurfacePanel
 	{
 		// Unlike the unchecked box, no button action is set here, so this element keeps whatever
 		// the factory assigns.
-		LauncherElementData launcherElementData = LauncherButtonFactory.CreateButton(StringTable.aJo());
+		LauncherElementData launcherElementData = CauHinhNutChung.TaoDuLieuMacDinh(StringTable.aJo());
 		launcherElementData.ButtonKind = StringTable.BX();
 		launcherElementData.Text = StringTable.aJo();
 		launcherElementData.Background = StringTable.CO();
@@ -150,7 +150,7 @@ internal sealed class SettingsSurfacePanel
 
 	private static LauncherElementData CreateUncheckedBox()
 	{
-		LauncherElementData launcherElementData = LauncherButtonFactory.CreateButton(StringTable.Wf());
+		LauncherElementData launcherElementData = CauHinhNutChung.TaoDuLieuMacDinh(StringTable.Wf());
 		launcherElementData.ButtonKind = StringTable.BX();
 		launcherElementData.ButtonAction = StringTable.agw();
 		launcherElementData.Text = StringTable.Wf();
@@ -179,7 +179,7 @@ internal sealed class SettingsSurfacePanel
 
 	private static LauncherElementData CreateRoleButton(string text, string action)
 	{
-		LauncherElementData launcherElementData = LauncherButtonFactory.CreateButton(text);
+		LauncherElementData launcherElementData = CauHinhNutChung.TaoDuLieuMacDinh(text);
 		launcherElementData.ButtonRole = StringTable.Bo();
 		launcherElementData.ButtonAction = action;
 		launcherElementData.Width = 100.0;

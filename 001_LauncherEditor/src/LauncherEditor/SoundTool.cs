@@ -31,24 +31,24 @@ namespace LauncherEditor
         public void ShowPanel()
         {
             _window.ToolPanel.Children.Clear();
-            _window.SetPropertyTitle(_window.Texts.T("AddSound", _window.EditorLanguage));
+            _window.SetPropertyTitle(_window.GetAppSettings().T("AddSound", _window.GetCurrentLanguage()));
 
-            TextBox pathBox = UiFactory.TextBox("");
+            TextBox pathBox = UiFactory.CreateTextBox("");
             Grid pathInput = CreateSoundPathInput(pathBox);
 
-            ComboBox modeBox = UiFactory.CompactComboBox(240);
-            modeBox.Items.Add(new ComboBoxItem { Content = _window.Texts.T("SoundBackground", _window.EditorLanguage), Tag = "Background" });
-            modeBox.Items.Add(new ComboBoxItem { Content = _window.Texts.T("SoundClick", _window.EditorLanguage), Tag = "Click" });
+            ComboBox modeBox = UiFactory.CreateComboBox(240);
+            modeBox.Items.Add(new ComboBoxItem { Content = _window.GetAppSettings().T("SoundBackground", _window.GetCurrentLanguage()), Tag = "Background" });
+            modeBox.Items.Add(new ComboBoxItem { Content = _window.GetAppSettings().T("SoundClick", _window.GetCurrentLanguage()), Tag = "Click" });
             modeBox.SelectedIndex = 0;
 
-            CheckBox autoPlayCheckBox = CreateEditorCheckBox(_window.Texts.T("SoundAutoPlay", _window.EditorLanguage), true);
-            CheckBox loopCheckBox = CreateEditorCheckBox(_window.Texts.T("SoundLoop", _window.EditorLanguage), true);
-            CheckBox showToggleCheckBox = CreateEditorCheckBox(_window.Texts.T("SoundShowToggle", _window.EditorLanguage), false);
-            TextBox toggleTextBox = UiFactory.TextBox(_window.Texts.T("SoundDefaultToggleText", _window.EditorLanguage));
+            CheckBox autoPlayCheckBox = CreateEditorCheckBox(_window.GetAppSettings().T("SoundAutoPlay", _window.GetCurrentLanguage()), true);
+            CheckBox loopCheckBox = CreateEditorCheckBox(_window.GetAppSettings().T("SoundLoop", _window.GetCurrentLanguage()), true);
+            CheckBox showToggleCheckBox = CreateEditorCheckBox(_window.GetAppSettings().T("SoundShowToggle", _window.GetCurrentLanguage()), false);
+            TextBox toggleTextBox = UiFactory.CreateTextBox(_window.GetAppSettings().T("SoundDefaultToggleText", _window.GetCurrentLanguage()));
 
-            TextBox volumeBox = UiFactory.NumberBox(1);
+            TextBox volumeBox = UiFactory.CreateNumberBox(1);
 
-            Button addButton = UiFactory.PrimaryButton(_window.Texts.T("AddSound", _window.EditorLanguage));
+            Button addButton = UiFactory.CreateButton(_window.GetAppSettings().T("AddSound", _window.GetCurrentLanguage()));
             addButton.Click += (_, _) => AddSound(
                 path: pathBox.Text,
                 mode: ReadComboTag(modeBox, "Background"),
@@ -60,15 +60,15 @@ namespace LauncherEditor
                 left: 40,
                 top: 40);
 
-            _window.ToolPanel.Children.Add(UiFactory.SectionBox(
-                _window.Texts.T("AddSound", _window.EditorLanguage),
-                UiFactory.Label(_window.Texts.T("SoundFile", _window.EditorLanguage)),
+            _window.ToolPanel.Children.Add(UiFactory.CreateSection(
+                _window.GetAppSettings().T("AddSound", _window.GetCurrentLanguage()),
+                UiFactory.CreateCaption(_window.GetAppSettings().T("SoundFile", _window.GetCurrentLanguage())),
                 pathInput,
-                UiFactory.Label(_window.Texts.T("SoundMode", _window.EditorLanguage)),
+                UiFactory.CreateCaption(_window.GetAppSettings().T("SoundMode", _window.GetCurrentLanguage())),
                 modeBox,
-                UiFactory.Label(_window.Texts.T("SoundToggleText", _window.EditorLanguage)),
+                UiFactory.CreateCaption(_window.GetAppSettings().T("SoundToggleText", _window.GetCurrentLanguage())),
                 toggleTextBox,
-                UiFactory.Label(_window.Texts.T("SoundVolume", _window.EditorLanguage)),
+                UiFactory.CreateCaption(_window.GetAppSettings().T("SoundVolume", _window.GetCurrentLanguage())),
                 volumeBox,
                 CreateFieldBox(240, autoPlayCheckBox, loopCheckBox, showToggleCheckBox),
                 addButton));
@@ -82,11 +82,11 @@ namespace LauncherEditor
             {
                 Margin = new Thickness(0, 0, 0, 10)
             };
-            header.Children.Add(UiFactory.Section(_window.Texts.T("AddSound", _window.EditorLanguage)));
+            header.Children.Add(UiFactory.CreateHeading(_window.GetAppSettings().T("AddSound", _window.GetCurrentLanguage())));
 
             var importButton = new Button
             {
-                Content = _window.Texts.T("AddFile", _window.EditorLanguage),
+                Content = _window.GetAppSettings().T("AddFile", _window.GetCurrentLanguage()),
                 Width = 112,
                 Height = 30,
                 Margin = new Thickness(6, 0, 0, 0)
@@ -141,23 +141,23 @@ namespace LauncherEditor
             }
 
             _window.ToolPanel.Children.Clear();
-            _window.SetPropertyTitle(_window.Texts.T("AddSound", _window.EditorLanguage));
+            _window.SetPropertyTitle(_window.GetAppSettings().T("AddSound", _window.GetCurrentLanguage()));
 
-            _window.ToolPanel.Children.Add(UiFactory.Label(_window.Texts.T("SoundFile", _window.EditorLanguage)));
-            TextBox pathBox = UiFactory.TextBox(data.SoundPath ?? "");
+            _window.ToolPanel.Children.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("SoundFile", _window.GetCurrentLanguage())));
+            TextBox pathBox = UiFactory.CreateTextBox(data.SoundPath ?? "");
             pathBox.TextChanged += (_, _) =>
             {
                 data.SoundPath = pathBox.Text;
                 // Each edit stores a fresh copy in the Tag, so the element never shares the data
                 // object that these handlers keep changing.
-                element.Tag = data.Clone();
+                element.Tag = data.CloneElementData();
             };
             _window.ToolPanel.Children.Add(CreateSoundPathInput(pathBox));
 
-            _window.ToolPanel.Children.Add(UiFactory.Label(_window.Texts.T("SoundMode", _window.EditorLanguage)));
-            ComboBox modeBox = UiFactory.CompactComboBox(240);
-            modeBox.Items.Add(new ComboBoxItem { Content = _window.Texts.T("SoundBackground", _window.EditorLanguage), Tag = "Background" });
-            modeBox.Items.Add(new ComboBoxItem { Content = _window.Texts.T("SoundClick", _window.EditorLanguage), Tag = "Click" });
+            _window.ToolPanel.Children.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("SoundMode", _window.GetCurrentLanguage())));
+            ComboBox modeBox = UiFactory.CreateComboBox(240);
+            modeBox.Items.Add(new ComboBoxItem { Content = _window.GetAppSettings().T("SoundBackground", _window.GetCurrentLanguage()), Tag = "Background" });
+            modeBox.Items.Add(new ComboBoxItem { Content = _window.GetAppSettings().T("SoundClick", _window.GetCurrentLanguage()), Tag = "Click" });
             // A blank or missing mode shows as Background, matching the default that AddSound
             // applies.
             SelectComboTag(modeBox, string.IsNullOrWhiteSpace(data.SoundMode) ? "Background" : data.SoundMode);
@@ -165,63 +165,63 @@ namespace LauncherEditor
             modeBox.SelectionChanged += (_, _) =>
             {
                 data.SoundMode = ReadComboTag(modeBox, "Background");
-                element.Tag = data.Clone();
+                element.Tag = data.CloneElementData();
             };
 
             _window.ToolPanel.Children.Add(modeBox);
 
-            CheckBox autoPlayCheckBox = CreateEditorCheckBox(_window.Texts.T("SoundAutoPlay", _window.EditorLanguage), data.AutoPlaySound);
-            autoPlayCheckBox.Checked += (_, _) => { data.AutoPlaySound = true; element.Tag = data.Clone(); };
-            autoPlayCheckBox.Unchecked += (_, _) => { data.AutoPlaySound = false; element.Tag = data.Clone(); };
+            CheckBox autoPlayCheckBox = CreateEditorCheckBox(_window.GetAppSettings().T("SoundAutoPlay", _window.GetCurrentLanguage()), data.AutoPlaySound);
+            autoPlayCheckBox.Checked += (_, _) => { data.AutoPlaySound = true; element.Tag = data.CloneElementData(); };
+            autoPlayCheckBox.Unchecked += (_, _) => { data.AutoPlaySound = false; element.Tag = data.CloneElementData(); };
             _window.ToolPanel.Children.Add(autoPlayCheckBox);
 
             var loopCheckBox = new CheckBox
             {
-                Content = _window.Texts.T("SoundLoop", _window.EditorLanguage),
+                Content = _window.GetAppSettings().T("SoundLoop", _window.GetCurrentLanguage()),
                 Foreground = Brushes.White,
                 IsChecked = data.LoopSound,
                 Margin = new Thickness(0, 4, 0, 8)
             };
-            loopCheckBox.Checked += (_, _) => { data.LoopSound = true; element.Tag = data.Clone(); };
-            loopCheckBox.Unchecked += (_, _) => { data.LoopSound = false; element.Tag = data.Clone(); };
+            loopCheckBox.Checked += (_, _) => { data.LoopSound = true; element.Tag = data.CloneElementData(); };
+            loopCheckBox.Unchecked += (_, _) => { data.LoopSound = false; element.Tag = data.CloneElementData(); };
             _window.ToolPanel.Children.Add(loopCheckBox);
 
             // Changing the toggle flag changes what the element draws, so these handlers redraw
             // the element as well as storing the data.
-            CheckBox showToggleCheckBox = CreateEditorCheckBox(_window.Texts.T("SoundShowToggle", _window.EditorLanguage), data.ShowSoundToggle);
+            CheckBox showToggleCheckBox = CreateEditorCheckBox(_window.GetAppSettings().T("SoundShowToggle", _window.GetCurrentLanguage()), data.ShowSoundToggle);
 
             showToggleCheckBox.Checked += (_, _) =>
             {
                 data.ShowSoundToggle = true;
-                element.Tag = data.Clone();
+                element.Tag = data.CloneElementData();
                 RefreshSoundElementVisual(element, data);
             };
 
             showToggleCheckBox.Unchecked += (_, _) =>
             {
                 data.ShowSoundToggle = false;
-                element.Tag = data.Clone();
+                element.Tag = data.CloneElementData();
                 RefreshSoundElementVisual(element, data);
             };
 
             _window.ToolPanel.Children.Add(showToggleCheckBox);
 
-            _window.ToolPanel.Children.Add(UiFactory.Label(_window.Texts.T("SoundToggleText", _window.EditorLanguage)));
+            _window.ToolPanel.Children.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("SoundToggleText", _window.GetCurrentLanguage())));
             // A blank saved label shows the localized default text, but the stored value stays
             // blank until the user types in the box.
-            TextBox toggleTextBox = UiFactory.TextBox(string.IsNullOrWhiteSpace(data.SoundToggleText) ? _window.Texts.T("SoundDefaultToggleText", _window.EditorLanguage) : data.SoundToggleText);
+            TextBox toggleTextBox = UiFactory.CreateTextBox(string.IsNullOrWhiteSpace(data.SoundToggleText) ? _window.GetAppSettings().T("SoundDefaultToggleText", _window.GetCurrentLanguage()) : data.SoundToggleText);
             toggleTextBox.TextChanged += (_, _) =>
             {
                 data.SoundToggleText = toggleTextBox.Text;
-                element.Tag = data.Clone();
+                element.Tag = data.CloneElementData();
                 RefreshSoundElementVisual(element, data);
             };
             _window.ToolPanel.Children.Add(toggleTextBox);
 
-            _window.ToolPanel.Children.Add(UiFactory.Label(_window.Texts.T("SoundVolume", _window.EditorLanguage)));
+            _window.ToolPanel.Children.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("SoundVolume", _window.GetCurrentLanguage())));
             // A stored volume of zero or below shows as 1 in the box, while the data keeps its
             // stored value until the text changes.
-            TextBox volumeBox = UiFactory.NumberBox(data.Volume <= 0 ? 1 : data.Volume);
+            TextBox volumeBox = UiFactory.CreateNumberBox(data.Volume <= 0 ? 1 : data.Volume);
             volumeBox.TextChanged += (_, _) =>
             {
                 // Text that does not parse, such as a half-typed number, is ignored and the last
@@ -229,13 +229,13 @@ namespace LauncherEditor
                 if (double.TryParse(volumeBox.Text, out double value))
                 {
                     data.Volume = Math.Max(0, Math.Min(1, value));
-                    element.Tag = data.Clone();
+                    element.Tag = data.CloneElementData();
                 }
             };
             _window.ToolPanel.Children.Add(volumeBox);
 
             // Called last because it moves every child added above into one titled section.
-            WrapCurrentToolPanel(_window.Texts.T("AddSound", _window.EditorLanguage));
+            WrapCurrentToolPanel(_window.GetAppSettings().T("AddSound", _window.GetCurrentLanguage()));
         }
 
         /// <summary>
@@ -258,7 +258,7 @@ namespace LauncherEditor
             // Elements with a toggle are made wider to fit the checkbox label: 220 against 180.
             double width = showToggle ? 220 : 180;
             const double height = 42;
-            (double x, double y) = _window.GetDefaultPlacement(width, height);
+            (double x, double y) = _window.CenterPosition(width, height);
 
             var data = new LauncherElementData
             {
@@ -268,7 +268,7 @@ namespace LauncherEditor
                 AutoPlaySound = autoPlay,
                 LoopSound = loop,
                 ShowSoundToggle = showToggle,
-                SoundToggleText = string.IsNullOrWhiteSpace(toggleText) ? _window.Texts.T("SoundDefaultToggleText", _window.EditorLanguage) : toggleText!.Trim(),
+                SoundToggleText = string.IsNullOrWhiteSpace(toggleText) ? _window.GetAppSettings().T("SoundDefaultToggleText", _window.GetCurrentLanguage()) : toggleText!.Trim(),
                 Volume = Math.Max(0, Math.Min(1, volume)),
                 X = x,
                 Y = y,
@@ -288,9 +288,9 @@ namespace LauncherEditor
             // Drawn before SetCommonProperties, which then applies the width and height from the
             // data.
             RefreshSoundElementVisual(border, data);
-            _window.SetCommonProperties(border, x, y, data.Width, data.Height);
-            _window.AttachElementBehavior(border);
-            _window.AddEditorLayer(border);
+            _window.PlaceNewElement(border, x, y, data.Width, data.Height);
+            _window.AttachElementHandlers(border);
+            _window.AddDesignElement(border);
             _window.SelectElement(border);
 
             // Opening the edit panel straight away lets the new element be adjusted without
@@ -302,8 +302,8 @@ namespace LauncherEditor
         {
             var dialog = new OpenFileDialog
             {
-                Title = _window.Texts.T("SelectSound", _window.EditorLanguage),
-                Filter = _window.Texts.T("AudioFileFilter", _window.EditorLanguage)
+                Title = _window.GetAppSettings().T("SelectSound", _window.GetCurrentLanguage()),
+                Filter = _window.GetAppSettings().T("AudioFileFilter", _window.GetCurrentLanguage())
             };
 
             // Returns null when the dialog is cancelled, and the caller then leaves the path box
@@ -316,7 +316,7 @@ namespace LauncherEditor
             Button pickButton = new Button
             {
                 Content = "📁",
-                ToolTip = _window.Texts.T("SelectSound", _window.EditorLanguage),
+                ToolTip = _window.GetAppSettings().T("SelectSound", _window.GetCurrentLanguage()),
                 Background = new SolidColorBrush(Color.FromRgb(14, 139, 216)),
                 Foreground = Brushes.White,
                 BorderBrush = new SolidColorBrush(Color.FromRgb(14, 139, 216)),
@@ -332,7 +332,7 @@ namespace LauncherEditor
                 }
             };
 
-            return UiFactory.InputWithButton(pathBox, pickButton, 240, 38);
+            return UiFactory.CreateTextWithButtonRow(pathBox, pickButton, 240, 38);
         }
 
         private static CheckBox CreateEditorCheckBox(string text, bool isChecked)
@@ -370,7 +370,7 @@ namespace LauncherEditor
             // they are added to the new section.
             UIElement[] children = _window.ToolPanel.Children.Cast<UIElement>().ToArray();
             _window.ToolPanel.Children.Clear();
-            _window.ToolPanel.Children.Add(UiFactory.SectionBox(title, children));
+            _window.ToolPanel.Children.Add(UiFactory.CreateSection(title, children));
         }
 
         private static double ReadVolume(string value)
@@ -426,7 +426,7 @@ namespace LauncherEditor
                 // for dragging and selection, and never toggle the box.
                 visual = new CheckBox
                 {
-                    Content = string.IsNullOrWhiteSpace(data.SoundToggleText) ? _window.Texts.T("SoundDefaultToggleText", _window.EditorLanguage) : data.SoundToggleText,
+                    Content = string.IsNullOrWhiteSpace(data.SoundToggleText) ? _window.GetAppSettings().T("SoundDefaultToggleText", _window.GetCurrentLanguage()) : data.SoundToggleText,
                     Foreground = Brushes.White,
                     VerticalAlignment = VerticalAlignment.Center,
                     Margin = new Thickness(12, 0, 12, 0),
@@ -437,7 +437,7 @@ namespace LauncherEditor
             {
                 TextBlock hiddenBlock = new TextBlock
                 {
-                    Text = _window.Texts.T("SoundPlaceholderHidden", _window.EditorLanguage),
+                    Text = _window.GetAppSettings().T("SoundPlaceholderHidden", _window.GetCurrentLanguage()),
                     Foreground = Brushes.White,
                     HorizontalAlignment = HorizontalAlignment.Center,
                     VerticalAlignment = VerticalAlignment.Center

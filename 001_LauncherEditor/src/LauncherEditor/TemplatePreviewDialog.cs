@@ -103,8 +103,8 @@ namespace LauncherEditor
             List<string> directories = Directory.GetDirectories(parent)
                 .Where(dir =>
                     Directory.GetFiles(dir, StringTable.aiI()).Length > 0
-                    || Directory.GetFiles(dir).Any(ImageFileFilter.A)
-                    || Directory.Exists(Path.Combine(dir, StringTable.Wz())) && Directory.GetFiles(Path.Combine(dir, StringTable.Wz())).Any(ImageFileFilter.A))
+                    || Directory.GetFiles(dir).Any(ImageFileFilter.IsSupportedImage)
+                    || Directory.Exists(Path.Combine(dir, StringTable.Wz())) && Directory.GetFiles(Path.Combine(dir, StringTable.Wz())).Any(ImageFileFilter.IsSupportedImage))
                 .OrderBy(dir => dir, StringComparer.CurrentCultureIgnoreCase)
                 .ToList();
 
@@ -118,7 +118,7 @@ namespace LauncherEditor
         private static string? FindPreviewImage(string templatePath)
         {
             string? namedScreenshot = Directory.GetFiles(templatePath)
-                .FirstOrDefault(path => ImageFileFilter.A(path) && Path.GetFileNameWithoutExtension(path).Contains(StringTable.GetString4074(), StringComparison.OrdinalIgnoreCase));
+                .FirstOrDefault(path => ImageFileFilter.IsSupportedImage(path) && Path.GetFileNameWithoutExtension(path).Contains(StringTable.GetString4074(), StringComparison.OrdinalIgnoreCase));
             if (namedScreenshot is not null)
             {
                 return namedScreenshot;
@@ -127,14 +127,14 @@ namespace LauncherEditor
             string toolsPath = Path.Combine(templatePath, StringTable.Wz());
             if (Directory.Exists(toolsPath))
             {
-                string? toolScreenshot = Directory.GetFiles(toolsPath).FirstOrDefault(ImageFileFilter.A);
+                string? toolScreenshot = Directory.GetFiles(toolsPath).FirstOrDefault(ImageFileFilter.IsSupportedImage);
                 if (toolScreenshot is not null)
                 {
                     return toolScreenshot;
                 }
             }
 
-            return Directory.GetFiles(templatePath).FirstOrDefault(ImageFileFilter.A);
+            return Directory.GetFiles(templatePath).FirstOrDefault(ImageFileFilter.IsSupportedImage);
         }
     }
 }

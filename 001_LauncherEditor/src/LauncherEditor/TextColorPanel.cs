@@ -35,7 +35,7 @@ public void BuildColorPicker(FrameworkElement selectedElement)
     }
 
     _window.GetLayerStack().Children.Clear();
-    _window.c(_window.GetAppSettings().Translate(StringTable.LO(), _window.GetCurrentLanguage()));
+    _window.SetPropertyTitle(_window.GetAppSettings().Translate(StringTable.LO(), _window.GetCurrentLanguage()));
 
     bool hasGradient = TextStyles.HasGradientText(selectedData);
     WrapPanel solidColors = new WrapPanel { Width = 240 };
@@ -180,7 +180,7 @@ public void BuildColorPicker(FrameworkElement selectedElement)
                 return;
             }
 
-            BlurEffectApplier.A(border, data);
+            BlurEffectApplier.Apply(border, data);
         }
     }
 }

@@ -30,7 +30,7 @@ namespace LauncherEditor
             // The layer stack is cleared first, because BuildPanel runs again after each style
             // click and would otherwise stack duplicate sections.
             mainWindow.GetLayerStack().Children.Clear();
-            mainWindow.c( this.Localize( StringTable.HA() ) );
+            mainWindow.SetPropertyTitle( this.Localize( StringTable.HA() ) );
             WrapPanel e = new WrapPanel
             {
                 Width = 240
@@ -217,7 +217,7 @@ namespace LauncherEditor
             if ( d.Type is LauncherElementType.Image or LauncherElementType.Icon )
                 ElementSynchronizer.ReplaceElement( b, d );
             else
-                BlurEffectApplier.A( b, d );
+                BlurEffectApplier.Apply( b, d );
         }
 
         /// <summary>

@@ -52,7 +52,7 @@ namespace LauncherEditor
             // The layer stack is cleared first so the panel replaces whatever was shown; the
             // paging counter is reset because the list panel is rebuilt below.
             _window.GetLayerStack().Children.Clear();
-            _window.c(_window.GetAppSettings().A(StringTable.Ld(), _window.GetCurrentLanguage()));
+            _window.SetPropertyTitle(_window.GetAppSettings().A(StringTable.Ld(), _window.GetCurrentLanguage()));
             _renderedCount = 0;
 
             var searchInputBox = ControlFactory.CreateTextBox(_searchText);
@@ -280,7 +280,7 @@ namespace LauncherEditor
 
             if (frameworkElement is Border border)
             {
-                BlurEffectApplier.A(border, data);
+                BlurEffectApplier.Apply(border, data);
             }
         }
     }

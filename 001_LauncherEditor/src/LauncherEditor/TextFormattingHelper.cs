@@ -155,11 +155,11 @@ namespace LauncherEditor
 
         public static Brush CreateTextBrush(LauncherElementData data)
         {
-            var baseBrush = UiFactory.BrushFromHex(data.Foreground ?? "#FFFFFF", WpfBrushes.White);
+            var baseBrush = UiFactory.TryParseBrush(data.Foreground ?? "#FFFFFF", WpfBrushes.White);
 
             // Falls back to the solid base brush whenever either colour does not resolve to a
             // SolidColorBrush, because the gradient needs both colours.
-            if (!UsesGradientText(data) || baseBrush is not SolidColorBrush start || UiFactory.BrushFromHex(data.TextGradientColor ?? "#00D9FF", WpfBrushes.DeepSkyBlue) is not SolidColorBrush end)
+            if (!UsesGradientText(data) || baseBrush is not SolidColorBrush start || UiFactory.TryParseBrush(data.TextGradientColor ?? "#00D9FF", WpfBrushes.DeepSkyBlue) is not SolidColorBrush end)
             {
                 return baseBrush;
             }

@@ -35,7 +35,7 @@ namespace LauncherEditor
             // The previous panel content is removed first, because Populate is re-entered after
             // every style or language change.
             _window.GetLayerStack().Children.Clear();
-            _window.AddPanelTitle(T("TEXT"));
+            _window.SetPropertyTitle(T("TEXT"));
 
             var styleBar = new WrapPanel { Width = 240 };
             foreach (var item in StyleCatalog.Styles)

@@ -477,7 +477,7 @@ public static class TextMotionVisualFactory
     private static Color ToColor(string? hex, Color fallback)
     {
         // Any colour that does not parse to a solid brush returns the fallback.
-        return UiFactory.BrushFromHex(hex ?? string.Empty, new SolidColorBrush(fallback)) is SolidColorBrush solid
+        return UiFactory.TryParseBrush(hex ?? string.Empty, new SolidColorBrush(fallback)) is SolidColorBrush solid
             ? solid.Color
             : fallback;
     }

@@ -22,19 +22,19 @@ public sealed class TextTool
 
     public void ShowPanel()
     {
-        _window.DeactivateTextCurveGuide();
+        _window.HideSelectionOverlay();
         _window.ToolPanel.Children.Clear();
-        _window.SetPropertyTitle(_window.Texts.T("AddText", _window.EditorLanguage));
-        var contentBox = CreateTextArea(_window.Texts.T("Home", _window.EditorLanguage));
-        var add = UiFactory.PrimaryButton(_window.Texts.T("AddText", _window.EditorLanguage));
+        _window.SetPropertyTitle(_window.GetAppSettings().T("AddText", _window.GetCurrentLanguage()));
+        var contentBox = CreateTextArea(_window.GetAppSettings().T("Home", _window.GetCurrentLanguage()));
+        var add = UiFactory.CreateButton(_window.GetAppSettings().T("AddText", _window.GetCurrentLanguage()));
         add.Click += (_, _) =>
         {
             // A failure while adding is shown as an error box instead of escaping the click
             // handler, so the panel stays usable.
             try { AddText(contentBox.Text); }
-            catch (Exception ex) { MessageBox.Show(ex.Message, _window.Texts.T("AddText", _window.EditorLanguage), MessageBoxButton.OK, MessageBoxImage.Error); }
+            catch (Exception ex) { MessageBox.Show(ex.Message, _window.GetAppSettings().T("AddText", _window.GetCurrentLanguage()), MessageBoxButton.OK, MessageBoxImage.Error); }
         };
-        _window.ToolPanel.Children.Add(UiFactory.SectionBox(_window.Texts.T("AddText", _window.EditorLanguage), UiFactory.Label(_window.Texts.T("TextContent", _window.EditorLanguage)), contentBox, add));
+        _window.ToolPanel.Children.Add(UiFactory.CreateSection(_window.GetAppSettings().T("AddText", _window.GetCurrentLanguage()), UiFactory.CreateCaption(_window.GetAppSettings().T("TextContent", _window.GetCurrentLanguage())), contentBox, add));
     }
 
     public void ShowEditPanel(FrameworkElement element)
@@ -43,32 +43,32 @@ public sealed class TextTool
         // current panel untouched.
         if (element.Tag is not LauncherElementData data || data.Type != LauncherElementType.Text || element is not Border border)
             return;
-        _window.DeactivateTextCurveGuide();
+        _window.HideSelectionOverlay();
         _window.ToolPanel.Children.Clear();
-        _window.SetPropertyTitle(_window.Texts.T("AddText", _window.EditorLanguage));
+        _window.SetPropertyTitle(_window.GetAppSettings().T("AddText", _window.GetCurrentLanguage()));
         var contentBox = CreateTextArea(data.Text ?? string.Empty);
         // Every keystroke records an undo state before the change and rerenders the text, so
         // typing can grow the border through the minimum-bounds check in Apply.
         contentBox.TextChanged += (_, _) =>
         {
-            _window.RememberStateForUndo();
+            _window.PushUndoState();
             data.Text = contentBox.Text;
             TextVisualHelper.Apply(border, data);
-            _window.RefreshContextToolbarForElement(border);
+            _window.BuildDetails(border);
         };
-        _window.ToolPanel.Children.Add(UiFactory.Label(_window.Texts.T("TextContent", _window.EditorLanguage)));
+        _window.ToolPanel.Children.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("TextContent", _window.GetCurrentLanguage())));
         _window.ToolPanel.Children.Add(contentBox);
         // The hint is fixed Vietnamese text and does not pass through the translation table like
         // the other labels.
-        _window.ToolPanel.Children.Add(UiFactory.Muted("Sửa trực tiếp trên canvas: Enter để xuống dòng, bôi đen từng phần để xoá. Ấn ra ngoài vùng thiết kế để kết thúc."));
-        AddLiveNumberBox("X", Canvas.GetLeft(element), value => _window.UpdateElementBoundsWithinArtboard(element, value, Canvas.GetTop(element), element.Width, element.Height));
-        AddLiveNumberBox("Y", Canvas.GetTop(element), value => _window.UpdateElementBoundsWithinArtboard(element, Canvas.GetLeft(element), value, element.Width, element.Height));
+        _window.ToolPanel.Children.Add(UiFactory.CreateDescription("Sửa trực tiếp trên canvas: Enter để xuống dòng, bôi đen từng phần để xoá. Ấn ra ngoài vùng thiết kế để kết thúc."));
+        AddLiveNumberBox("X", Canvas.GetLeft(element), value => _window.PlaceElement(element, value, Canvas.GetTop(element), element.Width, element.Height));
+        AddLiveNumberBox("Y", Canvas.GetTop(element), value => _window.PlaceElement(element, Canvas.GetLeft(element), value, element.Width, element.Height));
         // Width and height are floored at 10 before the artboard bounds update, so typing 0 or a
         // negative number still leaves a 10-pixel box.
-        AddLiveNumberBox(_window.Texts.T("Width", _window.EditorLanguage), element.Width, value => _window.UpdateElementBoundsWithinArtboard(element, Canvas.GetLeft(element), Canvas.GetTop(element), Math.Max(10, value), element.Height));
-        AddLiveNumberBox(_window.Texts.T("Height", _window.EditorLanguage), element.Height, value => _window.UpdateElementBoundsWithinArtboard(element, Canvas.GetLeft(element), Canvas.GetTop(element), element.Width, Math.Max(10, value)));
+        AddLiveNumberBox(_window.GetAppSettings().T("Width", _window.GetCurrentLanguage()), element.Width, value => _window.PlaceElement(element, Canvas.GetLeft(element), Canvas.GetTop(element), Math.Max(10, value), element.Height));
+        AddLiveNumberBox(_window.GetAppSettings().T("Height", _window.GetCurrentLanguage()), element.Height, value => _window.PlaceElement(element, Canvas.GetLeft(element), Canvas.GetTop(element), element.Width, Math.Max(10, value)));
         // Runs last because it moves every child added above into one section box.
-        WrapCurrentToolPanel(_window.Texts.T("AddText", _window.EditorLanguage));
+        WrapCurrentToolPanel(_window.GetAppSettings().T("AddText", _window.GetCurrentLanguage()));
     }
 
 
@@ -77,25 +77,25 @@ public sealed class TextTool
         if (element.Tag is not LauncherElementData data || data.Type != LauncherElementType.Text || element is not Border border)
             return;
         _window.ToolPanel.Children.Clear();
-        _window.SetPropertyTitle(_window.Texts.T("TextEffect", _window.EditorLanguage));
+        _window.SetPropertyTitle(_window.GetAppSettings().T("TextEffect", _window.GetCurrentLanguage()));
         // A missing or blank style opens the picker on None.
         var effectBox = CreateTextEffectBox(string.IsNullOrWhiteSpace(data.TextEffectStyle) ? "None" : data.TextEffectStyle);
         effectBox.SelectionChanged += (_, _) =>
         {
-            _window.RememberStateForUndo();
+            _window.PushUndoState();
             data.TextEffectStyle = ReadComboTag(effectBox, "None");
             TextVisualHelper.Apply(border, data);
         };
-        _window.ToolPanel.Children.Add(UiFactory.Label(_window.Texts.T("TextEffect", _window.EditorLanguage)));
+        _window.ToolPanel.Children.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("TextEffect", _window.GetCurrentLanguage())));
         _window.ToolPanel.Children.Add(effectBox);
         // A missing effect colour is shown as the same default cyan that new text starts with.
-        _window.ToolPanel.Children.Add(UiFactory.ColorPicker(_window.Texts.T("TextEffectColor", _window.EditorLanguage), data.TextEffectColor ?? "#00D9FF", value =>
+        _window.ToolPanel.Children.Add(UiFactory.CreateColorPickerRow(_window.GetAppSettings().T("TextEffectColor", _window.GetCurrentLanguage()), data.TextEffectColor ?? "#00D9FF", value =>
         {
-            _window.RememberStateForUndo();
+            _window.PushUndoState();
             data.TextEffectColor = value;
             TextVisualHelper.Apply(border, data);
         }));
-        WrapCurrentToolPanel(_window.Texts.T("TextEffect", _window.EditorLanguage));
+        WrapCurrentToolPanel(_window.GetAppSettings().T("TextEffect", _window.GetCurrentLanguage()));
     }
     /// <summary>
     /// Adds a 360x56 text element at the default placement. Blank content falls back to the
@@ -106,12 +106,12 @@ public sealed class TextTool
         // The artboard must exist and the undo state must be recorded before the new layer is
         // added, so one undo removes the whole insert.
         _window.EnsureLauncherArtboard();
-        _window.RememberStateForUndo();
-        var point = _window.GetDefaultPlacement(360, 56);
+        _window.PushUndoState();
+        var point = _window.CenterPosition(360, 56);
         var data = new LauncherElementData
         {
             Type = LauncherElementType.Text,
-            Text = string.IsNullOrWhiteSpace(content) ? _window.Texts.T("Home", _window.EditorLanguage) : content,
+            Text = string.IsNullOrWhiteSpace(content) ? _window.GetAppSettings().T("Home", _window.GetCurrentLanguage()) : content,
             Foreground = "#FFFFFF",
             FontFamily = "Arial",
             FontStyleKey = "Regular",
@@ -128,13 +128,13 @@ public sealed class TextTool
         };
         // The Tag clone is replaced straight away by Apply, which stores its own clone and may
         // first widen data to fit the text.
-        var border = new Border { Background = Brushes.Transparent, Tag = data.Clone() };
+        var border = new Border { Background = Brushes.Transparent, Tag = data.CloneElementData() };
         TextVisualHelper.Apply(border, data);
         // Uses data.Width and data.Height after Apply because Apply may have grown them past
         // 360x56.
-        _window.SetCommonProperties(border, point.X, point.Y, data.Width, data.Height);
-        _window.AttachElementBehavior(border);
-        _window.AddEditorLayer(border);
+        _window.PlaceNewElement(border, point.X, point.Y, data.Width, data.Height);
+        _window.AttachElementHandlers(border);
+        _window.AddDesignElement(border);
         _window.SelectElement(border);
         // Leaves the new element selected with its edit panel open.
         ShowEditPanel(border);
@@ -171,20 +171,20 @@ public sealed class TextTool
     /// </summary>
     private void AddLiveNumberBox(string label, double value, Action<double> changed)
     {
-        _window.ToolPanel.Children.Add(UiFactory.Label(label));
-        var box = UiFactory.NumberBox(value);
+        _window.ToolPanel.Children.Add(UiFactory.CreateCaption(label));
+        var box = UiFactory.CreateNumberBox(value);
         box.TextChanged += (_, _) =>
         {
             if (double.TryParse(box.Text, out var number))
             {
-                _window.RememberStateForUndo();
+                _window.PushUndoState();
                 changed(number);
                 // After the callback, the selected element's bounds are passed again through the
                 // artboard check, and the handles and property boxes are refreshed to match.
                 if (_window.SelectedElement is not null)
-                    _window.UpdateElementBoundsWithinArtboard(_window.SelectedElement, Canvas.GetLeft(_window.SelectedElement), Canvas.GetTop(_window.SelectedElement), _window.SelectedElement.Width, _window.SelectedElement.Height);
-                _window.UpdatePropertyBoxes();
-                _window.PositionResizeHandles();
+                    _window.PlaceElement(_window.SelectedElement, Canvas.GetLeft(_window.SelectedElement), Canvas.GetTop(_window.SelectedElement), _window.SelectedElement.Width, _window.SelectedElement.Height);
+                _window.UpdateSizeFields();
+                _window.RenderSelectionBoundingBox();
             }
         };
         _window.ToolPanel.Children.Add(box);
@@ -193,14 +193,14 @@ public sealed class TextTool
 
     private ComboBox CreateTextEffectBox(string selected)
     {
-        var box = UiFactory.CompactComboBox(240);
-        AddTextEffectOption(box, "None", _window.Texts.T("TextEffectNone", _window.EditorLanguage));
-        AddTextEffectOption(box, "Outline", _window.Texts.T("TextEffectOutline", _window.EditorLanguage));
-        AddTextEffectOption(box, "Neon", _window.Texts.T("TextEffectNeon", _window.EditorLanguage));
-        AddTextEffectOption(box, "Shadow", _window.Texts.T("TextEffectShadow", _window.EditorLanguage));
-        AddTextEffectOption(box, "ThreeD", _window.Texts.T("TextEffectThreeD", _window.EditorLanguage));
-        AddTextEffectOption(box, "Glitch", _window.Texts.T("TextEffectGlitch", _window.EditorLanguage));
-        AddTextEffectOption(box, "Bubble", _window.Texts.T("TextEffectBubble", _window.EditorLanguage));
+        var box = UiFactory.CreateComboBox(240);
+        AddTextEffectOption(box, "None", _window.GetAppSettings().T("TextEffectNone", _window.GetCurrentLanguage()));
+        AddTextEffectOption(box, "Outline", _window.GetAppSettings().T("TextEffectOutline", _window.GetCurrentLanguage()));
+        AddTextEffectOption(box, "Neon", _window.GetAppSettings().T("TextEffectNeon", _window.GetCurrentLanguage()));
+        AddTextEffectOption(box, "Shadow", _window.GetAppSettings().T("TextEffectShadow", _window.GetCurrentLanguage()));
+        AddTextEffectOption(box, "ThreeD", _window.GetAppSettings().T("TextEffectThreeD", _window.GetCurrentLanguage()));
+        AddTextEffectOption(box, "Glitch", _window.GetAppSettings().T("TextEffectGlitch", _window.GetCurrentLanguage()));
+        AddTextEffectOption(box, "Bubble", _window.GetAppSettings().T("TextEffectBubble", _window.GetCurrentLanguage()));
         SelectComboTag(box, selected);
         return box;
     }
@@ -211,7 +211,7 @@ public sealed class TextTool
         // section box while it is still in the panel.
         var children = _window.ToolPanel.Children.Cast<UIElement>().ToArray();
         _window.ToolPanel.Children.Clear();
-        _window.ToolPanel.Children.Add(UiFactory.SectionBox(title, children));
+        _window.ToolPanel.Children.Add(UiFactory.CreateSection(title, children));
     }
 
     private static void AddTextEffectOption(ComboBox box, string key, string text)

@@ -1,3 +1,4 @@
+global using BlurEffectApplier = LauncherEditor.TextVisualHelper;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -18,7 +19,7 @@ public static class TextVisualHelper
         EnsureMinimumTextBounds(border, data);
         // The Tag holds a clone, so later changes to data reach the element only through another
         // Apply.
-        border.Tag = data.Clone();
+        border.Tag = data.CloneElementData();
         border.Background = Brushes.Transparent;
         if (TextMotionVisualFactory.ShouldUse(data))
         {

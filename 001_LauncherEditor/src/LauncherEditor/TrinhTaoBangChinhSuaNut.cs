@@ -63,12 +63,12 @@ internal sealed class TrinhTaoBangChinhSuaNut
             data.FontSize = Math.Max(8, value);
             DongBoNut.ApDungDuLieu(element, data);
         }, _dangXayDungPanel);
-        var textColorField = UiFactory.Field(_window.Texts.T("TextColor", _window.EditorLanguage), UiFactory.ColorPicker(_window.Texts.T("TextColor", _window.EditorLanguage), data.Foreground ?? "#FFFFFF", value =>
+        var textColorField = UiFactory.CreateLabeledRow(_window.GetAppSettings().T("TextColor", _window.GetCurrentLanguage()), UiFactory.CreateColorPickerRow(_window.GetAppSettings().T("TextColor", _window.GetCurrentLanguage()), data.Foreground ?? "#FFFFFF", value =>
         {
             data.Foreground = value;
             DongBoNut.ApDungDuLieu(element, data);
         }), 240);
-        var backgroundField = UiFactory.Field(_window.Texts.T("ButtonBackgroundColor", _window.EditorLanguage), UiFactory.ColorPicker(_window.Texts.T("ButtonBackgroundColor", _window.EditorLanguage), data.Background ?? "#0E8BD8", value =>
+        var backgroundField = UiFactory.CreateLabeledRow(_window.GetAppSettings().T("ButtonBackgroundColor", _window.GetCurrentLanguage()), UiFactory.CreateColorPickerRow(_window.GetAppSettings().T("ButtonBackgroundColor", _window.GetCurrentLanguage()), data.Background ?? "#0E8BD8", value =>
         {
             data.Background = value;
             DongBoNut.ApDungDuLieu(element, data);
@@ -79,7 +79,7 @@ internal sealed class TrinhTaoBangChinhSuaNut
             data.CornerRadius = Math.Max(0, value);
             DongBoNut.ApDungDuLieu(element, data);
         }, _dangXayDungPanel);
-        var alignBox = _congCu.TaoHopLuaChon(new[] { ("Left", _window.Texts.T("ButtonAlignLeft", _window.EditorLanguage)), ("Center", _window.Texts.T("ButtonAlignCenter", _window.EditorLanguage)), ("Right", _window.Texts.T("ButtonAlignRight", _window.EditorLanguage)) }, data.TextAlignment ?? "Center");
+        var alignBox = _congCu.TaoHopLuaChon(new[] { ("Left", _window.GetAppSettings().T("ButtonAlignLeft", _window.GetCurrentLanguage())), ("Center", _window.GetAppSettings().T("ButtonAlignCenter", _window.GetCurrentLanguage())), ("Right", _window.GetAppSettings().T("ButtonAlignRight", _window.GetCurrentLanguage())) }, data.TextAlignment ?? "Center");
         
         alignBox.SelectionChanged += (_, _) =>
         {
@@ -197,7 +197,7 @@ internal sealed class TrinhTaoBangChinhSuaNut
         // The server selection is keyed by the index as a string, with negatives shown as "0". A
         // selected value that does not parse as an int is ignored and leaves ButtonServerIndex
         // unchanged.
-        var serverBox = _congCu.TaoHopLuaChon(_window.LayLuaChonMayChuCapNhat(), Math.Max(0, data.ButtonServerIndex).ToString());
+        var serverBox = _congCu.TaoHopLuaChon(_window.GetUpdateServerOptions(), Math.Max(0, data.ButtonServerIndex).ToString());
         
         serverBox.SelectionChanged += (_, _) =>
         {
@@ -230,17 +230,17 @@ internal sealed class TrinhTaoBangChinhSuaNut
             data.UpdateVisibilityMode = _congCu.LuaChonDuocChon(visibilityBox);
             DongBoNut.ApDungDuLieu(element, data);
         };
-        var requireUpdateCheck = TaoCheckBox(_window.Texts.T("ButtonRequireUpdateBeforeAction", _window.EditorLanguage), data.RequireUpdateBeforeAction, value =>
+        var requireUpdateCheck = TaoCheckBox(_window.GetAppSettings().T("ButtonRequireUpdateBeforeAction", _window.GetCurrentLanguage()), data.RequireUpdateBeforeAction, value =>
         {
             data.RequireUpdateBeforeAction = value;
             DongBoNut.ApDungDuLieu(element, data);
         });
-        var updateLauncherAutoCheck = TaoCheckBox(_window.Texts.T("ButtonUpdateLauncherAuto", _window.EditorLanguage), data.UpdateLauncherAutomatically, value =>
+        var updateLauncherAutoCheck = TaoCheckBox(_window.GetAppSettings().T("ButtonUpdateLauncherAuto", _window.GetCurrentLanguage()), data.UpdateLauncherAutomatically, value =>
         {
             data.UpdateLauncherAutomatically = value;
             DongBoNut.ApDungDuLieu(element, data);
         });
-        var updateLauncherWithButtonCheck = TaoCheckBox(_window.Texts.T("ButtonUpdateLauncherWithButton", _window.EditorLanguage), data.UpdateLauncherWithButton, value =>
+        var updateLauncherWithButtonCheck = TaoCheckBox(_window.GetAppSettings().T("ButtonUpdateLauncherWithButton", _window.GetCurrentLanguage()), data.UpdateLauncherWithButton, value =>
         {
             data.UpdateLauncherWithButton = value;
             DongBoNut.ApDungDuLieu(element, data);
@@ -249,7 +249,7 @@ internal sealed class TrinhTaoBangChinhSuaNut
         // handler, so it never changes data.
         var updateGameWithButtonCheck = new CheckBox
         {
-            Content = _window.Texts.T("ButtonUpdateGameWithButton", _window.EditorLanguage),
+            Content = _window.GetAppSettings().T("ButtonUpdateGameWithButton", _window.GetCurrentLanguage()),
             Foreground = Brushes.White,
             IsChecked = true,
             IsEnabled = false,
@@ -257,12 +257,12 @@ internal sealed class TrinhTaoBangChinhSuaNut
         };
         // When SelectOptions is null, the localized placeholder text is shown as the initial
         // value. data is not changed until the user edits the box.
-        var selectOptionsBox = _congCu.TaoOTextSong(data.SelectOptions ?? _window.Texts.T("ButtonSelectPlaceholder", _window.EditorLanguage), value =>
+        var selectOptionsBox = _congCu.TaoOTextSong(data.SelectOptions ?? _window.GetAppSettings().T("ButtonSelectPlaceholder", _window.GetCurrentLanguage()), value =>
         {
             data.SelectOptions = value;
             DongBoNut.ApDungDuLieu(element, data);
         }, _dangXayDungPanel);
-        var checkedStateCheck = TaoCheckBox(_window.Texts.T("ButtonChecked", _window.EditorLanguage), data.IsChecked, value =>
+        var checkedStateCheck = TaoCheckBox(_window.GetAppSettings().T("ButtonChecked", _window.GetCurrentLanguage()), data.IsChecked, value =>
         {
             data.IsChecked = value;
             DongBoNut.ApDungDuLieu(element, data);
@@ -277,7 +277,7 @@ internal sealed class TrinhTaoBangChinhSuaNut
             data.GroupState = value;
             DongBoNut.ApDungDuLieu(element, data);
         }, _dangXayDungPanel);
-        var defaultStateCheck = TaoCheckBox(_window.Texts.T("ButtonDefaultState", _window.EditorLanguage), data.IsDefaultGroupState, value =>
+        var defaultStateCheck = TaoCheckBox(_window.GetAppSettings().T("ButtonDefaultState", _window.GetCurrentLanguage()), data.IsDefaultGroupState, value =>
         {
             data.IsDefaultGroupState = value;
             DongBoNut.ApDungDuLieu(element, data);
@@ -287,22 +287,22 @@ internal sealed class TrinhTaoBangChinhSuaNut
         // current values of the other three bounds.
         var xBox = _congCu.TaoOSoSong(Canvas.GetLeft(element), value =>
         {
-            _window.UpdateElementBoundsWithinArtboard(element, value, Canvas.GetTop(element), element.Width, element.Height);
+            _window.PlaceElement(element, value, Canvas.GetTop(element), element.Width, element.Height);
         }, _dangXayDungPanel);
         var yBox = _congCu.TaoOSoSong(Canvas.GetTop(element), value =>
         {
-            _window.UpdateElementBoundsWithinArtboard(element, Canvas.GetLeft(element), value, element.Width, element.Height);
+            _window.PlaceElement(element, Canvas.GetLeft(element), value, element.Width, element.Height);
         }, _dangXayDungPanel);
         var widthBox = _congCu.TaoOSoSong(element.Width, value =>
         {
             // Width and height are clamped to at least 10. After the window applies the bounds,
             // the stored size is refreshed from the element.
-            _window.UpdateElementBoundsWithinArtboard(element, Canvas.GetLeft(element), Canvas.GetTop(element), Math.Max(10, value), element.Height);
+            _window.PlaceElement(element, Canvas.GetLeft(element), Canvas.GetTop(element), Math.Max(10, value), element.Height);
             DongBoNut.CapNhatKichThuocTag(element, data);
         }, _dangXayDungPanel);
         var heightBox = _congCu.TaoOSoSong(element.Height, value =>
         {
-            _window.UpdateElementBoundsWithinArtboard(element, Canvas.GetLeft(element), Canvas.GetTop(element), element.Width, Math.Max(10, value));
+            _window.PlaceElement(element, Canvas.GetLeft(element), Canvas.GetTop(element), element.Width, Math.Max(10, value));
             DongBoNut.CapNhatKichThuocTag(element, data);
         }, _dangXayDungPanel);
 
@@ -394,26 +394,26 @@ internal sealed class TrinhTaoBangChinhSuaNut
     {
         if (data.Type == LauncherElementType.Input || string.Equals(data.ButtonKind, "Input", StringComparison.OrdinalIgnoreCase))
         {
-            return [("Input", _window.Texts.T("ButtonTypeInput", _window.EditorLanguage))];
+            return [("Input", _window.GetAppSettings().T("ButtonTypeInput", _window.GetCurrentLanguage()))];
         }
 
         if (CauHinhNutChung.ChiChoNutBam(_boXuLyVaiTro.ChuanHoaVaiTro(data.ButtonRole, data.ButtonAction), data.ButtonAction))
         {
             return
             [
-                ("Standard", _window.Texts.T("ButtonTypeStandard", _window.EditorLanguage)),
-                ("Image", _window.Texts.T("ButtonTypeImage", _window.EditorLanguage))
+                ("Standard", _window.GetAppSettings().T("ButtonTypeStandard", _window.GetCurrentLanguage())),
+                ("Image", _window.GetAppSettings().T("ButtonTypeImage", _window.GetCurrentLanguage()))
             ];
         }
 
         return
         [
-            ("Standard", _window.Texts.T("ButtonTypeStandard", _window.EditorLanguage)),
-            ("Image", _window.Texts.T("ButtonTypeImage", _window.EditorLanguage)),
-            ("Checkbox", _window.Texts.T("ButtonTypeCheckbox", _window.EditorLanguage)),
-            ("Select", _window.Texts.T("ButtonTypeSelect", _window.EditorLanguage)),
-            ("Input", _window.Texts.T("ButtonTypeInput", _window.EditorLanguage)),
-            ("Group", _window.Texts.T("ButtonTypeGroup", _window.EditorLanguage))
+            ("Standard", _window.GetAppSettings().T("ButtonTypeStandard", _window.GetCurrentLanguage())),
+            ("Image", _window.GetAppSettings().T("ButtonTypeImage", _window.GetCurrentLanguage())),
+            ("Checkbox", _window.GetAppSettings().T("ButtonTypeCheckbox", _window.GetCurrentLanguage())),
+            ("Select", _window.GetAppSettings().T("ButtonTypeSelect", _window.GetCurrentLanguage())),
+            ("Input", _window.GetAppSettings().T("ButtonTypeInput", _window.GetCurrentLanguage())),
+            ("Group", _window.GetAppSettings().T("ButtonTypeGroup", _window.GetCurrentLanguage()))
         ];
     }
 
@@ -447,8 +447,8 @@ internal sealed class TrinhTaoBangChinhSuaNut
     {
         return role switch
         {
-            "SelectServer" => _window.Texts.T("Server", _window.EditorLanguage),
-            _ => _window.Texts.T($"ButtonRole{role}", _window.EditorLanguage)
+            "SelectServer" => _window.GetAppSettings().T("Server", _window.GetCurrentLanguage()),
+            _ => _window.GetAppSettings().T($"ButtonRole{role}", _window.GetCurrentLanguage())
         };
     }
 
@@ -476,11 +476,11 @@ internal sealed class TrinhTaoBangChinhSuaNut
     {
         return
         [
-            ("None", _window.Texts.T("ButtonEffectNone", _window.EditorLanguage)),
-            ("Blink", _window.Texts.T("ButtonIdleBlink", _window.EditorLanguage)),
-            ("Pulse", _window.Texts.T("ButtonIdlePulse", _window.EditorLanguage)),
-            ("BreathGlow", _window.Texts.T("ButtonIdleBreathGlow", _window.EditorLanguage)),
-            ("Float", _window.Texts.T("ButtonIdleFloat", _window.EditorLanguage))
+            ("None", _window.GetAppSettings().T("ButtonEffectNone", _window.GetCurrentLanguage())),
+            ("Blink", _window.GetAppSettings().T("ButtonIdleBlink", _window.GetCurrentLanguage())),
+            ("Pulse", _window.GetAppSettings().T("ButtonIdlePulse", _window.GetCurrentLanguage())),
+            ("BreathGlow", _window.GetAppSettings().T("ButtonIdleBreathGlow", _window.GetCurrentLanguage())),
+            ("Float", _window.GetAppSettings().T("ButtonIdleFloat", _window.GetCurrentLanguage()))
         ];
     }
 
@@ -488,10 +488,10 @@ internal sealed class TrinhTaoBangChinhSuaNut
     {
         return
         [
-            ("None", _window.Texts.T("ButtonEffectNone", _window.EditorLanguage)),
-            ("Glow", _window.Texts.T("ButtonHoverCategoryGlow", _window.EditorLanguage)),
-            ("Move", _window.Texts.T("ButtonHoverCategoryMove", _window.EditorLanguage)),
-            ("Image", _window.Texts.T("ButtonHoverCategoryImage", _window.EditorLanguage))
+            ("None", _window.GetAppSettings().T("ButtonEffectNone", _window.GetCurrentLanguage())),
+            ("Glow", _window.GetAppSettings().T("ButtonHoverCategoryGlow", _window.GetCurrentLanguage())),
+            ("Move", _window.GetAppSettings().T("ButtonHoverCategoryMove", _window.GetCurrentLanguage())),
+            ("Image", _window.GetAppSettings().T("ButtonHoverCategoryImage", _window.GetCurrentLanguage()))
         ];
     }
 
@@ -501,23 +501,23 @@ internal sealed class TrinhTaoBangChinhSuaNut
         {
             "Glow" =>
             [
-                ("Glow", _window.Texts.T("ButtonEffectGlow", _window.EditorLanguage)),
-                ("GlowStrong", _window.Texts.T("ButtonEffectGlowStrong", _window.EditorLanguage)),
-                ("GlowPulse", _window.Texts.T("ButtonEffectGlowPulse", _window.EditorLanguage))
+                ("Glow", _window.GetAppSettings().T("ButtonEffectGlow", _window.GetCurrentLanguage())),
+                ("GlowStrong", _window.GetAppSettings().T("ButtonEffectGlowStrong", _window.GetCurrentLanguage())),
+                ("GlowPulse", _window.GetAppSettings().T("ButtonEffectGlowPulse", _window.GetCurrentLanguage()))
             ],
             "Move" =>
             [
-                ("Scale", _window.Texts.T("ButtonEffectScale", _window.EditorLanguage)),
-                ("Lift", _window.Texts.T("ButtonEffectLift", _window.EditorLanguage)),
-                ("SlideRight", _window.Texts.T("ButtonEffectSlideRight", _window.EditorLanguage))
+                ("Scale", _window.GetAppSettings().T("ButtonEffectScale", _window.GetCurrentLanguage())),
+                ("Lift", _window.GetAppSettings().T("ButtonEffectLift", _window.GetCurrentLanguage())),
+                ("SlideRight", _window.GetAppSettings().T("ButtonEffectSlideRight", _window.GetCurrentLanguage()))
             ],
             "Image" =>
             [
-                ("SwapImage", _window.Texts.T("ButtonEffectSwapHover", _window.EditorLanguage))
+                ("SwapImage", _window.GetAppSettings().T("ButtonEffectSwapHover", _window.GetCurrentLanguage()))
             ],
             _ =>
             [
-                ("None", _window.Texts.T("ButtonEffectNone", _window.EditorLanguage))
+                ("None", _window.GetAppSettings().T("ButtonEffectNone", _window.GetCurrentLanguage()))
             ]
         };
     }
@@ -526,12 +526,12 @@ internal sealed class TrinhTaoBangChinhSuaNut
     {
         return
         [
-            ("None", _window.Texts.T("ButtonEffectNone", _window.EditorLanguage)),
-            ("Press", _window.Texts.T("ButtonEffectPress", _window.EditorLanguage)),
-            ("Flash", _window.Texts.T("ButtonEffectFlash", _window.EditorLanguage)),
-            ("Pulse", _window.Texts.T("ButtonClickPulse", _window.EditorLanguage)),
-            ("Bounce", _window.Texts.T("ButtonClickBounce", _window.EditorLanguage)),
-            ("SwapImage", _window.Texts.T("ButtonEffectSwapClick", _window.EditorLanguage))
+            ("None", _window.GetAppSettings().T("ButtonEffectNone", _window.GetCurrentLanguage())),
+            ("Press", _window.GetAppSettings().T("ButtonEffectPress", _window.GetCurrentLanguage())),
+            ("Flash", _window.GetAppSettings().T("ButtonEffectFlash", _window.GetCurrentLanguage())),
+            ("Pulse", _window.GetAppSettings().T("ButtonClickPulse", _window.GetCurrentLanguage())),
+            ("Bounce", _window.GetAppSettings().T("ButtonClickBounce", _window.GetCurrentLanguage())),
+            ("SwapImage", _window.GetAppSettings().T("ButtonEffectSwapClick", _window.GetCurrentLanguage()))
         ];
     }
 

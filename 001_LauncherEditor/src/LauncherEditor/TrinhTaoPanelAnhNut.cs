@@ -29,7 +29,7 @@ namespace LauncherEditor
         {
             var useImageCheck = new CheckBox
             {
-                Content = _window.Texts.T("ButtonUseImage", _window.EditorLanguage),
+                Content = _window.GetAppSettings().T("ButtonUseImage", _window.GetCurrentLanguage()),
                 Foreground = Brushes.White,
                 IsChecked = data.UseImageBackground,
                 Margin = new Thickness(0, 4, 0, 8)
@@ -53,11 +53,11 @@ namespace LauncherEditor
                 fields.Add(useImageCheck);
             }
 
-            fields.Add(TaoEditorDuongDan(element, data, _window.Texts.T("ButtonImageNormal", _window.EditorLanguage), () => data.ImagePath, value => data.ImagePath = value));
-            fields.Add(TaoEditorDuongDan(element, data, _window.Texts.T("ButtonImageHover", _window.EditorLanguage), () => data.HoverImagePath, value => data.HoverImagePath = value));
-            fields.Add(TaoEditorDuongDan(element, data, _window.Texts.T("ButtonImageClick", _window.EditorLanguage), () => data.PressedImagePath, value => data.PressedImagePath = value));
+            fields.Add(TaoEditorDuongDan(element, data, _window.GetAppSettings().T("ButtonImageNormal", _window.GetCurrentLanguage()), () => data.ImagePath, value => data.ImagePath = value));
+            fields.Add(TaoEditorDuongDan(element, data, _window.GetAppSettings().T("ButtonImageHover", _window.GetCurrentLanguage()), () => data.HoverImagePath, value => data.HoverImagePath = value));
+            fields.Add(TaoEditorDuongDan(element, data, _window.GetAppSettings().T("ButtonImageClick", _window.GetCurrentLanguage()), () => data.PressedImagePath, value => data.PressedImagePath = value));
 
-            return UiFactory.SectionBox(_window.Texts.T("ButtonStateSection", _window.EditorLanguage), fields.ToArray());
+            return UiFactory.CreateSection(_window.GetAppSettings().T("ButtonStateSection", _window.GetCurrentLanguage()), fields.ToArray());
         }
 
         /// <summary>
@@ -78,7 +78,7 @@ namespace LauncherEditor
                 setter(value);
                 DongBoNut.ApDungDuLieu(element, data);
             }, _dangXayDungPanel);
-            var browse = UiFactory.PrimaryButton(_window.Texts.T("Browse", _window.EditorLanguage));
+            var browse = UiFactory.CreateButton(_window.GetAppSettings().T("Browse", _window.GetCurrentLanguage()));
             browse.Click += (_, _) =>
             {
                 var path = ImageFilePicker.PickImage();
@@ -98,7 +98,7 @@ namespace LauncherEditor
                 // The normal image is recognised by comparing the translated label text. If
                 // another state's label translated to the same string, that editor would resize
                 // the button too.
-                if (label == _window.Texts.T("ButtonImageNormal", _window.EditorLanguage))
+                if (label == _window.GetAppSettings().T("ButtonImageNormal", _window.GetCurrentLanguage()))
                 {
                     try
                     {
@@ -122,8 +122,8 @@ namespace LauncherEditor
                 DongBoNut.ApDungDuLieu(element, data);
             };
             var panel = new StackPanel();
-            panel.Children.Add(UiFactory.Label(label));
-            panel.Children.Add(UiFactory.InputWithButton(textBox, browse, 240, 68));
+            panel.Children.Add(UiFactory.CreateCaption(label));
+            panel.Children.Add(UiFactory.CreateTextWithButtonRow(textBox, browse, 240, 68));
             return panel;
         }
     }

@@ -24,7 +24,7 @@ namespace LauncherEditor
         {
             // Only direct children of the canvas whose Tag holds LauncherElementData of a button
             // type are listed, in canvas child order.
-            var buttons = _window.EditorCanvas.Children.OfType<FrameworkElement>()
+            var buttons = _window.GetDesignCanvas().Children.OfType<FrameworkElement>()
                 .Where(child => child.Tag is LauncherElementData data &&
                     (data.Type == LauncherElementType.Button || data.Type == LauncherElementType.ButtonGroup))
                 .ToList();
@@ -33,8 +33,8 @@ namespace LauncherEditor
             // wrap panel.
             if (buttons.Count == 0)
             {
-                return UiFactory.SectionBox(_window.Texts.T("ButtonListSection", _window.EditorLanguage),
-                    UiFactory.Muted(_window.Texts.T("ButtonListEmpty", _window.EditorLanguage)));
+                return UiFactory.CreateSection(_window.GetAppSettings().T("ButtonListSection", _window.GetCurrentLanguage()),
+                    UiFactory.CreateDescription(_window.GetAppSettings().T("ButtonListEmpty", _window.GetCurrentLanguage())));
             }
 
             // A vertical WrapPanel that is 240 wide, the same as each row, so the cards stack one
@@ -94,14 +94,14 @@ namespace LauncherEditor
                 };
                 meta.Children.Add(new TextBlock
                 {
-                    Text = string.IsNullOrWhiteSpace(data.Text) ? _window.Texts.T("ButtonRole", _window.EditorLanguage) : data.Text,
+                    Text = string.IsNullOrWhiteSpace(data.Text) ? _window.GetAppSettings().T("ButtonRole", _window.GetCurrentLanguage()) : data.Text,
                     Foreground = Brushes.White,
                     FontWeight = FontWeights.SemiBold,
                     TextTrimming = TextTrimming.CharacterEllipsis
                 });
                 meta.Children.Add(new TextBlock
                 {
-                    Text = _window.Texts.T("ButtonRole" + _boXuLyVaiTro.ChuanHoaVaiTro(data.ButtonRole, data.ButtonAction), _window.EditorLanguage),
+                    Text = _window.GetAppSettings().T("ButtonRole" + _boXuLyVaiTro.ChuanHoaVaiTro(data.ButtonRole, data.ButtonAction), _window.GetCurrentLanguage()),
                     Foreground = new SolidColorBrush(Color.FromRgb(175, 175, 175)),
                     FontSize = 11,
                     TextTrimming = TextTrimming.CharacterEllipsis
@@ -118,7 +118,7 @@ namespace LauncherEditor
                 panel.Children.Add(row);
             }
 
-            return UiFactory.SectionBox(_window.Texts.T("ButtonListSection", _window.EditorLanguage), panel);
+            return UiFactory.CreateSection(_window.GetAppSettings().T("ButtonListSection", _window.GetCurrentLanguage()), panel);
         }
     }
 }

@@ -42,12 +42,12 @@ namespace LauncherEditor
             // list order is the order on screen.
             var fields = new List<UIElement>
             {
-                UiFactory.Label(_window.Texts.T("ButtonDisplayMode", _window.EditorLanguage)), displayModeBox,
-                UiFactory.Label(_window.Texts.T("ButtonContent", _window.EditorLanguage)), contentBox,
-                UiFactory.Label(_window.Texts.T("ButtonFont", _window.EditorLanguage)), fontComboBox,
-                UiFactory.Label(_window.Texts.T("FontSize", _window.EditorLanguage)), fontSizeBox,
+                UiFactory.CreateCaption(_window.GetAppSettings().T("ButtonDisplayMode", _window.GetCurrentLanguage())), displayModeBox,
+                UiFactory.CreateCaption(_window.GetAppSettings().T("ButtonContent", _window.GetCurrentLanguage())), contentBox,
+                UiFactory.CreateCaption(_window.GetAppSettings().T("ButtonFont", _window.GetCurrentLanguage())), fontComboBox,
+                UiFactory.CreateCaption(_window.GetAppSettings().T("FontSize", _window.GetCurrentLanguage())), fontSizeBox,
                 textColorField,
-                UiFactory.Label(_window.Texts.T("ButtonAlignment", _window.EditorLanguage)), alignBox
+                UiFactory.CreateCaption(_window.GetAppSettings().T("ButtonAlignment", _window.GetCurrentLanguage())), alignBox
             };
 
             // Only these kinds get background, corner radius and hover and click effects.
@@ -55,11 +55,11 @@ namespace LauncherEditor
             if (buttonKind is "Standard" or "Image" or "Group")
             {
                 fields.Add(backgroundField);
-                fields.Add(UiFactory.Label(_window.Texts.T("ButtonCornerRadius", _window.EditorLanguage)));
+                fields.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("ButtonCornerRadius", _window.GetCurrentLanguage())));
                 fields.Add(cornerBox);
-                fields.Add(UiFactory.Label(_window.Texts.T("ButtonHoverEffect", _window.EditorLanguage)));
+                fields.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("ButtonHoverEffect", _window.GetCurrentLanguage())));
                 fields.Add(hoverBox);
-                fields.Add(UiFactory.Label(_window.Texts.T("ButtonClickEffect", _window.EditorLanguage)));
+                fields.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("ButtonClickEffect", _window.GetCurrentLanguage())));
                 fields.Add(clickBox);
             }
 
@@ -77,7 +77,7 @@ namespace LauncherEditor
 
             if (buttonKind == "Select")
             {
-                fields.Add(UiFactory.Label(_window.Texts.T("ButtonSelectOptions", _window.EditorLanguage)));
+                fields.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("ButtonSelectOptions", _window.GetCurrentLanguage())));
                 fields.Add(selectOptionsBox);
             }
 
@@ -85,14 +85,14 @@ namespace LauncherEditor
             // default-state flag, added last.
             if (buttonKind == "Group")
             {
-                fields.Add(UiFactory.Label(_window.Texts.T("ButtonGroupName", _window.EditorLanguage)));
+                fields.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("ButtonGroupName", _window.GetCurrentLanguage())));
                 fields.Add(groupNameBox);
-                fields.Add(UiFactory.Label(_window.Texts.T("ButtonStateName", _window.EditorLanguage)));
+                fields.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("ButtonStateName", _window.GetCurrentLanguage())));
                 fields.Add(stateNameBox);
                 fields.Add(defaultStateCheck);
             }
 
-            return UiFactory.SectionBox(_window.Texts.T("ButtonDisplaySection", _window.EditorLanguage), fields.ToArray());
+            return UiFactory.CreateSection(_window.GetAppSettings().T("ButtonDisplaySection", _window.GetCurrentLanguage()), fields.ToArray());
         }
     }
 }

@@ -22,7 +22,7 @@ public partial class UpdateConfigDialog : Window
         // A null or empty profile list gives no rows. Otherwise each profile is normalized before
         // display, and the row is bound to that normalized copy.
         var profiles = Config.HostingFtpProfiles is { Count: > 0 }
-            ? Config.HostingFtpProfiles.Select(profile => profile.Normalize()).ToList() : new List<HostingFtpProfileConfig>();
+            ? Config.HostingFtpProfiles.Select(profile => profile.Clone()).ToList() : new List<HostingFtpProfileConfig>();
         for (var index = 0; index < profiles.Count; index++) ProfileList.Children.Add(BuildProfileRow(index, profiles[index]));
     }
     private FrameworkElement BuildProfileRow(int index, HostingFtpProfileConfig profile)
@@ -55,11 +55,11 @@ public partial class UpdateConfigDialog : Window
         // value. The box itself stays collapsed.
         controls.RootPath = CreateTextBox(controls.Profile.Ftp.WebRootPath == StringTable.DefaultWebRootPath() ? string.Empty : controls.Profile.Ftp.WebRootPath, PickByLanguage(StringTable.RootPathHint1(), StringTable.RootPathHint2(), StringTable.RootPathHint3()));
         controls.RootPath.Visibility = Visibility.Collapsed;
-        AddHostingCell(grid, CreateFieldHost(Translator.Shared().Translate(StringTable.HostingFtpHosting(), dev), controls.Name), 0);
-        AddHostingCell(grid, CreateFieldHost(Translator.Shared().Translate(StringTable.FtpHost(), dev), controls.Host), 1);
-        AddHostingCell(grid, CreateFieldHost(Translator.Shared().Translate(StringTable.PortLabel(), dev), controls.Port), 2);
-        AddHostingCell(grid, CreateFieldHost(Translator.Shared().Translate(StringTable.User(), dev), controls.User), 3);
-        AddHostingCell(grid, CreateFieldHost(Translator.Shared().Translate(StringTable.Password(), dev), controls.Password), 4);
+        AddHostingCell(grid, CreateFieldHost(Translator.Shared().Translate(StringTable.HostingFtpHosting(), language), controls.Name), 0);
+        AddHostingCell(grid, CreateFieldHost(Translator.Shared().Translate(StringTable.FtpHost(), language), controls.Host), 1);
+        AddHostingCell(grid, CreateFieldHost(Translator.Shared().Translate(StringTable.PortLabel(), language), controls.Port), 2);
+        AddHostingCell(grid, CreateFieldHost(Translator.Shared().Translate(StringTable.User(), language), controls.User), 3);
+        AddHostingCell(grid, CreateFieldHost(Translator.Shared().Translate(StringTable.Password(), language), controls.Password), 4);
         // This checkbox is never shown or wired to an event. It is only passed into the row
         // fields, always unchecked.
         var oldModeCheck = new CheckBox { IsChecked = false, Visibility = Visibility.Collapsed };
@@ -76,7 +76,7 @@ public partial class UpdateConfigDialog : Window
         AddHostingCell(grid, controls.PassiveButton, 5);
         var testButton = new Button
         {
-            Content = Translator.Shared().Translate(StringTable.Test(), dev),
+            Content = Translator.Shared().Translate(StringTable.Test(), language),
             MinWidth = 82,
             Height = 32,
             Margin = new Thickness(4, 17, 4, 0),
@@ -92,7 +92,7 @@ public partial class UpdateConfigDialog : Window
             Padding = new Thickness(0),
             Margin = new Thickness(4, 17, 0, 0),
             VerticalAlignment = VerticalAlignment.Top,
-            ToolTip = Translator.Shared().Translate(StringTable.DownloadMenu(), dev)
+            ToolTip = Translator.Shared().Translate(StringTable.DownloadMenu(), language)
         };
         AddHostingCell(grid, menuButton, 7);
         stack.Children.Add(grid);
@@ -200,7 +200,7 @@ public partial class UpdateConfigDialog : Window
         var packageGrid = CreatePackageGrid(config, controls.PackagePanel, statusNames);
         Grid.SetColumn(packageGrid, 1);
         grid.Children.Add(packageGrid);
-        var editNameButton = new Button { Content = CreateEditIcon(), Width = 34, Height = 32, MinWidth = 34, Padding = new Thickness(0), Margin = new Thickness(6, 0, 0, 0), Background = new SolidColorBrush(Color.FromRgb(43, 48, 57)), BorderBrush = new SolidColorBrush(Color.FromRgb(82, 96, 112)), ToolTip = Translator.Shared().Translate(StringTable.EditServerName(), dev) };
+        var editNameButton = new Button { Content = CreateEditIcon(), Width = 34, Height = 32, MinWidth = 34, Padding = new Thickness(0), Margin = new Thickness(6, 0, 0, 0), Background = new SolidColorBrush(Color.FromRgb(43, 48, 57)), BorderBrush = new SolidColorBrush(Color.FromRgb(82, 96, 112)), ToolTip = Translator.Shared().Translate(StringTable.EditServerName(), language) };
         editNameButton.Click += controls.HandleEditName;
         Grid.SetColumn(editNameButton, 2);
         grid.Children.Add(editNameButton);
@@ -282,6 +282,6 @@ public partial class UpdateConfigDialog : Window
         if (!string.IsNullOrWhiteSpace(customName)) return customName.Trim();
         // The fallback is the translated default name, the separator and a 1-based number. For
         // example, index 2 ends in "3".
-        return $"{Translator.Shared().Translate(StringTable.DefaultServerName(), dev)}{StringTable.ServerNameSeparator()}{index + 1}";
+        return $"{Translator.Shared().Translate(StringTable.DefaultServerName(), language)}{StringTable.ServerNameSeparator()}{index + 1}";
     }
 }

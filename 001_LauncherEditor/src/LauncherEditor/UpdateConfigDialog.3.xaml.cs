@@ -21,7 +21,7 @@ namespace LauncherEditor
             var dialog = new Window
             {
                 Owner = this,
-                Title = Translator.Shared().Translate(StringTable.qg(), dev),
+                Title = Translator.Shared().Translate(StringTable.qg(), language),
                 Width = 760,
                 Height = 460,
                 MinWidth = 680,
@@ -40,7 +40,7 @@ namespace LauncherEditor
             var headerPanel = new StackPanel { Margin = new Thickness(0, 0, 0, 12) };
             headerPanel.Children.Add(new TextBlock
             {
-                Text = Translator.Shared().Translate(StringTable.qg(), dev),
+                Text = Translator.Shared().Translate(StringTable.qg(), language),
                 FontSize = 16,
                 FontWeight = FontWeights.Bold,
                 Foreground = Brushes.White,
@@ -48,7 +48,7 @@ namespace LauncherEditor
             });
             headerPanel.Children.Add(new TextBlock
             {
-                Text = Translator.Shared().Translate(StringTable.qi(), dev),
+                Text = Translator.Shared().Translate(StringTable.qi(), language),
                 Foreground = new SolidColorBrush(Color.FromRgb(170, 179, 194)),
                 TextWrapping = TextWrapping.Wrap,
                 FontSize = 12
@@ -128,12 +128,7 @@ namespace LauncherEditor
         /// </summary>
         private List<UpdateVersionConfig> GetMergedVersionInfos()
         {
-            var list = updateVersionConfigs.Select(x => new UpdateVersionConfig
-            {
-                Name = x.Name,
-                FileListUrl = x.FileListUrl,
-                FilesFolder = x.FilesFolder
-            }).ToList();
+            var list = updateVersionConfigs.Select(x => x.Clone()).ToList();
             foreach (var item in GetVersionNames(null))
             {
                 // The case-insensitive match keeps "V1" and "v1" from becoming two rows, and the
@@ -245,13 +240,13 @@ namespace LauncherEditor
 
         private bool ConfirmWithCount(int count)
         {
-            var text = dev switch
+            var text = language switch
             {
                 EditorLanguage.English => StringTable.akW() + count + StringTable.akw(),
                 EditorLanguage.Chinese => StringTable.akX() + count + StringTable.akx(),
                 _ => StringTable.akY() + count + StringTable.aky()
             };
-            var title = dev switch
+            var title = language switch
             {
                 EditorLanguage.English => StringTable.akZ(),
                 EditorLanguage.Chinese => StringTable.akd(),
@@ -273,25 +268,9 @@ namespace LauncherEditor
             };
             // The FTP profiles are copied field by field, so the new config does not share profile
             // objects with the old one.
-            data.HostingFtpProfiles = Config.HostingFtpProfiles.Select(x => new HostingFtpProfileConfig
-            {
-                Name = x.Name,
-                Host = x.Host,
-                Port = x.Port,
-                Username = x.Username,
-                Password = x.Password,
-                FolderLin = x.FolderLin,
-                FolderWin = x.FolderWin,
-                RemoteUrl = x.RemoteUrl,
-                LocalDownloadUrl = x.LocalDownloadUrl
-            }).ToList();
+            data.HostingFtpProfiles = Config.HostingFtpProfiles.Select(x => x.Clone()).ToList();
             data.UpdateVersions = GetVersionNames(null);
-            data.UpdateVersionInfos = updateVersionConfigs.Select(x => new UpdateVersionConfig
-            {
-                Name = x.Name,
-                FileListUrl = x.FileListUrl,
-                FilesFolder = x.FilesFolder
-            }).ToList();
+            data.UpdateVersionInfos = updateVersionConfigs.Select(x => x.Clone()).ToList();
             data.LauncherExeUploadPath = launcherExeUploadPathBox.Text.Trim();
             data.MuExePath = muExePathBox.Text.Trim();
             data.UseLauncherHostingFtp = HasHostingFtpSelected();
@@ -371,7 +350,7 @@ namespace LauncherEditor
 
         private void OnBrowseLauncherClick(object sender, RoutedEventArgs e)
         {
-            var path = PickFilePath(Translator.Shared().Translate(StringTable.OL(), dev));
+            var path = PickFilePath(Translator.Shared().Translate(StringTable.OL(), language));
             if (string.IsNullOrWhiteSpace(path))
             {
                 return;
@@ -381,7 +360,7 @@ namespace LauncherEditor
 
         private void OnBrowseMuClick(object sender, RoutedEventArgs e)
         {
-            var path = PickFilePath(Translator.Shared().Translate(StringTable.ON(), dev));
+            var path = PickFilePath(Translator.Shared().Translate(StringTable.ON(), language));
             if (string.IsNullOrWhiteSpace(path))
             {
                 return;
@@ -394,7 +373,7 @@ namespace LauncherEditor
             var openFileDialog = new OpenFileDialog
             {
                 Title = title,
-                Filter = Translator.Shared().Translate(StringTable.ki(), dev),
+                Filter = Translator.Shared().Translate(StringTable.ki(), language),
                 CheckFileExists = true
             };
             // Returns null on cancel; callers check for that and leave their text box as it was.
@@ -449,9 +428,9 @@ namespace LauncherEditor
             return percent.ToString(StringTable.aLB()) + StringTable.dL();
         }
 
-        private NameList UploadConfig(UpdateConfigData data, IProgress<ProgressReport> progress)
+        private LauncherHostingUploadResult UploadConfig(UpdateConfigData data, IProgress<LauncherHostingUploadProgress> progress)
         {
-            return new ManifestBuilder().Build(data, null, null, progress, null);
+            return new LauncherHostingUploadService().Upload(data, null, null, progress, null);
         }
 
         private string GetErrorMessage(Exception exception)
@@ -463,13 +442,13 @@ namespace LauncherEditor
             string[] splitParts = message.Split('|', 2, StringSplitOptions.None);
             string detail = splitParts[0] switch
             {
-                var key when key == StringTable.Ez() => Translator.Shared().Translate(StringTable.Ez(), dev),
-                var key when key == StringTable.OW() => Translator.Shared().Translate(StringTable.OW(), dev),
-                var key when key == StringTable.eA() => Translator.Shared().Translate(StringTable.eA(), dev),
-                var key when key == StringTable.OZ() => Translator.Shared().Translate(StringTable.OZ(), dev),
-                var key when key == StringTable.ea() => Translator.Shared().Translate(StringTable.ea(), dev),
-                var key when key == StringTable.eb() => Translator.Shared().Translate(StringTable.eb(), dev),
-                var key when key == StringTable.fj() => Translator.Shared().Translate(StringTable.OZ(), dev),
+                var key when key == StringTable.Ez() => Translator.Shared().Translate(StringTable.Ez(), language),
+                var key when key == StringTable.OW() => Translator.Shared().Translate(StringTable.OW(), language),
+                var key when key == StringTable.eA() => Translator.Shared().Translate(StringTable.eA(), language),
+                var key when key == StringTable.OZ() => Translator.Shared().Translate(StringTable.OZ(), language),
+                var key when key == StringTable.ea() => Translator.Shared().Translate(StringTable.ea(), language),
+                var key when key == StringTable.eb() => Translator.Shared().Translate(StringTable.eb(), language),
+                var key when key == StringTable.fj() => Translator.Shared().Translate(StringTable.OZ(), language),
                 _ => splitParts[0].StartsWith(StringTable.aLb(), StringComparison.OrdinalIgnoreCase) ? DescribeException(exception) : message
             };
             return detail;
@@ -479,8 +458,8 @@ namespace LauncherEditor
         {
             var dialog = new OpenFileDialog
             {
-                Title = Translator.Shared().Translate(StringTable.TJ(), dev),
-                Filter = Translator.Shared().Translate(StringTable.EX(), dev),
+                Title = Translator.Shared().Translate(StringTable.TJ(), language),
+                Filter = Translator.Shared().Translate(StringTable.EX(), language),
                 CheckFileExists = true
             };
             if (dialog.ShowDialog(this) != true)

@@ -138,7 +138,7 @@ namespace LauncherEditor
                 // The new name is derived from the highest existing name, ordered by the Version
                 // each name maps to, not by text. An empty list falls back to the dialog's latest
                 // version.
-                matcher.VersionName = UpdateConfigDialog.GetNextVersion((Versions.Count == 0) ? Dialog.GetLatestVersion() : Versions.Select(new Func<UpdateVersionConfig, string>(DelegateCache.dix.C)).OrderBy(new Func<string, Version>(DelegateCache.dix.B)).Last());
+                matcher.VersionName = UpdateConfigDialog.GetNextVersion((Versions.Count == 0) ? Dialog.GetLatestVersion() : Versions.Select(version => version.Name).OrderBy(name => new Version(name)).Last());
                 // If the derived name already exists (compared case-insensitively), nothing is
                 // added, but the rows are still rebuilt.
                 if (!Versions.Any(new Func<UpdateVersionConfig, bool>(matcher.HasName)))
@@ -286,10 +286,10 @@ namespace LauncherEditor
         private sealed class UpdateRunner
         {
             public UpdateConfigData Data;
-            public Progress<ProgressReport> Progress;
+            public Progress<LauncherHostingUploadProgress> Progress;
             public UpdateConfigDialog Dialog;
 
-            internal NameList RunUpdate()
+            internal LauncherHostingUploadResult RunUpdate()
             {
                 return Dialog.UploadConfig(Data, Progress);
             }
@@ -301,7 +301,7 @@ namespace LauncherEditor
             public AsyncVoidMethodBuilder Builder;
             public UpdateConfigDialog Dialog;
             private object SavedContent;
-            private TaskAwaiter<NameList> Awaiter;
+            private TaskAwaiter<LauncherHostingUploadResult> Awaiter;
 
             void IAsyncStateMachine.MoveNext()
             {
@@ -317,14 +317,14 @@ namespace LauncherEditor
                         FileLogger.LogInfo(StringTable.GetString4114());
                         dialog.connectButton.IsEnabled = false;
                         SavedContent = dialog.connectButton.Content;
-                        dialog.connectButton.Content = Translator.Shared().Translate(StringTable.iA(), dialog.dev);
+                        dialog.connectButton.Content = Translator.Shared().Translate(StringTable.iA(), dialog.language);
                     }
 
                     try
                     {
                         try
                         {
-                            TaskAwaiter<NameList> awaiter;
+                            TaskAwaiter<LauncherHostingUploadResult> awaiter;
                             if (state != 0)
                             {
                                 UpdateRunner runner = new UpdateRunner();
@@ -338,11 +338,11 @@ namespace LauncherEditor
                                 dialog.advancedSection.Visibility = Visibility.Visible;
                                 dialog.uploadProgressBar.Value = 0.0;
                                 dialog.progressLabel.Text = StringTable.GetString4116();
-                                dialog.iconLabel.Text = Translator.Shared().Translate(StringTable.iA(), dialog.dev);
-                                runner.Progress = new Progress<ProgressReport>(new Action<ProgressReport>(dialog.A));
+                                dialog.iconLabel.Text = Translator.Shared().Translate(StringTable.iA(), dialog.language);
+                                runner.Progress = new Progress<LauncherHostingUploadProgress>(new Action<LauncherHostingUploadProgress>(dialog.ReportUploadProgress));
                                 // The upload runs on a thread-pool thread. Progress<T> captured
                                 // here on the UI thread posts its reports back to the UI thread.
-                                awaiter = Task.Run(new Func<NameList>(runner.RunUpdate)).GetAwaiter();
+                                awaiter = Task.Run(new Func<LauncherHostingUploadResult>(runner.RunUpdate)).GetAwaiter();
                                 // If the task has already completed, execution falls through and
                                 // reads the result at once, without suspending.
                                 if (!awaiter.IsCompleted)
@@ -357,25 +357,25 @@ namespace LauncherEditor
                             else
                             {
                                 awaiter = Awaiter;
-                                Awaiter = default(TaskAwaiter<NameList>);
+                                Awaiter = default(TaskAwaiter<LauncherHostingUploadResult>);
                                 state = -1;
                                 State = -1;
                             }
 
                             // GetResult rethrows any upload exception, and the inner catch shows
                             // it to the user.
-                            NameList oVar = awaiter.GetResult();
+                            LauncherHostingUploadResult oVar = awaiter.GetResult();
                             // The bar is forced to 100 on success, whatever the last progress
                             // report said.
                             dialog.uploadProgressBar.Value = 100.0;
                             dialog.progressLabel.Text = StringTable.aLa();
-                            FileLogger.LogInfo(StringTable.GetString4117() + oVar.Names.Count + StringTable.aA());
-                            MessageBox.Show(Translator.Shared().Translate(StringTable.oE(), dialog.dev) + StringTable.M() + string.Format(Translator.Shared().Translate(StringTable.oI(), dialog.dev), oVar.Names.Count), Translator.Shared().Translate(StringTable.ud(), dialog.dev), MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                            FileLogger.LogInfo(StringTable.GetString4117() + oVar.UploadedRemotePaths.Count + StringTable.aA());
+                            MessageBox.Show(Translator.Shared().Translate(StringTable.oE(), dialog.language) + StringTable.M() + string.Format(Translator.Shared().Translate(StringTable.oI(), dialog.language), oVar.UploadedRemotePaths.Count), Translator.Shared().Translate(StringTable.ud(), dialog.language), MessageBoxButton.OK, MessageBoxImage.Asterisk);
                         }
                         catch (Exception ex)
                         {
                             FileLogger.LogException(StringTable.GetString4118(), ex);
-                            MessageBox.Show(dialog.GetErrorMessage(ex), Translator.Shared().Translate(StringTable.Ey(), dialog.dev), MessageBoxButton.OK, MessageBoxImage.Hand);
+                            MessageBox.Show(dialog.GetErrorMessage(ex), Translator.Shared().Translate(StringTable.Ey(), dialog.language), MessageBoxButton.OK, MessageBoxImage.Hand);
                         }
                     }
                     finally
@@ -386,7 +386,7 @@ namespace LauncherEditor
                         if (state < 0)
                         {
                             dialog.connectButton.Content = SavedContent;
-                            dialog.C();
+                            dialog.UpdateHostingFtpProfileSaveState();
                         }
                     }
                 }

@@ -22,86 +22,6 @@ namespace LauncherEditor
         private bool isSyncing;
         private UpdateConfigData config;
 
-        internal TextBlock titleText;
-        internal Button versionHelpButton;
-        internal CheckBox versionedUpdateCheck;
-        internal ScrollViewer optionsScroller;
-        internal TextBlock descriptionText;
-        internal Button helpButton;
-        internal StackPanel primarySection;
-        internal StackPanel ProfileList;
-        internal TextBlock exportHintText;
-        internal StackPanel mirrorSection;
-        internal StackPanel updateServerList;
-        internal TextBlock uploadLabel;
-        internal Button browseButton;
-        internal TextBlock exeLabel;
-        internal StackPanel uploadTargetSection;
-        internal ComboBox ftpProfileCombo;
-        internal Button connectButton;
-        internal TextBlock ftpProfileLabel;
-        internal StackPanel versionListSection;
-        internal TextBlock uploadPathLabel;
-        internal TextBox launcherExeUploadPathBox;
-        internal TextBlock muExePathLabel;
-        internal TextBox muExePathBox;
-        internal TextBlock localPathLabel;
-        internal TextBox launcherIconPathBox;
-        internal Button browseIconButton;
-        internal TextBlock launcherLocalLabel;
-        internal StackPanel localPathSection;
-        internal TextBlock launcherLocalPathHint;
-        internal TextBox launcherExeLocalPathBox;
-        internal Button browseLauncherButton;
-        internal TextBlock muLocalLabel;
-        internal TextBox muExeLocalPathBox;
-        internal Button browseMuButton;
-        internal CheckBox autoUploadCheck;
-        internal CheckBox cleanHostingCheck;
-        internal StackPanel advancedSection;
-        internal TextBlock iconLabel;
-        internal TextBlock progressLabel;
-        internal ProgressBar uploadProgressBar;
-        internal TextBlock statusLabel;
-        internal StackPanel behaviorSection;
-        internal TextBlock behaviorLabel;
-        internal CheckBox showOnlineServersCheck;
-        internal CheckBox hideToTaskbarCheck;
-        internal CheckBox batLogCheck;
-        internal CheckBox runOnceCheck;
-        internal CheckBox runMultipleCheckBox;
-        internal CheckBox desktopShortcutCheck;
-        internal CheckBox ignoreDpiCheck;
-        internal TextBlock updateFlowLabel;
-        internal CheckBox AutoUpdateCheck;
-        internal CheckBox SilentInstallCheck;
-        internal TextBlock flowNoteLabel;
-        internal CheckBox RollbackCheck;
-        internal CheckBox NotifyCheck;
-        internal CheckBox skipDesktopPromptCheckBox;
-        internal TextBlock limitInstancesLabel;
-        internal Grid limitGrid;
-        internal CheckBox limitInstancesCheck;
-        internal TextBlock maxInstancesLabel;
-        internal TextBox maxInstancesBox;
-        internal TextBlock limitMessageLabel;
-        internal TextBox limitMessageBox;
-        internal TextBlock selectServerLabel;
-        internal TextBox selectServerMessageBox;
-        internal TextBlock shortcutNameLabel;
-        internal TextBox shortcutPromptBox;
-        internal TextBlock dontAskLabel;
-        internal TextBox dontAskAgainBox;
-        internal TextBlock yesButtonLabel;
-        internal TextBox shortcutNameBox;
-        internal TextBlock noButtonLabel;
-        internal TextBox yesButtonTextBox;
-        internal TextBlock noButtonTextLabel;
-        internal TextBox noButtonTextBox;
-        internal WrapPanel ServerButtons;
-        internal Button saveButton;
-        internal Button cancelButton;
-
         public UpdateConfigDialog(UpdateConfigData data, EditorLanguage language)
         {
             InitializeComponent();
@@ -722,7 +642,7 @@ namespace LauncherEditor
         {
             // DisplayName takes precedence, and Name is used only when DisplayName is blank. A
             // null Name becomes an empty string rather than throwing.
-            string server = string.IsNullOrWhiteSpace(profile.DisplayName) ? (profile.Name ?? string.Empty).Trim() : profile.DisplayName.Trim();
+            string server = (profile.Name ?? string.Empty).Trim();
             return string.IsNullOrWhiteSpace(server)
                 ? string.Empty
                 : server;
@@ -733,7 +653,7 @@ namespace LauncherEditor
             string displayName = GetHostingFtpDisplayName(profile);
             // A profile that carries the default display name is hidden, because the default label
             // is already added at the top of the list.
-            return !string.IsNullOrWhiteSpace(displayName) && !string.Equals(displayName.Trim(), HostingFtpProfileConfig.DefaultDisplayName, StringComparison.OrdinalIgnoreCase);
+            return !string.IsNullOrWhiteSpace(displayName) && !string.Equals(displayName.Trim(), StringTable.DefaultFtpName(), StringComparison.OrdinalIgnoreCase);
         }
     }
 }

@@ -28,7 +28,7 @@ namespace LauncherEditor
         private readonly MainWindow _window;
         private readonly ImageTool _imageTool;
         private readonly BackgroundTool _backgroundTool;
-        private readonly ProgressTool _progressTool;
+        private readonly LauncherSupport.ProgressEditorPanel _progressTool;
         private readonly SoundTool _soundTool;
         private TextBlock? _templatePreviewTitle;
         private MediaElement? _activeVideo;
@@ -42,7 +42,7 @@ namespace LauncherEditor
         private readonly List<Button> _categoryButtons = new();
         private WrapPanel _assetRow = new();
 
-        public VideoTool(MainWindow window, ImageTool imageTool, BackgroundTool backgroundTool, ProgressTool progressTool, SoundTool soundTool)
+        public VideoTool(MainWindow window, ImageTool imageTool, BackgroundTool backgroundTool, LauncherSupport.ProgressEditorPanel progressTool, SoundTool soundTool)
         {
             _window = window;
             _imageTool = imageTool;
@@ -59,7 +59,7 @@ namespace LauncherEditor
         {
             StopActivePreview();
             _window.ToolPanel.Children.Clear();
-            _window.SetPropertyTitle(_window.Texts.T("ViewTemplates", _window.EditorLanguage));
+            _window.SetPropertyTitle(_window.GetAppSettings().T("ViewTemplates", _window.GetCurrentLanguage()));
             _categoryButtons.Clear();
             _templatePreviewTitle = null;
             // A fresh placeholder row is made so that rendering before SelectCategory never
@@ -131,8 +131,8 @@ namespace LauncherEditor
         private void RenderTemplatePreviewPanel(TemplateCategory category)
         {
             _window.ToolPanel.Children.Clear();
-            _window.SetPropertyTitle(_window.Texts.T("ViewTemplates", _window.EditorLanguage));
-            _templatePreviewTitle = UiFactory.Section(GetCategoryTitle(category));
+            _window.SetPropertyTitle(_window.GetAppSettings().T("ViewTemplates", _window.GetCurrentLanguage()));
+            _templatePreviewTitle = UiFactory.CreateHeading(GetCategoryTitle(category));
             _window.ToolPanel.Children.Add(_templatePreviewTitle);
             _assetRow = new WrapPanel { Margin = new Thickness(0, 0, 0, 10) };
             _window.ToolPanel.Children.Add(_assetRow);
@@ -148,7 +148,7 @@ namespace LauncherEditor
             {
                 _assetRow.Children.Add(new TextBlock
                 {
-                    Text = _window.Texts.T("TemplateEmpty", _window.EditorLanguage),
+                    Text = _window.GetAppSettings().T("TemplateEmpty", _window.GetCurrentLanguage()),
                     Foreground = new SolidColorBrush(Color.FromRgb(188, 197, 211)),
                     FontWeight = FontWeights.SemiBold,
                     Margin = new Thickness(4, 8, 0, 0)
@@ -214,7 +214,7 @@ namespace LauncherEditor
                 IsMuted = true
             };
 
-            Button playButton = CreatePreviewButton(_window.Texts.T("TemplatePlay", _window.EditorLanguage));
+            Button playButton = CreatePreviewButton(_window.GetAppSettings().T("TemplatePlay", _window.GetCurrentLanguage()));
             playButton.Opacity = 0.72;
 
             Grid content = CreatePreviewSurface(path, media);
@@ -274,7 +274,7 @@ namespace LauncherEditor
         private FrameworkElement CreateSoundTile(string path)
         {
             Border container = CreateBaseTile(path, 262, 42);
-            Button playButton = CreatePreviewButton(_window.Texts.T("TemplatePlay", _window.EditorLanguage));
+            Button playButton = CreatePreviewButton(_window.GetAppSettings().T("TemplatePlay", _window.GetCurrentLanguage()));
             playButton.HorizontalAlignment = HorizontalAlignment.Right;
             playButton.Margin = new Thickness(0, 0, 8, 0);
 
@@ -425,7 +425,7 @@ namespace LauncherEditor
             ContextMenu menu = new();
             MenuItem addToCanvas = new()
             {
-                Header = _window.Texts.T("AddFile", _window.EditorLanguage)
+                Header = _window.GetAppSettings().T("AddFile", _window.GetCurrentLanguage())
             };
             // The menu reads _selectedCategory when clicked, not when built. This works because
             // the tiles on screen always belong to the selected category.
@@ -608,7 +608,7 @@ namespace LauncherEditor
                     AddVideo(path);
                     break;
                 case TemplateCategory.Progress:
-                    _progressTool.AddProgressFromImage(path, "File");
+                    _progressTool.AddFileProgressElement(path, "File");
                     break;
                 case TemplateCategory.Icon:
                     _imageTool.AddImage(path, 60, 40, LauncherElementType.Logo);
@@ -631,7 +631,7 @@ namespace LauncherEditor
             _window.EnsureLauncherArtboard();
             // The image is fitted into 220x120. If it cannot be read, the button is 180x46.
             Size size = ReadImageFitSize(path, 220, 120, 180, 46);
-            (double left, double top) = _window.GetDefaultPlacement(size.Width, size.Height);
+            (double left, double top) = _window.CenterPosition(size.Width, size.Height);
             // The button starts from the default data, then becomes an image button sized to the
             // template file.
             LauncherElementData button = CauHinhNutChung.TaoDuLieuMacDinh(string.Empty);
@@ -643,7 +643,7 @@ namespace LauncherEditor
             button.X = left;
             button.Y = top;
             // The undo snapshot is taken before the button is added, so one undo removes it.
-            _window.RememberStateForUndo();
+            _window.PushUndoState();
             DongBoNut.ThemNut(_window, button);
         }
 
@@ -714,14 +714,14 @@ namespace LauncherEditor
         {
             return category switch
             {
-                TemplateCategory.Button => _window.Texts.T("TemplateButton", _window.EditorLanguage),
-                TemplateCategory.Background => _window.Texts.T("TemplateBackground", _window.EditorLanguage),
-                TemplateCategory.Gif => _window.Texts.T("TemplateGif", _window.EditorLanguage),
-                TemplateCategory.Video => _window.Texts.T("TemplateVideo", _window.EditorLanguage),
-                TemplateCategory.Progress => _window.Texts.T("TemplateProgress", _window.EditorLanguage),
-                TemplateCategory.Icon => _window.Texts.T("TemplateIcon", _window.EditorLanguage),
-                TemplateCategory.Sound => _window.Texts.T("TemplateSound", _window.EditorLanguage),
-                _ => _window.Texts.T("Template", _window.EditorLanguage)
+                TemplateCategory.Button => _window.GetAppSettings().T("TemplateButton", _window.GetCurrentLanguage()),
+                TemplateCategory.Background => _window.GetAppSettings().T("TemplateBackground", _window.GetCurrentLanguage()),
+                TemplateCategory.Gif => _window.GetAppSettings().T("TemplateGif", _window.GetCurrentLanguage()),
+                TemplateCategory.Video => _window.GetAppSettings().T("TemplateVideo", _window.GetCurrentLanguage()),
+                TemplateCategory.Progress => _window.GetAppSettings().T("TemplateProgress", _window.GetCurrentLanguage()),
+                TemplateCategory.Icon => _window.GetAppSettings().T("TemplateIcon", _window.GetCurrentLanguage()),
+                TemplateCategory.Sound => _window.GetAppSettings().T("TemplateSound", _window.GetCurrentLanguage()),
+                _ => _window.GetAppSettings().T("Template", _window.GetCurrentLanguage())
             };
         }
 

@@ -18,11 +18,11 @@ public sealed class WebsiteTool
     public void ShowPanel()
     {
         _window.ToolPanel.Children.Clear();
-        _window.SetPropertyTitle(_window.Texts.T("AddWebsite", _window.EditorLanguage));
-        var urlBox = UiFactory.TextBox("https://");
-        var addButton = UiFactory.PrimaryButton(_window.Texts.T("AddWebsite", _window.EditorLanguage));
+        _window.SetPropertyTitle(_window.GetAppSettings().T("AddWebsite", _window.GetCurrentLanguage()));
+        var urlBox = UiFactory.CreateTextBox("https://");
+        var addButton = UiFactory.CreateButton(_window.GetAppSettings().T("AddWebsite", _window.GetCurrentLanguage()));
         addButton.Click += (_, _) => AddWebsite(urlBox.Text);
-        _window.ToolPanel.Children.Add(UiFactory.SectionBox(_window.Texts.T("AddWebsite", _window.EditorLanguage), UiFactory.Label(_window.Texts.T("Url", _window.EditorLanguage)), urlBox, addButton));
+        _window.ToolPanel.Children.Add(UiFactory.CreateSection(_window.GetAppSettings().T("AddWebsite", _window.GetCurrentLanguage()), UiFactory.CreateCaption(_window.GetAppSettings().T("Url", _window.GetCurrentLanguage())), urlBox, addButton));
     }
 
     public void ShowEditPanel(FrameworkElement element)
@@ -35,24 +35,24 @@ public sealed class WebsiteTool
         }
 
         _window.PropertyPanel.Children.Clear();
-        _window.SetPropertyTitle(_window.Texts.T("AddWebsite", _window.EditorLanguage));
-        var urlBox = UiFactory.TextBox(data.WebsiteUrl ?? string.Empty);
+        _window.SetPropertyTitle(_window.GetAppSettings().T("AddWebsite", _window.GetCurrentLanguage()));
+        var urlBox = UiFactory.CreateTextBox(data.WebsiteUrl ?? string.Empty);
         urlBox.TextChanged += (_, _) =>
         {
             data.WebsiteUrl = urlBox.Text;
             if (border.Child is TextBlock label)
             {
-                label.Text = string.IsNullOrWhiteSpace(urlBox.Text) ? _window.Texts.T("Website", _window.EditorLanguage) : urlBox.Text;
+                label.Text = string.IsNullOrWhiteSpace(urlBox.Text) ? _window.GetAppSettings().T("Website", _window.GetCurrentLanguage()) : urlBox.Text;
             }
             // Each edit writes into the captured data object first, then stores the result of
             // Clone as the Tag. Later keystrokes keep changing that captured object and store a
             // new clone each time.
-            element.Tag = data.Clone();
+            element.Tag = data.CloneElementData();
         };
 
         var row = new WrapPanel();
-        row.Children.Add(UiFactory.Field(_window.Texts.T("Url", _window.EditorLanguage), urlBox, 300));
-        var xBox = UiFactory.NumberBox(Canvas.GetLeft(element));
+        row.Children.Add(UiFactory.CreateLabeledRow(_window.GetAppSettings().T("Url", _window.GetCurrentLanguage()), urlBox, 300));
+        var xBox = UiFactory.CreateNumberBox(Canvas.GetLeft(element));
         xBox.TextChanged += (_, _) =>
         {
             // Text that does not parse, such as an empty box or a lone minus sign while typing, is
@@ -62,53 +62,53 @@ public sealed class WebsiteTool
             {
                 // Only X changes here. Top, width and height are read back from the element, so
                 // values already clamped by the artboard stay in effect.
-                _window.UpdateElementBoundsWithinArtboard(element, value, Canvas.GetTop(element), element.Width, element.Height, 40, 40);
+                _window.PlaceElement(element, value, Canvas.GetTop(element), element.Width, element.Height, 40, 40);
             }
         };
-        var yBox = UiFactory.NumberBox(Canvas.GetTop(element));
+        var yBox = UiFactory.CreateNumberBox(Canvas.GetTop(element));
         yBox.TextChanged += (_, _) =>
         {
             if (double.TryParse(yBox.Text, out var value))
             {
-                _window.UpdateElementBoundsWithinArtboard(element, Canvas.GetLeft(element), value, element.Width, element.Height, 40, 40);
+                _window.PlaceElement(element, Canvas.GetLeft(element), value, element.Width, element.Height, 40, 40);
             }
         };
-        var wBox = UiFactory.NumberBox(element.Width);
+        var wBox = UiFactory.CreateNumberBox(element.Width);
         wBox.TextChanged += (_, _) =>
         {
             if (double.TryParse(wBox.Text, out var value))
             {
                 // Width is floored at 40 before bounds are applied, so typing 10 gives a 40-wide
                 // box. The trailing 40, 40 are the minimum size passed to the artboard clamp.
-                _window.UpdateElementBoundsWithinArtboard(element, Canvas.GetLeft(element), Canvas.GetTop(element), Math.Max(40, value), element.Height, 40, 40);
+                _window.PlaceElement(element, Canvas.GetLeft(element), Canvas.GetTop(element), Math.Max(40, value), element.Height, 40, 40);
             }
         };
-        var hBox = UiFactory.NumberBox(element.Height);
+        var hBox = UiFactory.CreateNumberBox(element.Height);
         hBox.TextChanged += (_, _) =>
         {
             if (double.TryParse(hBox.Text, out var value))
             {
-                _window.UpdateElementBoundsWithinArtboard(element, Canvas.GetLeft(element), Canvas.GetTop(element), element.Width, Math.Max(40, value), 40, 40);
+                _window.PlaceElement(element, Canvas.GetLeft(element), Canvas.GetTop(element), element.Width, Math.Max(40, value), 40, 40);
             }
         };
-        row.Children.Add(UiFactory.Field(_window.Texts.T("CoordinateX", _window.EditorLanguage), xBox, 110));
-        row.Children.Add(UiFactory.Field(_window.Texts.T("CoordinateY", _window.EditorLanguage), yBox, 110));
-        row.Children.Add(UiFactory.Field(_window.Texts.T("Width", _window.EditorLanguage), wBox, 110));
-        row.Children.Add(UiFactory.Field(_window.Texts.T("Height", _window.EditorLanguage), hBox, 110));
+        row.Children.Add(UiFactory.CreateLabeledRow(_window.GetAppSettings().T("CoordinateX", _window.GetCurrentLanguage()), xBox, 110));
+        row.Children.Add(UiFactory.CreateLabeledRow(_window.GetAppSettings().T("CoordinateY", _window.GetCurrentLanguage()), yBox, 110));
+        row.Children.Add(UiFactory.CreateLabeledRow(_window.GetAppSettings().T("Width", _window.GetCurrentLanguage()), wBox, 110));
+        row.Children.Add(UiFactory.CreateLabeledRow(_window.GetAppSettings().T("Height", _window.GetCurrentLanguage()), hBox, 110));
         _window.PropertyPanel.Children.Add(row);
 
         // This runs last so the URL field and the coordinate row both end up inside one titled
         // section.
-        WrapCurrentPropertyPanel(_window.Texts.T("AddWebsite", _window.EditorLanguage));
+        WrapCurrentPropertyPanel(_window.GetAppSettings().T("AddWebsite", _window.GetCurrentLanguage()));
     }
 
     private void AddWebsite(string url)
     {
         _window.EnsureLauncherArtboard();
-        var (x, y) = _window.GetDefaultPlacement(500, 320);
+        var (x, y) = _window.CenterPosition(500, 320);
         var label = new TextBlock
         {
-            Text = string.IsNullOrWhiteSpace(url) ? _window.Texts.T("Website", _window.EditorLanguage) : url,
+            Text = string.IsNullOrWhiteSpace(url) ? _window.GetAppSettings().T("Website", _window.GetCurrentLanguage()) : url,
             Foreground = Brushes.White,
             FontSize = 14,
             HorizontalAlignment = HorizontalAlignment.Center,
@@ -126,9 +126,9 @@ public sealed class WebsiteTool
             Child = label
         };
         // The size 500 by 320 and the x and y here must match the values stored in the Tag above.
-        _window.SetCommonProperties(element, x, y, 500, 320);
-        _window.AttachElementBehavior(element);
-        _window.AddEditorLayer(element);
+        _window.PlaceNewElement(element, x, y, 500, 320);
+        _window.AttachElementHandlers(element);
+        _window.AddDesignElement(element);
         _window.SelectElement(element);
         // The new element is selected and its edit panel is opened at once, so the user can adjust
         // it immediately.
@@ -171,8 +171,8 @@ public sealed class WebsiteTool
 
     private void AddLiveNumberBox(string label, double value, Action<double> changed)
     {
-        _window.PropertyPanel.Children.Add(UiFactory.Label(label));
-        var box = UiFactory.NumberBox(value);
+        _window.PropertyPanel.Children.Add(UiFactory.CreateCaption(label));
+        var box = UiFactory.CreateNumberBox(value);
         // Input that fails to parse is skipped, so changed only ever receives a valid number.
         box.TextChanged += (_, _) =>
         {
@@ -190,6 +190,6 @@ public sealed class WebsiteTool
         // PropertyPanel before the section box can take them as its own children.
         var children = _window.PropertyPanel.Children.Cast<UIElement>().ToArray();
         _window.PropertyPanel.Children.Clear();
-        _window.PropertyPanel.Children.Add(UiFactory.SectionBox(title, children));
+        _window.PropertyPanel.Children.Add(UiFactory.CreateSection(title, children));
     }
 }

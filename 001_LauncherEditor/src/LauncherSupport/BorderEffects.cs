@@ -50,7 +50,7 @@ namespace LauncherSupport
                 // same transforms at once.
                 ResetContent(border);
                 ApplyHoverEffect(border, data);
-                LauncherEditor.ButtonElementFactory.A(border, data, Localization.StringTable.bV());
+                LauncherEditor.ButtonElementFactory.ApplyStateVisual(border, data, Localization.StringTable.bV());
             };
             border.MouseLeave += delegate
             {
@@ -59,7 +59,7 @@ namespace LauncherSupport
                 // Leaving clears the glow (clearEffect true). Releasing the button keeps it
                 // (false), so a hover glow stays while the pointer is still over the Border.
                 ResetBorder(border, true);
-                LauncherEditor.ButtonElementFactory.A(border, data, Localization.StringTable.Ck());
+                LauncherEditor.ButtonElementFactory.ApplyStateVisual(border, data, Localization.StringTable.Ck());
                 ApplyIdleEffect(border, data);
             };
             border.PreviewMouseLeftButtonDown += delegate
@@ -67,7 +67,7 @@ namespace LauncherSupport
                 if (border.Tag is LauncherEditor.LauncherElementData data)
                 {
                     ApplyClickEffect(border, data);
-                    LauncherEditor.ButtonElementFactory.A(border, data, Localization.StringTable.Cj());
+                    LauncherEditor.ButtonElementFactory.ApplyStateVisual(border, data, Localization.StringTable.Cj());
                 }
             };
             border.PreviewMouseLeftButtonUp += delegate
@@ -81,7 +81,7 @@ namespace LauncherSupport
                 string state = border.IsMouseOver
                     ? Localization.StringTable.bV()
                     : Localization.StringTable.Ck();
-                LauncherEditor.ButtonElementFactory.A(border, data, state);
+                LauncherEditor.ButtonElementFactory.ApplyStateVisual(border, data, state);
                 if (border.IsMouseOver)
                 {
                     ApplyHoverEffect(border, data);
@@ -114,7 +114,7 @@ namespace LauncherSupport
                 StringComparison.OrdinalIgnoreCase))
             {
                 ApplyHoverEffect(border, data);
-                LauncherEditor.ButtonElementFactory.A(border, data, Localization.StringTable.bV());
+                LauncherEditor.ButtonElementFactory.ApplyStateVisual(border, data, Localization.StringTable.bV());
                 return;
             }
 
@@ -124,7 +124,7 @@ namespace LauncherSupport
                 StringComparison.OrdinalIgnoreCase))
             {
                 ApplyClickEffect(border, data);
-                LauncherEditor.ButtonElementFactory.A(border, data, Localization.StringTable.Cj());
+                LauncherEditor.ButtonElementFactory.ApplyStateVisual(border, data, Localization.StringTable.Cj());
                 return;
             }
 

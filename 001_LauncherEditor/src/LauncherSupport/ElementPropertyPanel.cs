@@ -76,7 +76,7 @@ public sealed class ElementPropertyPanel
         // after the new element exists.
         mainWindow.ApplyCanvasLayout(data.X, data.Y, data.Width, data.Height);
         mainWindow.UpdateElementClips();
-        mainWindow.ShowSelectionStatus(mainWindow.GetAppSettings().Translate(StringTable.FT(), mainWindow.GetCurrentLanguage()), LauncherEditor.LauncherElementType.Background);
+        mainWindow.ApplyCommonPropertyPanel(mainWindow.GetAppSettings().Translate(StringTable.FT(), mainWindow.GetCurrentLanguage()), LauncherEditor.LauncherElementType.Background);
     }
 
     /// <summary>
@@ -284,7 +284,7 @@ public sealed class ElementPropertyPanel
     private void RefreshBackground(FrameworkElement element)
     {
         ApplyVisualStyle(element, (LauncherEditor.LauncherElementData)element.Tag);
-        mainWindow.ShowSelectionStatus(mainWindow.GetAppSettings().Translate(StringTable.FT(), mainWindow.GetCurrentLanguage()), LauncherEditor.LauncherElementType.Background);
+        mainWindow.ApplyCommonPropertyPanel(mainWindow.GetAppSettings().Translate(StringTable.FT(), mainWindow.GetCurrentLanguage()), LauncherEditor.LauncherElementType.Background);
     }
 
     private static void ApplyLayout(FrameworkElement element)
@@ -371,7 +371,7 @@ public sealed class ElementPropertyPanel
             ApplyLayout(Element);
             Owner.mainWindow.ApplyCanvasLayout(Canvas.GetLeft(Element), Canvas.GetTop(Element), Element.Width, Element.Height);
             Owner.mainWindow.UpdateElementClips();
-            Owner.mainWindow.RefreshSelectionOverlay();
+            Owner.mainWindow.UpdateSelectionOverlay();
             Owner.RefreshBackground(Element);
         }
 

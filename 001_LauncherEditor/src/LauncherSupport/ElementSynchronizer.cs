@@ -19,7 +19,7 @@ namespace LauncherSupport
             model.X = position.X;
             model.Y = position.Y;
 
-            FrameworkElement element = ButtonElementFactory.A(model);
+            FrameworkElement element = ButtonElementFactory.Create(model);
 
             mainWindow.PlaceNewElement(element, model.X, model.Y, model.Width, model.Height);
             mainWindow.AttachElementHandlers(element);
@@ -61,7 +61,7 @@ namespace LauncherSupport
 
             // The new element is built before knowing whether it will be used; in the in-place
             // path it only supplies property values and is then discarded.
-            FrameworkElement recreatedElement = ButtonElementFactory.A(model);
+            FrameworkElement recreatedElement = ButtonElementFactory.Create(model);
             if (TryUpdateInPlace(element, recreatedElement, model))
             {
                 MainWindow mainWindow = Window.GetWindow(parent) as MainWindow;

@@ -744,7 +744,7 @@ namespace LauncherSupport
 
         private static void NormalizeMediaPlayback(LauncherEditor.LauncherElementData data)
         {
-            var kind = MediaKindResolver.Resolve(data);
+            var kind = LauncherEditor.ImageTool.NormalizeMediaKind(data);
             var isMediaFrame = kind == StringTable.GL()
                 || kind == StringTable.Gl();
             if (!isMediaFrame)
@@ -772,7 +772,7 @@ namespace LauncherSupport
                 return emptyFrame;
             }
 
-            var kind = MediaKindResolver.Resolve(data);
+            var kind = LauncherEditor.ImageTool.NormalizeMediaKind(data);
             if (kind == StringTable.GL()
                 || kind == StringTable.Gl())
             {
@@ -781,7 +781,7 @@ namespace LauncherSupport
                     Width = Math.Max(10, data.Width),
                     Height = Math.Max(10, data.Height),
                 };
-                chromaVideo.ApplyData(data, null);
+                chromaVideo.Apply(data, null);
                 return chromaVideo;
             }
 
@@ -855,7 +855,7 @@ namespace LauncherSupport
                 LineStackingStrategy = System.Windows.LineStackingStrategy.BlockLineHeight
             };
             TextStyles.ApplyTextDecoration(borderOrElement, data.TextDecorationStyle);
-            BlurEffectApplier.Apply(borderOrElement, data.TextBlurRadius);
+            BlurEffectApplier.ApplyBlur(borderOrElement, data.TextBlurRadius);
             return borderOrElement;
         }
 

@@ -23,7 +23,7 @@ namespace LauncherSupport
         public void BuildPanel()
         {
             mainWindow.GetLayerStack().Children.Clear();
-            mainWindow.SetPanelTitle(mainWindow.GetAppSettings().Translate(StringTable.ProgressTitleKey(), mainWindow.GetCurrentLanguage()));
+            mainWindow.SetPropertyTitle(mainWindow.GetAppSettings().Translate(StringTable.ProgressTitleKey(), mainWindow.GetCurrentLanguage()));
 
             var kindCombo = ControlFactory.CreateComboBox(240);
             AddComboItem(kindCombo, StringTable.KindPrimary(), mainWindow.GetAppSettings().Translate(StringTable.KindPrimaryLabelKey(), mainWindow.GetCurrentLanguage()));
@@ -53,7 +53,7 @@ namespace LauncherSupport
             // the closures built below.
             LauncherEditor.LauncherElementData copy = data.CloneElementData();
             mainWindow.GetLayerStackPanel().Children.Clear();
-            mainWindow.SetPanelTitle(mainWindow.GetAppSettings().Translate(StringTable.ProgressTitleKey(), mainWindow.GetCurrentLanguage()));
+            mainWindow.SetPropertyTitle(mainWindow.GetAppSettings().Translate(StringTable.ProgressTitleKey(), mainWindow.GetCurrentLanguage()));
             mainWindow.GetLayerStackPanel().Children.Add(BuildProgressList(element));
             mainWindow.GetLayerStackPanel().Children.Add(BuildOptionsSection(border, copy));
             mainWindow.GetLayerStackPanel().Children.Add(BuildPositionSection(border, copy));
