@@ -1,5 +1,4 @@
 using System.Net;
-using System.Net.Sockets;
 using System.Diagnostics;
 using Launcher;
 using LauncherSupport;
@@ -18,24 +17,15 @@ public sealed class UpdateListBuilderTests : IDisposable
     private readonly string root = Path.Combine(Path.GetTempPath(), "builder-" + Guid.NewGuid().ToString("N"));
     private readonly Process ftp;
     private readonly HttpListener http = new();
-    private readonly int ftpPort = FreePort();
+    private readonly int ftpPort = LocalServers.FreePort();
     private readonly string httpBase;
 
     public UpdateListBuilderTests()
     {
         Directory.CreateDirectory(Path.Combine(root, "ftp"));
-        ftp = Process.Start(new ProcessStartInfo("/usr/bin/python3", $"-m pyftpdlib -i 127.0.0.1 -p {ftpPort} -w -d \"{Path.Combine(root, "ftp")}\"")
-        {
-            UseShellExecute = false,
-            RedirectStandardError = true,
-            RedirectStandardOutput = true
-        })!;
-        ftp.ErrorDataReceived += (_, _) => { };
-        ftp.BeginErrorReadLine();
-        ftp.BeginOutputReadLine();
-        for (int i = 0; i < 100 && !Listening(ftpPort); i++) Thread.Sleep(50);
+        ftp = LocalServers.StartFtp(Path.Combine(root, "ftp"), ftpPort);
 
-        httpBase = "http://127.0.0.1:" + FreePort();
+        httpBase = "http://127.0.0.1:" + LocalServers.FreePort();
         http.Prefixes.Add(httpBase + "/");
         http.Start();
         new Thread(() =>
@@ -51,28 +41,6 @@ public sealed class UpdateListBuilderTests : IDisposable
                 context.Response.Close();
             }
         }) { IsBackground = true }.Start();
-    }
-
-    private static bool Listening(int port)
-    {
-        try
-        {
-            using var client = new TcpClient("127.0.0.1", port);
-            return true;
-        }
-        catch (SocketException)
-        {
-            return false;
-        }
-    }
-
-    private static int FreePort()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
     }
 
     public void Dispose()
