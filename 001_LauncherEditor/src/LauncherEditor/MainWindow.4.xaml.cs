@@ -254,7 +254,7 @@ namespace LauncherEditor
                 UpdateSelectionVisuals();
                 RenderSelectionBoundingBox();
                 UpdateSizeFields();
-                RefreshStyleControlsFromSelection();
+                RefreshPropertiesPanel();
                 e.Handled = true;
                 return;
             }

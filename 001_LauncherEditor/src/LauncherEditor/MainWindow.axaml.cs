@@ -761,7 +761,7 @@ namespace LauncherEditor
         private void OnSnapToggleClick(object sender, RoutedEventArgs e)
         {
             isScaling = !isScaling;
-            ApplyScalingMode();
+            RenderSelectionBoundingBox();
             UpdateToggleButtonStyle();
         }
 
@@ -806,7 +806,7 @@ namespace LauncherEditor
             }
             // Elements that are not deletable, have no LauncherElementData tag, or are the
             // background are filtered out, so the background can never be removed here.
-            List<FrameworkElement> list = (from child in source.Where(CanDeleteElement).Where((FrameworkElement child) => child.Tag is LauncherElementData x && x.Type != LauncherElementType.Background)
+            List<FrameworkElement> list = (from child in source.Where(IsElementUnlocked).Where((FrameworkElement child) => child.Tag is LauncherElementData x && x.Type != LauncherElementType.Background)
                 select child).ToList();
             // Returning when nothing is deletable means no empty undo step is pushed.
             if (list.Count == 0)

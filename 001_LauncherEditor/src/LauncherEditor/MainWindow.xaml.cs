@@ -303,7 +303,7 @@ namespace LauncherEditor
 
             UpdateSelectionVisuals();
             RenderSelectionBoundingBox();
-            RefreshStyleControlsFromSelection();
+            UpdateSizeFields();
         }
 
         /// <summary>
@@ -496,7 +496,7 @@ namespace LauncherEditor
                     progressTextHost.Tag = progressData.CloneElementData();
                     // Set only after a move is applied, so the next delta starts from here.
                     lastPointerPosition = currentPoint;
-                    RefreshStyleControlsFromSelection();
+                    UpdateSizeFields();
                     e.Handled = true;
                     return;
                 }

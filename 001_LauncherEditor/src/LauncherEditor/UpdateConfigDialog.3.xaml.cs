@@ -345,7 +345,7 @@ namespace LauncherEditor
 
         private void OnHostingFtpSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            RefreshHostingFtpOptions();
+            UpdateHostingFtpProfileSaveState();
         }
 
         private void OnBrowseLauncherClick(object sender, RoutedEventArgs e)

@@ -276,8 +276,6 @@ namespace LauncherEditor
         private bool IsConfiguredHostingProfile(string name) =>
             !string.IsNullOrWhiteSpace(Config.LauncherHostingFtpName) && string.Equals(name, Config.LauncherHostingFtpName.Trim(), StringComparison.OrdinalIgnoreCase);
 
-        private void RefreshHostingFtpOptions() => UpdateHostingFtpProfileSaveState();
-
         /// <summary>Starts the hosting upload (UpdateAsyncStateMachine) on the button's click.</summary>
         private void OnUploadClick(object sender, RoutedEventArgs e)
         {

@@ -65,7 +65,7 @@ namespace LauncherEditor
             // A fresh placeholder row is made so that rendering before SelectCategory never
             // touches a row left over from an old panel.
             _assetRow = new WrapPanel();
-            _window.ShowTemplateMenuPanel();
+            _window.HideFilePanel();
 
             foreach (TemplateCategory category in Enum.GetValues<TemplateCategory>())
             {
