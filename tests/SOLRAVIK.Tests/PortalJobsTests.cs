@@ -36,6 +36,25 @@ namespace SOLRAVIK.Tests
             return portal;
         }
 
+        /// <summary>
+        /// The seed account starts unpaid: credits it as a player would, with a recharge order
+        /// made by the account page's own code, marked paid by the billing stand-in's test call
+        /// and finished.
+        /// </summary>
+        private static async Task Fund(PortalFixture portal, decimal amount)
+        {
+            var page = new TaiKhoan(Lang, bold => new Font("Segoe UI", 9f));
+            string code = (string)(await Call<JObject>(page, "CreateQrRechargeAsync", "ALIPAY", amount))["code"];
+            await MarkPaid(portal, code);
+            Assert.True((bool)(await Call<JObject>(page, "FinishQrRechargeAsync", code, amount))["success"]);
+        }
+
+        private static async Task MarkPaid(PortalFixture portal, string code)
+        {
+            using (var client = new HttpClient())
+                await client.PostAsync("http://127.0.0.1:" + portal.Port + "/standin/markpaid", new FormUrlEncodedContent(new Dictionary<string, string> { { "code", code } }));
+        }
+
         private static JObject Account(PortalFixture portal)
         {
             return (JObject)JObject.Parse(File.ReadAllText(portal.DataPath))["accounts"][0];
@@ -60,6 +79,7 @@ namespace SOLRAVIK.Tests
             {
                 UiHarness.Run(async ui =>
                 {
+                    await Fund(portal, 50m);
                     var shop = new ShopView();
                     var host = new Form();
                     host.Controls.Add(shop);
@@ -93,6 +113,7 @@ namespace SOLRAVIK.Tests
             {
                 UiHarness.Run(async ui =>
                 {
+                    await Fund(portal, 50m);
                     var page = new TaiKhoan(Lang, bold => new Font("Segoe UI", 9f));
                     var host = new Form();
                     host.Controls.Add(page);
@@ -132,12 +153,11 @@ namespace SOLRAVIK.Tests
                     Assert.EndsWith("/images/payment-qrcode.png", (string)order["qr_url"]);
 
                     Assert.False((bool)(await Call<JObject>(page, "FinishQrRechargeAsync", code, 10m))["success"]);
-                    Assert.Equal(50m, (decimal)Account(portal)["money"]);
+                    Assert.Equal(0m, (decimal)Account(portal)["money"]);
 
-                    using (var client = new HttpClient())
-                        await client.PostAsync("http://127.0.0.1:" + portal.Port + "/standin/markpaid", new FormUrlEncodedContent(new Dictionary<string, string> { { "code", code } }));
+                    await MarkPaid(portal, code);
                     Assert.True((bool)(await Call<JObject>(page, "FinishQrRechargeAsync", code, 10m))["success"]);
-                    Assert.Equal(60m, (decimal)Account(portal)["money"]);
+                    Assert.Equal(10m, (decimal)Account(portal)["money"]);
                     Assert.False((bool)(await Call<JObject>(page, "FinishQrRechargeAsync", code, 10m))["success"]);
                 });
             }
@@ -150,6 +170,7 @@ namespace SOLRAVIK.Tests
             {
                 UiHarness.Run(async ui =>
                 {
+                    await Fund(portal, 50m);
                     var form = new BuySeasonServiceForm(Lang);
                     form.Show();
                     await Call<object>(form, "LoadOptionsAsync");
