@@ -311,10 +311,11 @@ namespace START_MU
         private void ChangeLanguage(string lang)
         {
             if (suppressLanguageChange) return;
-            selectedLanguage = lang;
             Lang.SetLanguage(lang);
             if (this.ParentForm is Form1 f)
                 f.ApplyLanguage();
+            // After the redraw, whose LoadConfig reads the stored language back.
+            selectedLanguage = lang;
         }
 
         /// <summary>

@@ -59,6 +59,11 @@ namespace STARTMU.Tests
 
                     // A new page loads what was saved.
                     Assert.Equal("My MU", UiHarness.Field<TextBox>(new UC_Setting(), "txtServerTitle").Text);
+
+                    // A language chosen after a save that wrote Language survives the page's redraw and is saved.
+                    UiHarness.Field<Button>(page, "btnLangEn").PerformClick();
+                    await UiHarness.Call(page, "SaveConfigAsync");
+                    Assert.Equal("en", Utf8Ini.ReadValue(SettingIni, "System", "Language"));
                 });
             }
         }
