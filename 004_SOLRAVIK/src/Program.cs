@@ -9,6 +9,7 @@ namespace SOLRAVIK
         private static void Main()
         {
             RuntimeState.Initialize();
+            RuntimeState.LoadRoleFromPortal();
             // A newer SOLRAVIK.exe on the update server: Update.exe takes over and this copy ends.
             if (AppUpdateBootstrapper.TryStartUpdaterIfNeeded()) return;
             Application.EnableVisualStyles();

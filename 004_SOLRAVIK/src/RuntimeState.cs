@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Net.NetworkInformation;
 using System.Security.Cryptography;
 using System.Text;
@@ -10,9 +11,10 @@ using System.Windows.Forms;
 namespace SOLRAVIK
 {
     /// <summary>
-    /// The session, the language and its text table. The session (Email, ToolToken, PhanQuyen),
-    /// the language and the portal region are read from Config.ini [Settings] beside the exe; the
-    /// texts from Languages\vi.txt, en.txt and cn.txt ("STR_KEY=text", \n for a new line).
+    /// The session, the language and its text table. The session (Email, ToolToken), the language
+    /// and the portal region are read from Config.ini [Settings] beside the exe, the session's role
+    /// (PhanQuyen) from the portal; the texts from Languages\vi.txt, en.txt and cn.txt
+    /// ("STR_KEY=text", \n for a new line).
     /// </summary>
     internal static class RuntimeState
     {
@@ -57,13 +59,35 @@ namespace SOLRAVIK
             }
             Email = ReadConfigValue(ConfigPath, "Settings", "Email");
             ToolToken = ReadConfigValue(ConfigPath, "Settings", "ToolToken");
-            int role;
-            PhanQuyen = int.TryParse(ReadConfigValue(ConfigPath, "Settings", "PhanQuyen"), out role) ? role : 0;
             CurrentLanguage = ReadConfigValue(ConfigPath, "Settings", "Language");
             string server = ReadConfigValue(ConfigPath, "Settings", "Server");
             if (server.Length > 0) DomainHelper.CurrentServer = server;
             HWID = LocalHardwareId();
             LoadLanguages();
+        }
+
+        /// <summary>
+        /// The role the portal answers for the session (gettoolsaccountinfo's role field, the one
+        /// the account page shows); 0 when the portal refuses the session or cannot be reached.
+        /// </summary>
+        public static void LoadRoleFromPortal()
+        {
+            int role = 0;
+            try
+            {
+                using (var client = new HttpClient { Timeout = TimeSpan.FromSeconds(20) })
+                {
+                    var values = new Dictionary<string, string> { { "action", "gettoolsaccountinfo" }, { "email", Email }, { "toolstoken", ToolToken } };
+                    HttpResponseMessage response = client.PostAsync(DomainHelper.BuildUrl("/admin/dataload-ajax/register/gettoolsaccountinfo"), new FormUrlEncodedContent(values)).GetAwaiter().GetResult();
+                    string[] data = response.Content.ReadAsStringAsync().GetAwaiter().GetResult().Trim().Split('|');
+                    if (!response.IsSuccessStatusCode || data[0] != "OK" || data.Length < 10 || !int.TryParse(data[9].Trim(), out role))
+                        role = 0;
+                }
+            }
+            catch
+            {
+            }
+            PhanQuyen = role;
         }
 
         /// <summary>

@@ -12,6 +12,7 @@ only POST /standin/markpaid (code), a test's own call, marks one paid.
 """
 import argparse
 import hashlib
+import html
 import json
 import mimetypes
 import os
@@ -206,24 +207,29 @@ def buyshop(store, form):
     return {"ok": True, "message": "STR_BUY_SUCCESS"}
 
 
+# The season-service form shows these refusals as they are, so they are text, not keys.
+SESSION_TEXT = "Your session is no longer valid: log in to the tool again."
+
+
 def getseasonserviceoptions(store, form):
     a = tools_account(store, form)
     if a is None:
-        return {"ok": False, "message": "INVALID_SESSION"}
+        return {"ok": False, "message": SESSION_TEXT}
     return {"ok": True, "money": float(a.get("money", 0)), "data": store.data.get("season_services", [])}
 
 
 def buyseasonservice(store, form):
     a = tools_account(store, form)
     if a is None:
-        return {"ok": False, "message": "INVALID_SESSION"}
+        return {"ok": False, "message": SESSION_TEXT}
     option = next((o for o in store.data.get("season_services", []) if str(o["congty"]) == form.get("congty")
                    and o["season"] == form.get("season") and o["ver"] == form.get("ver")), None)
     if option is None:
-        return {"ok": False, "message": "STR_BUY_FAIL"}
+        return {"ok": False, "message": "This service option is not offered."}
     price = float(option["price"])
     if float(a.get("money", 0)) < price:
-        return {"ok": False, "message": "STR_NOT_ENOUGH_MONEY", "price": price, "money": float(a.get("money", 0))}
+        return {"ok": False, "message": "Not enough balance: the service costs %s USD and the balance is %s USD."
+                % (money_text(price), money_text(a.get("money", 0))), "price": price, "money": float(a.get("money", 0))}
     a["money"] = float(a.get("money", 0)) - price
     store.data.setdefault("season_purchases", []).append({"email": a["email"], "congty": option["congty"], "season": option["season"], "ver": option["ver"]})
     store.save()
@@ -302,6 +308,24 @@ def finishqqwechatrecharge(store, form):
     return {"success": True, "money": a["money"]}
 
 
+def paypal_page(store, form):
+    """The page the account page's PayPal form opens, worked out from what it posted; as a billing
+    stand-in it takes no payment."""
+    a = tools_account(store, form)
+    try:
+        amount = float(form.get("amount", "0"))
+    except ValueError:
+        amount = 0
+    if a is None:
+        text = SESSION_TEXT
+    elif amount <= 0:
+        text = "The amount is not valid."
+    else:
+        text = "Deposit of %s USD to %s. No payment is taken here: the balance stays %s USD." % (
+            money_text(amount), a["email"], money_text(a.get("money", 0)))
+    return ("<html><body><h1>PayPal deposit (stand-in)</h1><p>%s</p></body></html>" % html.escape(text)).encode("utf-8")
+
+
 def markpaid(store, form):
     order = next((o for o in store.data.get("orders", []) if o["code"] == form.get("code")), None)
     if order is None or order["status"] != "pending":
@@ -354,6 +378,8 @@ class Handler(BaseHTTPRequestHandler):
         path = urllib.parse.urlparse(self.path).path
         if path == "/standin/markpaid":
             route = markpaid
+        elif path == "/paypaldeposit":
+            route = paypal_page
         else:
             prefix = next((p for p in (PREFIX, "/dataload-ajax/") if path.startswith(p)), None)
             route = ROUTES.get(path[len(prefix):]) if prefix else None
@@ -364,7 +390,11 @@ class Handler(BaseHTTPRequestHandler):
         body = self.rfile.read(length).decode("utf-8")
         form = {k: v[0] for k, v in urllib.parse.parse_qs(body, keep_blank_values=True).items()}
         with self.store.lock:
-            self.reply(200, route(self.store, form))
+            answer = route(self.store, form)
+        if isinstance(answer, bytes):
+            self.reply(200, answer, "text/html; charset=utf-8")
+        else:
+            self.reply(200, answer)
 
     def reply(self, status, payload, content_type="application/json; charset=utf-8"):
         if isinstance(payload, str):

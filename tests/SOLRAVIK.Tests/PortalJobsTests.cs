@@ -24,12 +24,13 @@ namespace SOLRAVIK.Tests
         private static readonly Func<string, string, string> Lang = RuntimeState.GetLanguageString;
 
         /// <summary>
-        /// The seed data of the portal stand-in, with a tools session for demo@example.com.
+        /// The seed data of the portal stand-in, with a tools session for demo@example.com whose
+        /// role in the portal is the given one.
         /// </summary>
-        private static PortalFixture StartPortal()
+        private static PortalFixture StartPortal(int role = 0)
         {
             string seed = File.ReadAllText(Path.Combine(PortalFixture.RepoRoot(), "stubs", "portal", "portal-data.json"));
-            var portal = new PortalFixture(seed.Replace("\"token\": \"\"", "\"token\": \"tok-4\""));
+            var portal = new PortalFixture(seed.Replace("\"token\": \"\"", "\"token\": \"tok-4\"").Replace("\"phanquyen\": 0", "\"phanquyen\": " + role));
             RuntimeState.Email = "demo@example.com";
             RuntimeState.ToolToken = "tok-4";
             RuntimeState.HWID = "HW-LOCAL";
@@ -73,6 +74,30 @@ namespace SOLRAVIK.Tests
         }
 
         [Fact]
+        public void Role_IsThePortalsForTheSession_NotConfigIni()
+        {
+            WriteConfig("[Settings]\nPhanQuyen=30\n");
+            foreach (int role in new[] { 0, 30 })
+            {
+                using (StartPortal(role))
+                {
+                    RuntimeState.LoadRoleFromPortal();
+                    UiHarness.Run(async ui =>
+                    {
+                        // What MainForm's BMD button opens.
+                        var tool = new tools_1(RuntimeState.CurrentLanguage, MainForm.CanUseLanguageEncryption());
+                        tool.Show();
+                        Assert.Equal(role == 30, UiHarness.Field<Button>(tool, "btnLanguageMode").Enabled);
+                        await UiHarness.Until(() => true);
+                    });
+                }
+            }
+            // A portal that cannot be reached grants nothing.
+            RuntimeState.LoadRoleFromPortal();
+            Assert.Equal(0, RuntimeState.PhanQuyen);
+        }
+
+        [Fact]
         public void Shop_BrowseWithFilters_BuyWithAndWithoutEnoughBalance()
         {
             using (var portal = StartPortal())
@@ -100,7 +125,7 @@ namespace SOLRAVIK.Tests
 
                     ui.DialogTexts.Clear();
                     Assert.False(await Call<bool>(shop, "BuyProductAsync", 3));
-                    Assert.Contains("Mua thất bại", ui.AllDialogText());
+                    Assert.Contains("Số dư không đủ, vui lòng nạp thêm tiền.", ui.AllDialogText());
                     Assert.Equal(20m, (decimal)Account(portal)["money"]);
                 });
             }
@@ -170,10 +195,14 @@ namespace SOLRAVIK.Tests
             {
                 UiHarness.Run(async ui =>
                 {
-                    await Fund(portal, 50m);
                     var form = new BuySeasonServiceForm(Lang);
                     form.Show();
                     await Call<object>(form, "LoadOptionsAsync");
+                    // The form shows the portal's refusal as it is.
+                    await Call<object>(form, "BuySelectedAsync");
+                    Assert.Contains("Not enough balance: the service costs 15 USD and the balance is 0 USD.", ui.AllDialogText());
+
+                    await Fund(portal, 50m);
                     await Call<object>(form, "BuySelectedAsync");
                     Assert.Equal(DialogResult.OK, form.DialogResult);
                     Assert.Equal(35m, (decimal)Account(portal)["money"]);
@@ -241,7 +270,7 @@ namespace SOLRAVIK.Tests
 
                         ui.DialogTexts.Clear();
                         await Call<object>(tool, "Save");
-                        Assert.DoesNotContain("thành công", ui.AllDialogText());
+                        Assert.Contains("Đã đạt số máy chủ tối đa của tài khoản.", ui.AllDialogText());
                         Assert.Single(JObject.Parse(File.ReadAllText(portal.DataPath))["servers"]);
 
                         await Call<object>(tool, "DownloadSoftware");
@@ -257,7 +286,8 @@ namespace SOLRAVIK.Tests
 
         /// <summary>
         /// Runs SOLRAVIK.exe from a copy of its files with Config.ini pointing the self-update at the
-        /// portal stand-in, until the update log says the copy is current; then ends what it started.
+        /// portal stand-in, until the update log says the copy is current; then ends, by their ids,
+        /// the copy it started and the one Update.exe restarted (its log names the id).
         /// </summary>
         private static string RunSelfUpdate(PortalFixture portal, byte[] serverSolravik, out string appDir)
         {
@@ -284,7 +314,10 @@ namespace SOLRAVIK.Tests
             finally
             {
                 try { app.Kill(); } catch { }
-                Process.Start("pkill", "-f \"" + appDir + "/SOLRAVIK.exe\"").WaitForExit();
+                string updaterLog = Path.Combine(appDir, "Logs", "updater.log");
+                string restarted = File.Exists(updaterLog) ? File.ReadAllText(updaterLog).Split(new[] { " pid=" }, StringSplitOptions.None).Skip(1).LastOrDefault() : null;
+                if (restarted != null && int.TryParse(restarted.Trim(), out int pid) && pid > 0)
+                    try { Process.GetProcessById(pid).Kill(); } catch (ArgumentException) { }
             }
         }
 
