@@ -15,7 +15,7 @@ namespace LauncherEditor.Tests;
 
 /// <summary>
 /// Export to a folder (the runtime host from beside the assembly, its icon and manifest, the
-/// encrypted Launcher/launcher.pkg) and the hosting upload of what was exported, against
+/// encrypted Launcher/launcher.pkg, the updater's stand-in) and the hosting upload of what was exported, against
 /// pyftpdlib with a user and password.
 /// </summary>
 public sealed class LauncherExportTests : IDisposable
@@ -97,6 +97,12 @@ public sealed class LauncherExportTests : IDisposable
         using var asset = new MemoryStream();
         package.GetEntry(assetEntry.Replace('\\', '/'))!.Open().CopyTo(asset);
         Assert.Equal(picture, asset.ToArray());
+
+        // The updater goes beside it under the name of its URL; the program is not in this source, so
+        // it is the Update.exe stand-in.
+        string updater = new LauncherUpdaterExporter().Export(output, new UpdateConfigData { MuExePath = "http://downloads.example/dl/mu.exe" }, EditorLanguage.English).GetOutputPath();
+        Assert.Equal(Path.Combine(output, "mu.exe"), updater);
+        Assert.Equal("Update", AssemblyName.GetAssemblyName(updater).Name);
     }
 
     [Fact]
@@ -128,7 +134,9 @@ public sealed class LauncherExportTests : IDisposable
             };
             var progress = new List<LauncherHostingUploadProgress>();
 
-            LauncherHostingUploadResult result = new LauncherHostingUploadService().Upload(config, progress: new SyncProgress(progress.Add));
+            // The arguments the export's auto-upload passes: the exported launcher and updater, and no folder
+            // of its own, so the Launcher folder beside the launcher goes where the update dialog sends it.
+            LauncherHostingUploadResult result = new LauncherHostingUploadService().Upload(config, Path.Combine(local, "launcher.exe"), null, new SyncProgress(progress.Add), Path.Combine(local, "updater.exe"));
 
             Assert.Equal(3, result.UploadedRemotePaths.Count);
             Assert.Equal("launcher", File.ReadAllText(Path.Combine(ftpRoot, "dl", "launcher.exe")));

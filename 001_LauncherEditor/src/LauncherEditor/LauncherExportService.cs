@@ -256,12 +256,12 @@ public sealed class LauncherExportService
         }
     }
 
-    internal static void CopyRuntimeHost(string outputDirectory, string outputExe)
+    internal static void CopyRuntimeHost(string outputDirectory, string outputExe, string hostFileName = "LauncherRuntime472.exe")
     {
-        var stubExe = Path.Combine(AppContext.BaseDirectory, "LauncherRuntime472.exe");
+        var stubExe = Path.Combine(AppContext.BaseDirectory, hostFileName);
         if (!File.Exists(stubExe))
         {
-            throw new FileNotFoundException("Khong tim thay LauncherRuntime472.exe da build.", stubExe);
+            throw new FileNotFoundException($"Khong tim thay {hostFileName} da build.", stubExe);
         }
 
         LauncherLogService.Info($"Copy runtime host. Stub='{stubExe}', Output='{outputExe}'.");

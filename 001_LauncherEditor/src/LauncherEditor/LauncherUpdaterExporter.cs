@@ -5,8 +5,8 @@ namespace LauncherEditor;
 /// <summary>
 /// Writes the launcher updater (the exe at UpdateConfigData.MuExePath's public URL) beside the
 /// exported launcher, named by the updater window's TenFileXuat or the URL's file name, with the
-/// updater's exe icon. The updater program itself is not part of this source: the runtime host
-/// (LauncherRuntime472.exe) stands in for it, so hosting upload has a real file to send.
+/// updater's exe icon. The updater program itself is not part of this source: its stand-in,
+/// stubs/Update's Update.exe (built beside the editor), is written in its place.
 /// </summary>
 public sealed class LauncherUpdaterExporter
 {
@@ -29,7 +29,7 @@ public sealed class LauncherUpdaterExporter
 
         string outputExe = Path.Combine(outputDirectory, name);
         LauncherLogService.Info($"Xuat updater. Output='{outputExe}', Language={language}.");
-        LauncherExportService.CopyRuntimeHost(outputDirectory, outputExe);
+        LauncherExportService.CopyRuntimeHost(outputDirectory, outputExe, "Update.exe");
         string icon = config.CauHinhCapNhatLauncher?.ExeIconPath;
         if (!string.IsNullOrWhiteSpace(icon) && File.Exists(icon))
         {

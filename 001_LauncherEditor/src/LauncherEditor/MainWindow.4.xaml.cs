@@ -21,8 +21,14 @@ namespace LauncherEditor
             {
                 return;
             }
-            string[] files = (string[])e.Data.GetData(DataFormats.FileDrop);
-            Point position = e.GetPosition(DesignCanvas);
+            InsertFiles((string[])e.Data.GetData(DataFormats.FileDrop), e.GetPosition(DesignCanvas));
+        }
+
+        /// <summary>
+        /// Inserts dropped files, or a file list tile that was double-clicked, by their kind.
+        /// </summary>
+        private void InsertFiles(string[] files, Point position)
+        {
             // Dropped files are checked by kind in priority order: raster first, then vector, then
             // filtered images, then media. Only the first match is inserted, and every other
             // dropped file is ignored.

@@ -343,7 +343,7 @@ namespace LauncherEditor
             {
                 if (e.ClickCount == 2)
                 {
-                    Owner.elementInserter.AddMedia(AssetPath, 100d, 100d, LauncherElementType.Image);
+                    Owner.InsertFiles(new[] { AssetPath }, new Point(100d, 100d));
                 }
             }
 

@@ -467,13 +467,10 @@ namespace LauncherEditor
                         updateConfig.MuExeLocalPath = muBinaryResult.GetOutputPath();
                         project.UpdateConfig.MuExeLocalPath = muBinaryResult.GetOutputPath();
                         FileLogger.LogInfo(StringTable.MuExportResultLog() + muBinaryResult.GetOutputPath() + StringTable.VerifyLabel() + muBinaryResult.IsVerified() + StringTable.LogFileLabel() + (muBinaryResult.LogFilePath ?? StringTable.NoneText()) + StringTable.SentenceEnd());
-                        // The manifest file is placed beside the exported launcher. If the output
-                        // path has no directory, the combine falls back to the manifest file name
-                        // alone, a relative path.
-                        string text2 = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(result.GetOutputPath()) ?? string.Empty, StringTable.ManifestFileName());
                         // The progress callback ignores all reports. Upload progress is not shown
-                        // while this call blocks the UI thread.
-                        LauncherHostingUploadResult summary = new LauncherHostingUploadService().Upload(updateConfig, result.GetOutputPath(), text2, new Progress<LauncherHostingUploadProgress>(_ => { }), muBinaryResult.GetOutputPath());
+                        // while this call blocks the UI thread. No folder is passed: the Launcher
+                        // folder beside the exported launcher goes up, as from the update dialog.
+                        LauncherHostingUploadResult summary = new LauncherHostingUploadService().Upload(updateConfig, result.GetOutputPath(), null, new Progress<LauncherHostingUploadProgress>(_ => { }), muBinaryResult.GetOutputPath());
                         // The manifest signature is copied from the project's config into
                         // updateConfig after the upload.
                         updateConfig.ManifestSignature = project.UpdateConfig.ManifestSignature;
