@@ -113,6 +113,9 @@ namespace LauncherRuntime472
         public string GroupName { get; set; }
         public string GroupState { get; set; }
         public bool IsDefaultGroupState { get; set; }
+        // A SwitchGroupState button shows this state of this group.
+        public string ButtonTargetGroup { get; set; }
+        public string ButtonTargetState { get; set; }
         /// <summary>
         /// Holds all options in one string, so the reader must split it; an empty or null value
         /// means no options.

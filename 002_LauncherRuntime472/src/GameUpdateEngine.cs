@@ -19,23 +19,39 @@ namespace LauncherRuntime472
     internal sealed class GameUpdateEngine
     {
         private readonly string rootDirectory;
-        private readonly Func<string, byte[]> download;
+        // The URL, and what to tell of the bytes received so far (may be null).
+        private readonly Func<string, Action<long>, byte[]> download;
 
-        public GameUpdateEngine(string rootDirectory, Func<string, byte[]> download)
+        public GameUpdateEngine(string rootDirectory, Func<string, Action<long>, byte[]> download)
         {
             this.rootDirectory = Path.GetFullPath(rootDirectory);
             this.download = download ?? DownloadWithHttp;
         }
 
         /// <summary>
-        /// Files done and bytes done out of the totals of what has to be downloaded.
+        /// Files done out of the files to download, the file being downloaded and its percent.
         /// </summary>
-        public Action<int, int, string> Progress { get; set; }
+        public Action<int, int, string, double> Progress { get; set; }
 
-        public static byte[] DownloadWithHttp(string url)
+        public static byte[] DownloadWithHttp(string url, Action<long> received)
         {
             using (var client = new HttpClient { Timeout = TimeSpan.FromMinutes(10) })
-                return client.GetByteArrayAsync(url).GetAwaiter().GetResult();
+            using (HttpResponseMessage response = client.GetAsync(url, HttpCompletionOption.ResponseHeadersRead).GetAwaiter().GetResult())
+            {
+                response.EnsureSuccessStatusCode();
+                using (Stream input = response.Content.ReadAsStreamAsync().GetAwaiter().GetResult())
+                using (var output = new MemoryStream())
+                {
+                    var buffer = new byte[81920];
+                    int read;
+                    while ((read = input.Read(buffer, 0, buffer.Length)) > 0)
+                    {
+                        output.Write(buffer, 0, read);
+                        if (received != null) received(output.Length);
+                    }
+                    return output.ToArray();
+                }
+            }
         }
 
         public static string Signature(byte[] stored)
@@ -86,14 +102,15 @@ namespace LauncherRuntime472
 
         /// <summary>
         /// Downloads, checks and decrypts the list; a list whose bytes do not match the signature
-        /// is refused.
+        /// is refused. A null signature means none was made for this list (see
+        /// UpdateConfigData.SignatureForList).
         /// </summary>
         public List<UpdateEntry> LoadList(UpdateConfigData config)
         {
             if (config == null || string.IsNullOrWhiteSpace(config.Md5FileListUrl))
                 throw new InvalidOperationException("No update file list is configured.");
-            byte[] stored = download(config.Md5FileListUrl.Trim());
-            if (!string.Equals(Signature(stored), (config.ManifestSignature ?? string.Empty).Trim(), StringComparison.OrdinalIgnoreCase))
+            byte[] stored = download(config.Md5FileListUrl.Trim(), null);
+            if (config.ManifestSignature != null && !string.Equals(Signature(stored), config.ManifestSignature.Trim(), StringComparison.OrdinalIgnoreCase))
                 throw new InvalidDataException("The update file list does not match its signature.");
             byte[] plain = Decrypt(stored, config.UpdateManifestEncryptionKey, config.UpdateManifestEncryptionIv);
             return ParseList(Encoding.UTF8.GetString(plain));
@@ -126,18 +143,22 @@ namespace LauncherRuntime472
 
         /// <summary>
         /// Brings the root folder up to date; each download is checked against the list's MD5
-        /// before it replaces the local file. Returns the number of files written.
+        /// before it replaces the local file. Returns the number of files written; with no list
+        /// configured there is nothing to update.
         /// </summary>
         public int Update(UpdateConfigData config)
         {
-            List<UpdateEntry> outdated = FindOutdated(LoadList(config));
+            List<UpdateEntry> outdated = config == null || string.IsNullOrWhiteSpace(config.Md5FileListUrl) ? new List<UpdateEntry>() : FindOutdated(LoadList(config));
             string baseUrl = (config.UpdateFilesPath ?? string.Empty).Trim().TrimEnd('/');
             for (int i = 0; i < outdated.Count; i++)
             {
                 UpdateEntry entry = outdated[i];
-                if (Progress != null) Progress(i, outdated.Count, entry.RelativePath);
+                if (Progress != null) Progress(i, outdated.Count, entry.RelativePath, 0);
                 string url = baseUrl + "/" + string.Join("/", entry.RelativePath.Replace('\\', '/').Split('/').Select(Uri.EscapeDataString));
-                byte[] data = download(url);
+                byte[] data = download(url, received =>
+                {
+                    if (Progress != null) Progress(i, outdated.Count, entry.RelativePath, entry.Size <= 0 ? 100 : Math.Min(100, received * 100.0 / entry.Size));
+                });
                 string md5;
                 using (MD5 hasher = MD5.Create())
                     md5 = BitConverter.ToString(hasher.ComputeHash(data)).Replace("-", string.Empty).ToLowerInvariant();
@@ -149,7 +170,7 @@ namespace LauncherRuntime472
                 if (File.Exists(path)) File.Delete(path);
                 File.Move(path + ".part", path);
             }
-            if (Progress != null) Progress(outdated.Count, outdated.Count, string.Empty);
+            if (Progress != null) Progress(outdated.Count, outdated.Count, string.Empty, 100);
             return outdated.Count;
         }
     }

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 
 namespace LauncherRuntime472
@@ -178,6 +180,37 @@ namespace LauncherRuntime472
             }
 
             return servers;
+        }
+
+        /// <summary>
+        /// The editor signs one list, the top-level Md5FileListUrl's (which it makes the first
+        /// server's): that list is held to ManifestSignature, an unsigned one too. Another server's
+        /// list has no signature made for it (null).
+        /// </summary>
+        public string SignatureForList(string listUrl)
+        {
+            return string.Equals((listUrl ?? string.Empty).Trim(), (Md5FileListUrl ?? string.Empty).Trim(), StringComparison.OrdinalIgnoreCase)
+                ? ManifestSignature ?? string.Empty
+                : null;
+        }
+
+        /// <summary>
+        /// With LimitMainExeInstances on, at most MaxLauncherInstances copies (1 when unset) of the
+        /// program the Start button starts (its link; main.exe when empty) may run at once.
+        /// </summary>
+        public bool CanStartMoreGameProcesses(string target)
+        {
+            if (!LimitMainExeInstances) return true;
+            int limit = MaxLauncherInstances <= 0 ? 1 : MaxLauncherInstances;
+            Process[] running = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(string.IsNullOrWhiteSpace(target) ? "main.exe" : target.Trim()));
+            try
+            {
+                return running.Length < limit;
+            }
+            finally
+            {
+                foreach (Process p in running) p.Dispose();
+            }
         }
     }
 

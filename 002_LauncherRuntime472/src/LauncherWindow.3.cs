@@ -180,6 +180,14 @@ namespace LauncherRuntime472
                     return;
                 }
 
+                if (string.Equals(item.ButtonAction, "SwitchGroupState", StringComparison.OrdinalIgnoreCase))
+                {
+                    if (!string.IsNullOrWhiteSpace(item.ButtonTargetGroup))
+                        _groupStates[item.ButtonTargetGroup.Trim()] = (item.ButtonTargetState ?? string.Empty).Trim();
+                    ApplyGroupStates();
+                    return;
+                }
+
                 if (string.Equals(
                     item.ButtonAction,
                     "StartGame",
@@ -242,7 +250,7 @@ namespace LauncherRuntime472
 
                 LauncherLogService.Info("StartGame plugin.dat version check passed.");
 
-                if (!CanStartMoreGameProcesses())
+                if (!CanStartMoreGameProcesses(target))
                 {
                     LauncherLogService.Info("Chan StartGame vi so luong main.exe dang chay da dat gioi han cau hinh.");
                     MessageBox.Show(

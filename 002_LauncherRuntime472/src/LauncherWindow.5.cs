@@ -395,7 +395,8 @@ namespace LauncherRuntime472
                 MuExePath = _project.UpdateConfig.MuExePath,
                 UpdateManifestEncryptionKey = _project.UpdateConfig.UpdateManifestEncryptionKey,
                 UpdateManifestEncryptionIv = _project.UpdateConfig.UpdateManifestEncryptionIv,
-                ManifestSignature = _project.UpdateConfig.ManifestSignature,
+                // Only the list the editor signed is held to the signature.
+                ManifestSignature = _project.UpdateConfig.SignatureForList(selected.Md5FileListUrl),
                 CreateDesktopShortcut = _project.UpdateConfig.CreateDesktopShortcut,
                 DesktopShortcutName = _project.UpdateConfig.DesktopShortcutName,
                 DesktopShortcutPromptMessage = _project.UpdateConfig.DesktopShortcutPromptMessage,
@@ -437,7 +438,7 @@ namespace LauncherRuntime472
                 if (!string.Equals(item.Type, "Button", StringComparison.OrdinalIgnoreCase) &&
                     !string.Equals(item.Type, "ButtonGroup", StringComparison.OrdinalIgnoreCase)) continue;
 
-                bool visible = IsVisibleByUpdateRule(item);
+                bool visible = IsVisibleByUpdateRule(item) && ElementGroupStates.IsShown(item, _groupStates);
                 element.Visibility = visible ? Visibility.Visible : Visibility.Collapsed;
                 // An overlay update button takes the start button's position and size; the element
                 // data is changed too, so later layout reads the same bounds.

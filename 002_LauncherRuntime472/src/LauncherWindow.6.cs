@@ -570,64 +570,17 @@ namespace LauncherRuntime472
         }
 
         /// <summary>
-        /// Copies the element with X/Y made relative to the bounds origin; width and height keep
-        /// their values. Example: X=250 with bounds.X=200 gives X=50.
+        /// Copies the whole element with X/Y made relative to the bounds origin; width and height
+        /// keep their values. Example: X=250 with bounds.X=200 gives X=50.
         /// </summary>
         private static ElementData CloneForRuntimeBounds(ElementData item, Rect bounds)
         {
-            return new ElementData
-            {
-                Type = item.Type,
-                EmbeddedAssetKey = item.EmbeddedAssetKey,
-                ImagePath = item.ImagePath,
-                ImageFlipHorizontal = item.ImageFlipHorizontal,
-                ImageFlipVertical = item.ImageFlipVertical,
-                Text = item.Text,
-                Foreground = item.Foreground,
-                TextColorMode = item.TextColorMode,
-                TextGradientColor = item.TextGradientColor,
-                TextMotionStyle = item.TextMotionStyle,
-                TextMotionSpeed = item.TextMotionSpeed,
-                TextMotionUnit = item.TextMotionUnit,
-                TextMotionIntensity = item.TextMotionIntensity,
-                TextEffectCurve = item.TextEffectCurve,
-                Background = item.Background,
-                BackgroundSecondary = item.BackgroundSecondary,
-                ButtonVisualSource = item.ButtonVisualSource,
-                ButtonShapeKind = item.ButtonShapeKind,
-                ButtonFillMode = item.ButtonFillMode,
-                ButtonBorderMode = item.ButtonBorderMode,
-                ButtonBorderColor = item.ButtonBorderColor,
-                ButtonBorderSecondary = item.ButtonBorderSecondary,
-                ButtonBorderThickness = item.ButtonBorderThickness,
-                FrameMode = item.FrameMode,
-                FrameFillStyle = item.FrameFillStyle,
-                FrameBorderStyle = item.FrameBorderStyle,
-                FrameBorderSecondary = item.FrameBorderSecondary,
-                FrameMediaKind = item.FrameMediaKind,
-                FrameChromaKeyMode = item.FrameChromaKeyMode,
-                MediaMuted = item.MediaMuted,
-                MediaLoop = item.MediaLoop,
-                MediaAutoPlay = item.MediaAutoPlay,
-                MediaAutoDetectChroma = item.MediaAutoDetectChroma,
-                MediaChromaStrength = item.MediaChromaStrength,
-                MediaChromaColor = item.MediaChromaColor,
-                MediaOpacity = item.MediaOpacity,
-                MediaEdgeFade = item.MediaEdgeFade,
-                MediaSpeedRatio = item.MediaSpeedRatio,
-                BackgroundOpacity = item.BackgroundOpacity,
-                FrameBorderThickness = item.FrameBorderThickness,
-                WebsiteUrl = item.WebsiteUrl,
-                RotationAngle = item.RotationAngle,
-                LayerIndex = item.LayerIndex,
-                LayerName = item.LayerName,
-                IsHidden = item.IsHidden,
-                IsLocked = item.IsLocked,
-                X = item.X - bounds.X,
-                Y = item.Y - bounds.Y,
-                Width = item.Width,
-                Height = item.Height
-            };
+            var clone = new ElementData();
+            foreach (System.Reflection.PropertyInfo property in typeof(ElementData).GetProperties().Where(p => p.CanWrite))
+                property.SetValue(clone, property.GetValue(item));
+            clone.X = item.X - bounds.X;
+            clone.Y = item.Y - bounds.Y;
+            return clone;
         }
 
         /// <summary>

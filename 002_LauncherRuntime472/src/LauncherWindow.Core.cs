@@ -38,6 +38,9 @@ namespace LauncherRuntime472
 
         private readonly List<ChromaKeyVideoControl> _videoHosts = new List<ChromaKeyVideoControl>();
         private readonly List<ElementData> _websiteItems = new List<ElementData>();
+        // The elements of a group (GroupName) and the state shown of each group.
+        private readonly List<KeyValuePair<FrameworkElement, ElementData>> _groupMembers = new List<KeyValuePair<FrameworkElement, ElementData>>();
+        private Dictionary<string, string> _groupStates = new Dictionary<string, string>();
         private readonly List<WebsiteOverlayWindow> _websiteWindows = new List<WebsiteOverlayWindow>();
         private readonly DispatcherTimer _websiteWindowUpdateTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(60) };
         private readonly DispatcherTimer _serverOnlineTimer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(30) };
@@ -150,17 +153,37 @@ namespace LauncherRuntime472
 
             _canvas.Children.Clear();
             _websiteItems.Clear();
+            _groupMembers.Clear();
+            _groupStates = ElementGroupStates.Defaults(_project.Elements);
             foreach (ElementData item in _project.Elements.Where(e => e != null && !e.IsHidden))
             {
-                // Website elements float in their own windows over the launcher.
+                // The editor writes a group button as "Group".
+                if (string.Equals(item.Type, "Group", StringComparison.OrdinalIgnoreCase)) item.Type = "ButtonGroup";
+                // Website elements float in their own windows over the launcher, placed like the
+                // others relative to the export origin.
                 if (string.Equals(item.Type, "Website", StringComparison.OrdinalIgnoreCase))
                 {
-                    _websiteItems.Add(item);
+                    _websiteItems.Add(CloneForRuntimeBounds(item, bounds));
                     continue;
                 }
-                _canvas.Children.Add(CreateElement(item));
+                // A music element without its mute toggle has nothing to draw.
+                FrameworkElement element = CreateElement(item);
+                if (element == null) continue;
+                _canvas.Children.Add(element);
+                if (!string.IsNullOrWhiteSpace(item.GroupName)) _groupMembers.Add(new KeyValuePair<FrameworkElement, ElementData>(element, item));
             }
             SelectDefaultServerForSingleServerFlow();
+            ApplyGroupStates();
+        }
+
+        /// <summary>
+        /// Shows each group's chosen state and hides its other states; buttons go through the
+        /// update rules, which apply the same choice.
+        /// </summary>
+        private void ApplyGroupStates()
+        {
+            foreach (KeyValuePair<FrameworkElement, ElementData> member in _groupMembers)
+                member.Key.Visibility = ElementGroupStates.IsShown(member.Value, _groupStates) ? Visibility.Visible : Visibility.Collapsed;
             ApplyUpdateAwareButtonStates();
         }
 
@@ -364,24 +387,12 @@ namespace LauncherRuntime472
         }
 
         /// <summary>
-        /// With LimitMainExeInstances on, at most MaxLauncherInstances copies of main.exe (1 when
-        /// unset) may run at once.
+        /// The instance limit (UpdateConfigData.CanStartMoreGameProcesses) for the program the
+        /// Start button starts.
         /// </summary>
-        private bool CanStartMoreGameProcesses()
+        private bool CanStartMoreGameProcesses(string target)
         {
-            UpdateConfigData config = _project != null ? _project.UpdateConfig : null;
-            if (config == null || !config.LimitMainExeInstances) return true;
-            int limit = config.MaxLauncherInstances <= 0 ? 1 : config.MaxLauncherInstances;
-            string name = Path.GetFileNameWithoutExtension(string.IsNullOrWhiteSpace(config.MuExePath) ? "main.exe" : config.MuExePath);
-            Process[] running = Process.GetProcessesByName(name);
-            try
-            {
-                return running.Length < limit;
-            }
-            finally
-            {
-                foreach (Process p in running) p.Dispose();
-            }
+            return _project == null || _project.UpdateConfig == null || _project.UpdateConfig.CanStartMoreGameProcesses(target);
         }
 
         private void BeginBringStartedProcessToFront(Process process, string target)
@@ -496,7 +507,7 @@ namespace LauncherRuntime472
 
             foreach (ElementData source in _project.SettingsElements.Where(e => e != null && !e.IsHidden))
             {
-                ElementData item = CloneForRuntimeBounds(source, new Rect(source.X - origin.X, source.Y - origin.Y, source.Width, source.Height));
+                ElementData item = CloneForRuntimeBounds(source, origin);
                 FrameworkElement control = CreateSettingsControl(item, context);
                 Canvas.SetLeft(control, item.X);
                 Canvas.SetTop(control, item.Y);
@@ -607,7 +618,7 @@ namespace LauncherRuntime472
             {
                 var engine = new GameUpdateEngine(AppContext.BaseDirectory, null)
                 {
-                    Progress = (done, total, file) => UpdateProgressVisuals(total == 0 ? 100 : 0, total == 0 ? 100 : done * 100.0 / total, false, file)
+                    Progress = (done, total, file, filePercent) => UpdateProgressVisuals(total == 0 ? 100 : filePercent, total == 0 ? 100 : (done + filePercent / 100.0) * 100.0 / total, false, file)
                 };
                 int written = engine.Update(GetActiveUpdateConfig());
                 LauncherLogService.Info("Cap nhat game xong. Files=" + written + ".");

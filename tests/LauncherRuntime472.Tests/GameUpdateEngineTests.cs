@@ -91,23 +91,25 @@ namespace LauncherRuntime472.Tests
         /// <summary>
         /// Serves the files and their encrypted list; returns the config a launcher would hold.
         /// </summary>
-        private UpdateConfigData Publish(Dictionary<string, byte[]> files, string listLineOverride = null)
+        private UpdateConfigData Publish(Dictionary<string, byte[]> files, string listLineOverride = null, string server = "")
         {
             var list = new StringBuilder();
             foreach (var file in files)
             {
-                string path = Path.Combine(served, "files", file.Key.Replace('/', Path.DirectorySeparatorChar));
+                string path = Path.Combine(served, server, "files", file.Key.Replace('/', Path.DirectorySeparatorChar));
                 Directory.CreateDirectory(Path.GetDirectoryName(path));
                 File.WriteAllBytes(path, file.Value);
                 list.Append(file.Key + "|" + Md5(file.Value) + "|" + file.Value.Length + "\n");
             }
             if (listLineOverride != null) list.Append(listLineOverride + "\n");
             byte[] stored = Encrypt(Encoding.UTF8.GetBytes(list.ToString()));
-            File.WriteAllBytes(Path.Combine(served, "list.dat"), stored);
+            Directory.CreateDirectory(Path.Combine(served, server));
+            File.WriteAllBytes(Path.Combine(served, server, "list.dat"), stored);
+            string root = baseUrl + (server.Length > 0 ? "/" + server : "");
             return new UpdateConfigData
             {
-                Md5FileListUrl = baseUrl + "/list.dat",
-                UpdateFilesPath = baseUrl + "/files",
+                Md5FileListUrl = root + "/list.dat",
+                UpdateFilesPath = root + "/files",
                 UpdateManifestEncryptionKey = Key,
                 UpdateManifestEncryptionIv = Iv,
                 ManifestSignature = GameUpdateEngine.Signature(stored)
@@ -137,6 +139,53 @@ namespace LauncherRuntime472.Tests
             lock (requests) requests.Clear();
             Assert.Equal(0, new GameUpdateEngine(launcher, null).Update(config));
             lock (requests) Assert.Equal(new[] { "/list.dat" }, requests);
+        }
+
+        [Fact]
+        public void NoListConfigured_NothingToUpdate()
+        {
+            Assert.Equal(0, new GameUpdateEngine(launcher, null).Update(new UpdateConfigData()));
+        }
+
+        [Fact]
+        public void EachFilesProgress_IsReportedWhileItDownloads()
+        {
+            UpdateConfigData config = Publish(new Dictionary<string, byte[]> { { "big.bin", Enumerable.Range(0, 400000).Select(i => (byte)i).ToArray() } });
+            var filePercents = new List<double>();
+            var engine = new GameUpdateEngine(launcher, null) { Progress = (done, total, file, filePercent) => { if (file == "big.bin") filePercents.Add(filePercent); } };
+            engine.Update(config);
+            Assert.Contains(filePercents, p => p > 0 && p < 100);
+            Assert.Equal(100, filePercents.Last());
+        }
+
+        /// <summary>
+        /// The editor signs the top-level list (the first server's); a second server's list is
+        /// taken as served, and the signed list keeps its check.
+        /// </summary>
+        [Fact]
+        public void SecondServersList_IsNotHeldToTheFirstListsSignature()
+        {
+            UpdateConfigData first = Publish(new Dictionary<string, byte[]> { { "main.exe", new byte[] { 1 } } }, null, "s1");
+            UpdateConfigData second = Publish(new Dictionary<string, byte[]> { { "main.exe", new byte[] { 2 } } }, null, "s2");
+            first.UpdateServers = new List<UpdateServerConfig>
+            {
+                new UpdateServerConfig { Md5FileListUrl = first.Md5FileListUrl, UpdateFilesPath = first.UpdateFilesPath },
+                new UpdateServerConfig { Md5FileListUrl = second.Md5FileListUrl, UpdateFilesPath = second.UpdateFilesPath }
+            };
+            Func<UpdateServerConfig, UpdateConfigData> active = server => new UpdateConfigData
+            {
+                Md5FileListUrl = server.Md5FileListUrl,
+                UpdateFilesPath = server.UpdateFilesPath,
+                UpdateManifestEncryptionKey = Key,
+                UpdateManifestEncryptionIv = Iv,
+                ManifestSignature = first.SignatureForList(server.Md5FileListUrl)
+            };
+
+            Assert.Equal(1, new GameUpdateEngine(launcher, null).Update(active(first.UpdateServers[1])));
+            Assert.Equal(new byte[] { 2 }, File.ReadAllBytes(Path.Combine(launcher, "main.exe")));
+
+            File.WriteAllBytes(Path.Combine(served, "s1", "list.dat"), File.ReadAllBytes(Path.Combine(served, "s2", "list.dat")));
+            Assert.Throws<InvalidDataException>(() => new GameUpdateEngine(launcher, null).Update(active(first.UpdateServers[0])));
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -150,6 +151,47 @@ namespace LauncherRuntime472.Tests
 
             Assert.False(Validate(new[] { "[SIGNATURE]", "KeyId: k1", "Alg: RSA-SHA256", "PayloadHash: " + payloadHash, "Sig: " + Convert.ToBase64String(new byte[256]) }, out error));
             Assert.StartsWith("plugin.dat signature", error);
+        }
+
+        [Fact]
+        public void MainExeLimit_CountsTheProgramTheStartButtonStarts()
+        {
+            string dir = NewDir();
+            string name = "game" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string exe = Path.Combine(dir, name);
+            File.Copy("/bin/sleep", exe);
+            Process.Start("chmod", "+x \"" + exe + "\"").WaitForExit();
+            // The editor fills MuExePath with the updater's URL.
+            var config = new UpdateConfigData { LimitMainExeInstances = true, MaxLauncherInstances = 1, MuExePath = "http://downloads.example/updater.exe" };
+            Assert.True(config.CanStartMoreGameProcesses(name + ".exe"));
+            using (Process game = Process.Start(exe, "30"))
+            {
+                try
+                {
+                    for (int i = 0; i < 50 && Process.GetProcessesByName(name).Length == 0; i++) System.Threading.Thread.Sleep(100);
+                    Assert.False(config.CanStartMoreGameProcesses(name + ".exe"));
+                    Assert.True(new UpdateConfigData { MuExePath = name }.CanStartMoreGameProcesses(name + ".exe"));
+                }
+                finally
+                {
+                    game.Kill();
+                    Directory.Delete(dir, true);
+                }
+            }
+        }
+
+        [Fact]
+        public void GroupStates_ShowTheDefaultState_ThenTheStateASwitchChooses()
+        {
+            var on = new ElementData { GroupName = "music", GroupState = "on", IsDefaultGroupState = true };
+            var off = new ElementData { GroupName = "music", GroupState = "off" };
+            var other = new ElementData { GroupName = "tabs", GroupState = "news" };
+            var free = new ElementData();
+            Dictionary<string, string> shown = ElementGroupStates.Defaults(new[] { off, on, other, free });
+            Assert.Equal(new[] { true, false, true, true }, new[] { on, off, other, free }.Select(e => ElementGroupStates.IsShown(e, shown)));
+
+            shown["music"] = "off";
+            Assert.Equal(new[] { false, true, true, true }, new[] { on, off, other, free }.Select(e => ElementGroupStates.IsShown(e, shown)));
         }
 
         [Fact]
