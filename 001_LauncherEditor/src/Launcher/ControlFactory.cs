@@ -102,9 +102,11 @@ namespace Launcher
                     {
                         foreach (object child in stackPanel.Children)
                         {
-                            if (child is UIElement childElement)
+                            if (child is FrameworkElement childElement)
                             {
+                                double childWidth = childElement.Width;
                                 ApplyDefaultLayout(childElement);
+                                childElement.Width = childWidth;
                             }
                         }
                     }
