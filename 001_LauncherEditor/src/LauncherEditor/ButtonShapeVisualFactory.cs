@@ -198,7 +198,7 @@ public static class ButtonShapeVisualFactory
                 BorderThickness = new Thickness(strokeThickness),
                 CornerRadius = shapeKind switch
                 {
-                    "Rectangle" => new CornerRadius(System.Math.Max(0, cornerRadius)),
+                    "Rectangle" => new CornerRadius(0),
                     "Pill" => new CornerRadius(999),
                     _ => new CornerRadius(System.Math.Max(0, cornerRadius))
                 }
