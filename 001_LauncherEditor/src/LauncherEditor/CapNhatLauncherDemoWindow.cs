@@ -437,11 +437,11 @@ internal sealed class CapNhatLauncherDemoWindow : Window
             _actualTrack.Background = launcher.KieuMauThanhTai == LauncherDefaults.ColorModeSingle
                 ? ParseBrush(
                     launcher.MauTienTrinh,
-                    launcher.MauTienTrinhPhu,
-                    launcher.GocGradientThanhTai)
+                    LauncherDefaults.ProgressColor)
                 : ParseBrush(
                     launcher.MauTienTrinh,
-                    LauncherDefaults.ProgressColor);
+                    launcher.MauTienTrinhPhu,
+                    launcher.GocGradientThanhTai);
             return;
         }
 
@@ -518,7 +518,7 @@ internal sealed class CapNhatLauncherDemoWindow : Window
             var stripe = new Rectangle
             {
                 Width = Math.Max(200, _actualProgress.Width * 2),
-                Height = Math.Max(6, _actualTrack.Height),
+                Height = Math.Max(6, _progressSurface.Height),
                 Fill = new DrawingBrush
                 {
                     TileMode = TileMode.Tile,
