@@ -376,6 +376,7 @@ public sealed class ExportFrameTool
     {
         if (string.Equals(data.FrameBorderStyle, BorderGradient, StringComparison.OrdinalIgnoreCase)) return BorderGradient;
         if (string.Equals(data.FrameBorderStyle, BorderSolid, StringComparison.OrdinalIgnoreCase)) return BorderSolid;
+        if (string.Equals(data.FrameBorderStyle, BorderNone, StringComparison.OrdinalIgnoreCase)) return BorderNone;
         if (!string.IsNullOrWhiteSpace(data.FrameBorderSecondary)) return BorderGradient;
         if (data.FrameBorderThickness > 0 && !string.IsNullOrWhiteSpace(data.Foreground) && !string.Equals(data.Foreground, "#00000000", StringComparison.OrdinalIgnoreCase)) return BorderSolid;
         return BorderNone;
