@@ -323,6 +323,8 @@ namespace LauncherEditor
             // kept.
             var project = LoadProjectFile(path, out var projectDirectory);
             if (project is null) return;
+            // Any package folder change was made by LoadProjectFile only after the new project
+            // was read.
             CurrentProject = project;
             _currentProjectDirectory = projectDirectory;
             LoadProject(project);
@@ -337,9 +339,34 @@ namespace LauncherEditor
                 var packageDirectory = ExtractPackagedProject(path);
                 projectDirectory = packageDirectory;
                 var projectJsonPath = Path.Combine(packageDirectory, PackagedProjectEntryName);
-                return File.Exists(projectJsonPath)
-                    ? JsonSerializer.Deserialize<LauncherProjectFile>(File.ReadAllText(projectJsonPath), JsonOptions)
-                    : null;
+                LauncherProjectFile packagedProject = null;
+                try
+                {
+                    packagedProject = File.Exists(projectJsonPath)
+                        ? JsonSerializer.Deserialize<LauncherProjectFile>(File.ReadAllText(projectJsonPath), JsonOptions)
+                        : null;
+                }
+                finally
+                {
+                    if (packagedProject is null)
+                    {
+                        try
+                        {
+                            Directory.Delete(packageDirectory, recursive: true);
+                        }
+                        catch
+                        {
+                            // Leaving a short-lived temp folder is safer than failing project open.
+                        }
+                    }
+                }
+
+                if (packagedProject is not null)
+                {
+                    CleanupCurrentPackageDirectory();
+                    _currentPackageDirectory = packageDirectory;
+                }
+                return packagedProject;
             }
 
             // A plain JSON project resolves its relative asset paths against the folder holding
@@ -421,10 +448,9 @@ namespace LauncherEditor
 
         private string ExtractPackagedProject(string path)
         {
-            // Only one extracted package is kept at a time, so the folder from the previous open
-            // is deleted before a new one is made. If the delete fails the old folder stays on
-            // disk and its path is still dropped.
-            CleanupCurrentPackageDirectory();
+            // Only one extracted package is kept at a time; the folder from the previous open is
+            // deleted by the caller once the new project has been read. If the delete fails the
+            // old folder stays on disk and its path is still dropped.
             var packageDirectory = Path.Combine(Path.GetTempPath(), $"solravik-project-{Guid.NewGuid():N}");
             Directory.CreateDirectory(packageDirectory);
 
@@ -465,7 +491,6 @@ namespace LauncherEditor
                 entry.ExtractToFile(destinationPath, overwrite: true);
             }
 
-            _currentPackageDirectory = packageDirectory;
             return packageDirectory;
         }
 
