@@ -697,7 +697,9 @@ namespace LauncherEditor
                 return false;
             }
 
-            string? workingDirectory = Path.GetDirectoryName(resolvedPath);
+            string? workingDirectory = Uri.TryCreate(resolvedPath, UriKind.Absolute, out Uri? launchUri) && (launchUri.Scheme == Uri.UriSchemeHttp || launchUri.Scheme == Uri.UriSchemeHttps)
+                ? null
+                : Path.GetDirectoryName(resolvedPath);
             FileLogger.LogInfo($"{StringTable.aHu()}{resolvedPath}{StringTable.aHV()}{workingDirectory}{StringTable.ac()}");
             // UseShellExecute lets URLs open in the default handler. Process.Start can return null
             // in that case, which TrackProcess logs.
