@@ -467,7 +467,7 @@ public partial class LauncherRuntimeWindow : Window
         {
             // A file-path image is built without OnLoad or Freeze, so it loads lazily from the
             // file.
-            return new BitmapImage(new Uri(item.ImagePath));
+            return new BitmapImage(new Uri(Path.GetFullPath(item.ImagePath)));
         }
 
         return null;
