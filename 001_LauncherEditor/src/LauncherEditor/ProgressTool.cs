@@ -176,9 +176,10 @@ public sealed class ProgressTool
         var completedTextBox = UiFactory.TextBox(data.ProgressCompletedText ?? DefaultCompletedText(data.ProgressKind));
         completedTextBox.TextChanged += (_, _) =>
         {
-            // Completed text is stored only; the canvas preview shows the update text, so nothing
-            // is redrawn here.
+            // Completed text does not appear in the canvas preview, which shows the update text;
+            // it is still written back so the Tag keeps it.
             data.ProgressCompletedText = completedTextBox.Text;
+            UpdateProgressElement(element, data);
         };
 
         var barHeightBox = UiFactory.NumberBox(data.ProgressBarHeight <= 0 ? 24 : data.ProgressBarHeight);
