@@ -1319,7 +1319,9 @@ public sealed class QuanLyNut
             var borderGradientField2 = UiFactory.CreateLabeledRow(_window.GetAppSettings().T("ButtonBorderGradientColor", _window.GetCurrentLanguage()), UiFactory.CreateColorPickerRow(_window.GetAppSettings().T("ButtonBorderGradientColor", _window.GetCurrentLanguage()), data.ButtonBorderSecondary ?? "#6EC7FF", value => { data.ButtonBorderSecondary = value; data.ButtonBorderMode = "Gradient"; DongBoNut.ApDungDuLieu(element, data); }), 240);
             var borderGradientRow = TaoHangHaiMauNenNutThem(borderGradientField1, borderGradientField2);
             var selectOptionsBox = _congCu.TaoOTextSong(data.SelectOptions ?? _window.GetAppSettings().T("ButtonSelectPlaceholder", _window.GetCurrentLanguage()), value => { data.SelectOptions = value; DongBoNut.ApDungDuLieu(element, data); }, () => _isBuildingPanel);
-            var languageWidget = TaoBangChonNgonNgu(data, () => DongBoNut.ApDungDuLieu(element, data));
+            var languageWidget = selectedSettingsFeature == "LanguageSelect"
+                ? TaoBangChonNgonNgu(data, () => DongBoNut.ApDungDuLieu(element, data))
+                : null;
             var checkedStateCheck = TaoCheckBoxThem(_window.GetAppSettings().T("ButtonChecked", _window.GetCurrentLanguage()), data.IsChecked, value => { data.IsChecked = value; DongBoNut.ApDungDuLieu(element, data); });
             var groupNameBox = _congCu.TaoOTextSong(data.GroupName ?? string.Empty, value => { data.GroupName = value; DongBoNut.ApDungDuLieu(element, data); }, () => _isBuildingPanel);
             var stateNameBox = _congCu.TaoOTextSong(data.GroupState ?? string.Empty, value => { data.GroupState = value; DongBoNut.ApDungDuLieu(element, data); }, () => _isBuildingPanel);
@@ -1331,7 +1333,7 @@ public sealed class QuanLyNut
             root.Children.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("ButtonRole", _window.GetCurrentLanguage()))); root.Children.Add(roleBox);
             root.Children.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("SettingsFeaturePanel", _window.GetCurrentLanguage()))); root.Children.Add(settingsFeatureBox);
             root.Children.Add(UiFactory.CreateCaption(_window.GetAppSettings().T("ButtonVisibilityMode", _window.GetCurrentLanguage()))); root.Children.Add(visibilityBox);
-            if (selectedSettingsFeature == "LanguageSelect") root.Children.Add(languageWidget);
+            if (selectedSettingsFeature == "LanguageSelect") root.Children.Add(languageWidget!);
             ThemDieuKhienLoaiNutThem(root, data, displayModeBox, fillModeBox, backgroundField, backgroundGradientRow, cornerBox, borderModeBox, borderThicknessBox, borderColorModeBox, borderColorField, borderGradientRow, selectOptionsBox, ChoPhepSuaKieuHienThiThem(data, selectedSettingsFeature), ChoPhepSuaDanhSachLuaChonThem(data, selectedSettingsFeature), imagePathBox, hoverImagePathBox, pressedImagePathBox, checkedStateCheck, groupNameBox, stateNameBox, defaultStateCheck);
             _isBuildingPanel = false;
         }
