@@ -42,13 +42,12 @@ namespace LauncherEditor
             }
 
             mainWindow.GetLayerStack().Children.Add( ControlFactory.CreateSection( this.Localize( StringTable.HA() ), [ ControlFactory.CreateDescription( this.Localize( StringTable.aEf() ) ), e ] ) );
-            // Color changes save an undo state here, and Refresh saves another one, so a single
-            // color pick records two entries.
+            // Color changes save an undo state here, before the element is changed.
             mainWindow.GetLayerStack().Children.Add( ControlFactory.CreateSection( this.Localize( StringTable.Hb() ), [ ControlFactory.CreateColorPickerRow( this.Localize( StringTable.Hb() ), d.TextEffectColor ?? StringTable.ajQ(), n => { mainWindow.PushUndoState(); d.TextEffectColor = n; this.Refresh( y, d ); } ) ] ) );
             mainWindow.GetLayerStack().Children.Add( ControlFactory.CreateSection( this.Localize( StringTable.aEO() ), 
                 [
-                    this.CreateSliderRow( this.Localize( StringTable.aEp() ), d.TextEffectCurve, -100, 100, n => { d.TextEffectCurve = n; this.Refresh( y, d ); } ),
-                    this.CreateSliderRow( this.Localize( StringTable.aEr() ), d.TextBlurRadius, 0, 40, n => { d.TextBlurRadius = n; this.Refresh( y, d ); } )
+                    this.CreateSliderRow( this.Localize( StringTable.aEp() ), d.TextEffectCurve, -100, 100, n => { mainWindow.PushUndoState(); d.TextEffectCurve = n; this.Refresh( y, d ); } ),
+                    this.CreateSliderRow( this.Localize( StringTable.aEr() ), d.TextBlurRadius, 0, 40, n => { mainWindow.PushUndoState(); d.TextBlurRadius = n; this.Refresh( y, d ); } )
                 ] ) );
         }
 
@@ -57,9 +56,7 @@ namespace LauncherEditor
         /// </summary>
         private void Refresh( Border b, LauncherElementData d )
         {
-            // Every refresh records an undo state before rendering, so callers must not assume a
-            // single entry per user action.
-            mainWindow.PushUndoState();
+            // Callers record the undo state before they change the element.
             RenderElement( b, d );
             if ( d.Type == LauncherElementType.Text ) mainWindow.UpdateSelectionOverlay( b );
         }
