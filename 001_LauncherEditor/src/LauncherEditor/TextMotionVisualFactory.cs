@@ -343,7 +343,7 @@ public static class TextMotionVisualFactory
         var typography = TextVisualHelper.ResolveFontStyle(data.FontStyleKey ?? "Regular");
         var textBlock = new TextBlock
         {
-            Text = token,
+            Text = TextFormattingHelper.ApplyCase(token, data.TextCaseMode),
             FontSize = fontSize,
             FontFamily = new FontFamily(string.IsNullOrWhiteSpace(data.FontFamily) ? "Arial" : data.FontFamily),
             FontWeight = typography.weight,
