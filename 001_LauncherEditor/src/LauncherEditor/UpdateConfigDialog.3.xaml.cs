@@ -118,7 +118,7 @@ namespace LauncherEditor
 
         private string GetLatestVersion()
         {
-            return updateVersionNames.Count == 0 ? StringTable.eK() : updateVersionNames.OrderBy(x => new Version(x)).Last();
+            return updateVersionNames.Count == 0 ? StringTable.eK() : updateVersionNames.OrderBy(x => Version.TryParse(x, out var v) ? v : new Version()).Last();
         }
 
         /// <summary>
@@ -140,7 +140,7 @@ namespace LauncherEditor
             }
             // Primary order is numeric by Version; the ordinal name tie-break fixes the order of
             // names that Version treats as equal, such as two that differ only in case.
-            return list.OrderBy(x => new Version(x.Name)).ThenBy(x => x.Name, StringComparer.OrdinalIgnoreCase).ToList();
+            return list.OrderBy(x => Version.TryParse(x.Name, out var v) ? v : new Version()).ThenBy(x => x.Name, StringComparer.OrdinalIgnoreCase).ToList();
         }
 
         private static TextBox CreateInputBox(string text, Thickness margin)

@@ -138,7 +138,7 @@ namespace LauncherEditor
                 // The new name is derived from the highest existing name, ordered by the Version
                 // each name maps to, not by text. An empty list falls back to the dialog's latest
                 // version.
-                matcher.VersionName = UpdateConfigDialog.GetNextVersion((Versions.Count == 0) ? Dialog.GetLatestVersion() : Versions.Select(version => version.Name).OrderBy(name => new Version(name)).Last());
+                matcher.VersionName = UpdateConfigDialog.GetNextVersion((Versions.Count == 0) ? Dialog.GetLatestVersion() : Versions.Select(version => version.Name).OrderBy(name => Version.TryParse(name, out var v) ? v : new Version()).Last());
                 // If the derived name already exists (compared case-insensitively), nothing is
                 // added, but the rows are still rebuilt.
                 if (!Versions.Any(new Func<UpdateVersionConfig, bool>(matcher.HasName)))
