@@ -114,8 +114,8 @@ namespace LauncherEditor
             SetCheckBoxLabel(RollbackCheck, t.Translate("UpdateFlowModeRunExternalProgram", language));
             SetCheckBoxLabel(NotifyCheck, t.Translate("UpdateFlowModeClientlog", language));
             skipDesktopPromptCheckBox.Content = t.Translate("ProxyUpdateItem", language);
-            saveButton.Content = t.Translate("close", language);
-            cancelButton.Content = t.Translate("save", language);
+            saveButton.Content = t.Translate("save", language);
+            cancelButton.Content = t.Translate("close", language);
             
             browseLauncherButton.Content = t.Translate("buttonb", language);
             browseMuButton.Content = t.Translate("buttonb", language);
