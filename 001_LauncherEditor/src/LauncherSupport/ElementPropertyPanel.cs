@@ -412,6 +412,10 @@ public sealed class ElementPropertyPanel
             {
                 data.FrameBorderThickness = data.FrameBorderThickness <= 0 ? 2 : data.FrameBorderThickness;
                 data.Foreground = string.IsNullOrWhiteSpace(data.Foreground) ? StringTable.FU() : data.Foreground;
+                if (data.FrameBorderStyle == StringTable.bI() && string.IsNullOrWhiteSpace(data.FrameBorderSecondary))
+                {
+                    data.FrameBorderSecondary = StringTable.fA();
+                }
             }
             // Clearing the secondary colour keeps GetBorderStyle from re-inferring a gradient for
             // solid or none.
