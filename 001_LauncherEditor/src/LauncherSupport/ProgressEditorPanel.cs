@@ -181,10 +181,10 @@ namespace LauncherSupport
             var completedTextBox = ControlFactory.CreateTextBox(data.ProgressCompletedText ?? GetDefaultCompletedText(data.ProgressKind));
             completedTextBox.TextChanged += delegate
             {
-                // Unlike the other fields this only stores the text and does not refresh the
-                // preview, so the canvas keeps showing its current state until another change
-                // triggers UpdateElement.
+                // Like the other fields this stores the text and refreshes the element, so its Tag
+                // keeps the new completed text.
                 data.ProgressCompletedText = completedTextBox.Text;
+                UpdateElement(border, data);
             };
 
             var barHeightBox = ControlFactory.CreateNumberBox((data.ProgressBarHeight <= 0) ? 24 : data.ProgressBarHeight);
