@@ -125,7 +125,7 @@ namespace LauncherRuntime472
                     BorderBrush = stroke,
                     BorderThickness = new Thickness(strokeThickness),
                     CornerRadius = shapeKind == "Rectangle"
-                        ? new CornerRadius(cornerRadius)
+                        ? new CornerRadius(0)
                         : shapeKind == "Pill" ? new CornerRadius(999) : new CornerRadius(cornerRadius)
                 };
             }
