@@ -551,7 +551,7 @@ namespace LauncherRuntime472
 
             element.Opacity = 1.0;
             element.IsEnabled = online;
-            element.Visibility = online ? Visibility.Visible : Visibility.Collapsed;
+            element.Visibility = online ? element.Visibility : Visibility.Collapsed;
         }
 
         private static bool IsServerSelectionButton(ElementData item)
