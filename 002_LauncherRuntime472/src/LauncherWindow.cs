@@ -790,6 +790,16 @@ namespace LauncherRuntime472
                 return;
             }
 
+            // A flush queued earlier by a worker still runs after this call, so the pending values
+            // are replaced with this state to keep that flush from repainting older progress.
+            lock (_progressUpdateLock)
+            {
+                _pendingFilePercent = filePercent;
+                _pendingTotalPercent = totalPercent;
+                _pendingProgressCompleted = completed;
+                _pendingProgressStatusText = statusText;
+            }
+
             ApplyProgressVisuals(filePercent, totalPercent, completed, statusText);
         }
 
