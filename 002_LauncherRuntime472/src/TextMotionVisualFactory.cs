@@ -404,7 +404,7 @@ namespace LauncherRuntime472
             Tuple<FontWeight, FontStyle> style = ResolveFontStyle(item.FontStyleKey);
             TextBlock probe = new TextBlock
             {
-                Text = token,
+                Text = ApplyCase(token, item.TextCaseMode),
                 FontSize = fontSize,
                 FontFamily = new FontFamily(string.IsNullOrWhiteSpace(item.FontFamily) ? "Arial" : item.FontFamily),
                 FontWeight = style.Item1,
