@@ -119,10 +119,13 @@ namespace START_MU
         {
             // RGB565 uses two bytes per pixel, so a 1280x720 frame is 1280*720*2 = 1,843,200
             // bytes. The size is captured once, which is why a size change needs a new process.
-            var frameSize = width * height * 2;
+            var proc = process;
+            var frameWidth = width;
+            var frameHeight = height;
+            var frameSize = frameWidth * frameHeight * 2;
             var buffer = new byte[frameSize];
-            var stream = process.StandardOutput.BaseStream;
-            while (running && process != null && !process.HasExited)
+            var stream = proc.StandardOutput.BaseStream;
+            while (running && proc == process && !proc.HasExited)
             {
                 var offset = 0;
                 try
@@ -145,13 +148,39 @@ namespace START_MU
                     var frame = new byte[frameSize];
                     Buffer.BlockCopy(buffer, 0, frame, 0, frameSize);
                     StatOutput(frameSize);
-                    if (onFrame != null)
+                    if (onFrame != null && proc == process)
                     {
-                        onFrame(frame, width, height);
+                        onFrame(frame, frameWidth, frameHeight);
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    if (proc == process)
+                    {
+                        LiveDebugLog.Write("DECODER READ ERROR: " + ex.Message);
+                        if (onError != null)
+                        {
+                            try
+                            {
+                                onError(ex.Message);
+                            }
+                            catch
+                            {
+                            }
+                        }
+                    }
+                    try
+                    {
+                        // The output is no longer drained, so the process is ended and the next
+                        // Push starts a new one.
+                        if (!proc.HasExited)
+                        {
+                            proc.Kill();
+                        }
+                    }
+                    catch
+                    {
+                    }
                     break;
                 }
             }
