@@ -195,6 +195,7 @@ namespace START_MU
             chkViolationWarning.CheckedChanged += (s, e) => HandleViolationWarningChanged();
             ConfigurePopupCheckBox(chkMaintenance, OpenMaintenanceSettings);
             ConfigurePopupCheckBox(chkFraudDetect, OpenFraudDetectSettings);
+            ConfigurePopupCheckBox(chkBackup, OpenBackupSettings);
 
             gbSystem.Controls.AddRange(new Control[] { chkStartWithWindows, chkIsMaster, chkSubTool, chkMaintenance, chkBackup, chkStartGS, chkAutoConnect, chkFraudDetect, chkIgnoreWindowsDpi });
             pnlScroll.Controls.Add(gbSystem);
@@ -460,6 +461,22 @@ namespace START_MU
         private void HandleBackupChanged()
         {
             if (suppressSettingDialog) return;
+            SaveConfig(false);
+        }
+
+        /// <summary>
+        /// Same flow as the maintenance popup: on OK the box is forced on with the handler
+        /// suppressed, then everything is saved once.
+        /// </summary>
+        private void OpenBackupSettings()
+        {
+            if (!ShowBackupPopup()) return;
+            if (!chkBackup.Checked)
+            {
+                suppressSettingDialog = true;
+                chkBackup.Checked = true;
+                suppressSettingDialog = false;
+            }
             SaveConfig(false);
         }
 

@@ -88,6 +88,36 @@ namespace STARTMU.Tests
         }
 
         [Fact]
+        public void BackupBoxText_OpensTheSchedulePopup_AndOkTurnsItOnAndSaves()
+        {
+            UiHarness.Run(async ui =>
+            {
+                UC_Setting page = OpenSettings(out Form1 main);
+                ui.OnDialog = popup =>
+                {
+                    GroupBox group = UiHarness.All(popup).OfType<GroupBox>().FirstOrDefault(g => g.Text == Lang.T("AutoBackup"));
+                    if (group == null) return false;
+                    popup.BeginInvoke((Action)(() =>
+                    {
+                        group.Controls.OfType<RadioButton>().Single(r => r.Text == Lang.T("Fixed")).Checked = true;
+                        group.Controls.OfType<NumericUpDown>().First().Value = 3;
+                        ((Button)popup.AcceptButton).PerformClick();
+                    }));
+                    return true;
+                };
+                CheckBox backup = UiHarness.Field<CheckBox>(page, "chkBackup");
+                // A click on the box's text, right of its check glyph.
+                typeof(Control).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(backup, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 60, 10, 0) });
+                await UiHarness.Until(() => true);
+
+                Assert.True(backup.Checked);
+                Assert.Equal("1", Utf8Ini.ReadValue(SettingIni, "Backup", "Enabled"));
+                Assert.Equal("Fixed", Utf8Ini.ReadValue(SettingIni, "Backup", "Mode"));
+                Assert.Equal("03:00", Utf8Ini.ReadValue(SettingIni, "Backup", "FixedTime"));
+            });
+        }
+
+        [Fact]
         public void AntihackExceptionUpdate_StoresTheValueAtOnce()
         {
             UiHarness.Run(async ui =>
