@@ -1238,7 +1238,7 @@ namespace START_MU
                 Group = new VipLoginGroup
                 {
                     Name = name,
-                    AccessMode = chkUseIp.Checked ? "IP" : "HWID",
+                    AccessMode = chkUseHardwareCode.Checked ? "HWID" : "IP",
                     Limit = (int)numLimit.Value,
                     UseDays = (int)numUseDays.Value
                 };
@@ -1712,9 +1712,9 @@ namespace START_MU
                 // matches AccessMode.
                 Record = new VipLoginRecord
                 {
-                    AccessMode = chkUseIp.Checked ? "IP" : "HWID",
-                    Ip = chkUseIp.Checked ? (txtIdentity.Text ?? "").Trim() : "",
-                    IpCount = chkUseIp.Checked ? (int)numLimit.Value : 0,
+                    AccessMode = chkUseHardwareCode.Checked ? "HWID" : "IP",
+                    Ip = !chkUseHardwareCode.Checked ? (txtIdentity.Text ?? "").Trim() : "",
+                    IpCount = !chkUseHardwareCode.Checked ? (int)numLimit.Value : 0,
                     HardwareCode = chkUseHardwareCode.Checked ? (txtIdentity.Text ?? "").Trim() : "",
                     HardwareCount = chkUseHardwareCode.Checked ? (int)numLimit.Value : 0,
                     Status = useManualValues ? (int)numStatus.Value : 1,

@@ -76,6 +76,22 @@ namespace STARTMU.Tests
                     Assert.Equal("1", Convert.ToString(row.Cells["OnlineCount"].Value));
                     Assert.Equal("777", Convert.ToString(row.Cells["PID"].Value));
 
+                    // An entry added with its IP box clicked off (neither mode box checked) keeps the IP typed.
+                    ui.OnDialog = popup =>
+                    {
+                        if (popup.GetType().Name != "VipLoginEditDialog") return false;
+                        popup.BeginInvoke((Action)(() =>
+                        {
+                            UiHarness.Field<TextBox>(popup, "txtIdentity").Text = "203.0.113.7";
+                            UiHarness.Field<CheckBox>(popup, "chkUseIp").Checked = false;
+                            UiHarness.All(popup).OfType<Button>().Single(b => b.Text == Lang.T("Save")).PerformClick();
+                        }));
+                        return true;
+                    };
+                    UiHarness.Field<Button>(vip, "btnAdd").PerformClick();
+                    string saved = SecureConfig.Decrypt(File.ReadAllText(Path.Combine(BaseDir, "vip", "loginvip.dat"), Encoding.UTF8));
+                    Assert.Contains("\"AccessMode\":\"IP\",\"Ip\":\"203.0.113.7\"", saved);
+
                     var list = new frmPlayerList(page, "VIP", page.GetLauncherVipActiveClients("HWID", "", "HW-VIP"), true);
                     DataGridView grid = Grid(list);
                     Assert.Equal("777", grid.Rows[0].Cells["PID"].Value);
