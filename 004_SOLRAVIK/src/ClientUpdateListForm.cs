@@ -22,6 +22,7 @@ namespace SOLRAVIK
         private readonly string companyName;
         private readonly List<ClientUpdateItem> items = new List<ClientUpdateItem>();
         private ClientUpdateItem selectedItem;
+        private ClientUpdateItem downloadingItem;
         private bool isDownloading;
         private static readonly Size ActionButtonSize = new Size(140, 34);
 
@@ -240,6 +241,7 @@ namespace SOLRAVIK
         private async Task DownloadFileAsync(string url, string targetPath)
         {
             isDownloading = true;
+            downloadingItem = selectedItem;
             downloadButton.Enabled = false;
             downloadButton.Progress = 0;
             downloadButton.Text = Lang("STR_DOWNLOAD_FILE", "DOWNLOAD");
@@ -285,13 +287,14 @@ namespace SOLRAVIK
 
         private void MarkSelectedUpdateDownloaded()
         {
-            if (selectedItem == null || selectedItem.id <= 0) return;
-            if (LatestDownloadedUpdateId < selectedItem.id)
-                LatestDownloadedUpdateId = selectedItem.id;
+            var item = downloadingItem;
+            if (item == null || item.id <= 0) return;
+            if (LatestDownloadedUpdateId < item.id)
+                LatestDownloadedUpdateId = item.id;
 
             var handler = UpdateDownloaded;
             if (handler != null)
-                handler(selectedItem.id);
+                handler(item.id);
         }
 
         private void DrawUpdateListItem(object sender, DrawItemEventArgs e)
