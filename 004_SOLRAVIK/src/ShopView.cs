@@ -859,6 +859,10 @@ namespace SOLRAVIK
 
             gridContainer.SuspendLayout();
             shopContentPanel.SuspendLayout();
+            for (int i = shopContentPanel.Controls.Count - 1; i >= 0; i--)
+            {
+                shopContentPanel.Controls[i].Dispose();
+            }
             shopContentPanel.Controls.Clear();
             cardList.Clear();
             shopContentHeight = 0;
