@@ -1439,12 +1439,17 @@ namespace SOLRAVIK
             }
 
             Assembly assembly = Assembly.GetExecutingAssembly();
-            // The stream is closed after Image.FromStream; GDI+ images need their stream for their
-            // lifetime, so the image may fail when drawn later.
+            // The image is copied into a bitmap before the stream closes, since GDI+ images need
+            // their stream for their lifetime.
             using (Stream stream = assembly.GetManifestResourceStream(qrResource))
             {
                 if (stream != null)
-                    picQR.Image = Image.FromStream(stream);
+                {
+                    using (Image img = Image.FromStream(stream))
+                    {
+                        picQR.Image = new Bitmap(img);
+                    }
+                }
             }
         }
 
