@@ -258,14 +258,14 @@ namespace SOLRAVIK
                 ofd.Filter = "Supported Files|*.bmd;*.txt|BMD Files|*.bmd|Text Files|*.txt|All Files|*.*";
                 if (ofd.ShowDialog() != DialogResult.OK) return;
 
-                currentFilePath = ofd.FileName;
+                string path = ofd.FileName;
                 // Any extension other than .txt is loaded as BMD.
-                string ext = Path.GetExtension(currentFilePath).ToLower();
+                string ext = Path.GetExtension(path).ToLower();
 
                 if (ext == ".txt")
-                    LoadTxt(currentFilePath);
+                    LoadTxt(path);
                 else
-                    LoadBmd(currentFilePath);
+                    LoadBmd(path);
             }
         }
 
@@ -315,6 +315,7 @@ namespace SOLRAVIK
                 // Lines past row 300 are ignored. Fewer lines leave the remaining rows empty.
                 for (int i = 0; i < lines.Length && i < dgvData.RowCount; i++)
                     dgvData.Rows[i].Cells[1].Value = lines[i];
+                currentFilePath = path;
 
                 MessageBox.Show(GetLang("STR_TXT_LOADED", "Loaded TXT!"));
             }
@@ -424,9 +425,12 @@ namespace SOLRAVIK
                         {
                             int idx = entryReader.ReadInt32();
                             byte[] textBytes = entryReader.ReadBytes(TEXT_SIZE);
-                            // The text ends at the first zero byte. When there is none, all 256
-                            // bytes count as text.
-                            int length = Array.IndexOf(textBytes, (byte)0);
+                            // The text ends at the first zero byte, or the first zero two-byte
+                            // unit for UTF-16. When there is none, all 256 bytes count as text.
+                            int unit = codePage == 1200 || codePage == 1201 ? 2 : 1;
+                            int length = -1;
+                            for (int k = 0; k + unit <= textBytes.Length && length == -1; k += unit)
+                                if (textBytes[k] == 0 && textBytes[k + unit - 1] == 0) length = k;
                             if (length == -1) length = TEXT_SIZE;
                             string text = encoding.GetString(textBytes, 0, length);
                             // Entries are placed by their stored id, not by their order in the
@@ -436,6 +440,7 @@ namespace SOLRAVIK
                         }
                     }
                 }
+                currentFilePath = path;
                 if (showMessage) MessageBox.Show(GetLang("STR_BMD_LOADED", "Loaded and Decrypted!"));
             }
             catch (Exception ex) { MessageBox.Show(GetLang("STR_ERROR", "Error: ") + ex.Message); }

@@ -117,6 +117,13 @@ namespace SOLRAVIK.Tests
                 reopenedCodePage.SelectedIndex = reopenedCodePage.Items.IndexOf("65001 UTF-8");
                 Invoke(reopened, "LoadBmd", bmd);
                 Assert.NotEqual("Café crème", UiHarness.Field<DataGridView>(reopened, "dgvData").Rows[1].Cells[1].Value);
+
+                // UTF-16 text, whose bytes hold zeros inside each character, is read back whole.
+                reopenedCodePage.SelectedIndex = reopenedCodePage.Items.IndexOf("1200 UTF-16 LE");
+                Invoke(reopened, "LoadTxt", txt);
+                Invoke(reopened, "SaveBmd", bmd);
+                Invoke(reopened, "LoadBmd", bmd);
+                Assert.Equal("Café crème", UiHarness.Field<DataGridView>(reopened, "dgvData").Rows[1].Cells[1].Value);
                 await UiHarness.Until(() => true);
             });
         }
