@@ -314,10 +314,15 @@ namespace LauncherSupport
                 loadedProjectDirectory = extractedDirectory;
                 var projectPath = Path.Combine(extractedDirectory, StringTable.FK());
                 // A package without the project entry yields null. The caller then leaves the
-                // current project unchanged, but the extraction folder has already replaced the
-                // previous one.
-                if (!File.Exists(projectPath)) return null;
-                return System.Text.Json.JsonSerializer.Deserialize<LauncherEditor.LauncherProjectFile>(File.ReadAllText(projectPath), ProjectJsonOptions);
+                // current project unchanged, and its extraction folder stays; the new one is
+                // deleted.
+                var project = File.Exists(projectPath)
+                    ? System.Text.Json.JsonSerializer.Deserialize<LauncherEditor.LauncherProjectFile>(File.ReadAllText(projectPath), ProjectJsonOptions)
+                    : null;
+                if (project == null) { try { Directory.Delete(extractedDirectory, true); } catch { } return null; }
+                CleanupExtractedProject();
+                extractedProjectDirectory = extractedDirectory;
+                return project;
             }
 
             loadedProjectDirectory = Path.GetDirectoryName(path);
@@ -384,9 +389,9 @@ namespace LauncherSupport
 
         private string ExtractProjectPackage(string path)
         {
-            // Only one extracted copy is kept. The previous extraction folder is deleted before a
-            // new one is made, so paths that point into the old folder stop working.
-            CleanupExtractedProject();
+            // Only one extracted copy is kept. The caller deletes the previous extraction folder
+            // once the new project has been read, so paths that point into the old folder stop
+            // working then.
             var extractedDirectory = Path.Combine(Path.GetTempPath(), string.Concat(StringTable.aGO(), Guid.NewGuid().ToString(StringTable.Fe())));
             Directory.CreateDirectory(extractedDirectory);
             using var archive = System.IO.Compression.ZipFile.OpenRead(path);
@@ -409,7 +414,6 @@ namespace LauncherSupport
                 if (!string.IsNullOrWhiteSpace(parent)) Directory.CreateDirectory(parent);
                 entry.ExtractToFile(destination, true);
             }
-            extractedProjectDirectory = extractedDirectory;
             return extractedDirectory;
         }
 
