@@ -175,6 +175,10 @@ public sealed class ExportFrameTool
                 {
                     frame.FrameBorderThickness = frame.FrameBorderThickness <= 0 ? 2 : frame.FrameBorderThickness;
                     frame.Foreground = string.IsNullOrWhiteSpace(frame.Foreground) ? "#5EB9FF" : frame.Foreground;
+                    if (frame.FrameBorderStyle == BorderGradient && string.IsNullOrWhiteSpace(frame.FrameBorderSecondary))
+                    {
+                        frame.FrameBorderSecondary = "#A855F7";
+                    }
                 }
                 // Only a gradient keeps a second colour. A leftover one would make
                 // NormalizeBorderStyle read the frame as a gradient again.
