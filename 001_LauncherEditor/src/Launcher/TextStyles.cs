@@ -69,10 +69,9 @@ namespace Launcher
         public static bool HasStrikethrough(string decorationStyle) => decorationStyle == StringTable.ajy() || decorationStyle == StringTable.ajZ();
 
         /// <summary>
-        /// Moves through none, underline, underline with strikethrough, strikethrough, then back to
-        /// none.
+        /// Flips only the underline and keeps any strikethrough, as TextFormattingHelper does.
         /// </summary>
-        public static string NextDecoration(string decorationStyle)
+        public static string ToggleUnderline(string decorationStyle)
         {
             if (!HasUnderline(decorationStyle))
             {
@@ -83,9 +82,9 @@ namespace Launcher
         }
 
         /// <summary>
-        /// Walks the same cycle as NextDecoration in reverse.
+        /// Mirrors ToggleUnderline, flipping only the strikethrough.
         /// </summary>
-        public static string PreviousDecoration(string decorationStyle)
+        public static string ToggleStrikethrough(string decorationStyle)
         {
             if (!HasStrikethrough(decorationStyle))
             {

@@ -78,8 +78,8 @@ public partial class MainWindow
         DetailPanel.Children.Add(CreateColorSwatchButton(d, handlers.ShowColor));
         DetailPanel.Children.Add(CreateTextButton(StringTable.aIR(), handlers.ApplyPrimaryStyle, 28, FontWeights.Bold, active: IsBoldStyle(d.FontStyleKey)));
         DetailPanel.Children.Add(CreateTextButton(StringTable.aIr(), handlers.ApplySecondaryStyle, 28, FontWeights.SemiBold, FontStyles.Italic, IsItalicStyle(d.FontStyleKey)));
-        DetailPanel.Children.Add(CreateIconButton(CreateLabelGrid(StringTable.aIS(), true, false), handlers.EnableDecoration, 28, TextStyles.HasUnderline(d.TextDecorationStyle)));
-        DetailPanel.Children.Add(CreateIconButton(CreateLabelGrid(StringTable.aIs(), false, true), handlers.DisableDecoration, 28, TextStyles.HasStrikethrough(d.TextDecorationStyle)));
+        DetailPanel.Children.Add(CreateIconButton(CreateLabelGrid(StringTable.aIS(), true, false), handlers.ToggleUnderline, 28, TextStyles.HasUnderline(d.TextDecorationStyle)));
+        DetailPanel.Children.Add(CreateIconButton(CreateLabelGrid(StringTable.aIs(), false, true), handlers.ToggleStrikethrough, 28, TextStyles.HasStrikethrough(d.TextDecorationStyle)));
         // The case button is active only when a case mode is set and differs from the
         // StringTable.BP() value; null, empty or whitespace modes count as inactive.
         DetailPanel.Children.Add(CreateTextButton(StringTable.aIT(), handlers.ToggleCase, 34, FontWeights.SemiBold, active: !string.IsNullOrWhiteSpace(d.TextCaseMode) && d.TextCaseMode != StringTable.BP()));
@@ -178,8 +178,8 @@ public partial class MainWindow
         // layouts for these element kinds.
         DetailPanel.Children.Add(CreateTextButton(StringTable.aIR(), handlers.ApplyPrimaryStyle, 28, FontWeights.Bold, active: IsBoldStyle(d.FontStyleKey)));
         DetailPanel.Children.Add(CreateTextButton(StringTable.aIr(), handlers.ApplySecondaryStyle, 28, FontWeights.SemiBold, FontStyles.Italic, IsItalicStyle(d.FontStyleKey)));
-        DetailPanel.Children.Add(CreateIconButton(CreateLabelGrid(StringTable.aIS(), true, false), handlers.EnableDecoration, 28, TextStyles.HasUnderline(d.TextDecorationStyle)));
-        DetailPanel.Children.Add(CreateIconButton(CreateLabelGrid(StringTable.aIs(), false, true), handlers.DisableDecoration, 28, TextStyles.HasStrikethrough(d.TextDecorationStyle)));
+        DetailPanel.Children.Add(CreateIconButton(CreateLabelGrid(StringTable.aIS(), true, false), handlers.ToggleUnderline, 28, TextStyles.HasUnderline(d.TextDecorationStyle)));
+        DetailPanel.Children.Add(CreateIconButton(CreateLabelGrid(StringTable.aIs(), false, true), handlers.ToggleStrikethrough, 28, TextStyles.HasStrikethrough(d.TextDecorationStyle)));
         DetailPanel.Children.Add(CreateTextButton(StringTable.aIT(), handlers.ToggleCase, 34, FontWeights.SemiBold, active: !string.IsNullOrWhiteSpace(d.TextCaseMode) && d.TextCaseMode != StringTable.BP()));
         DetailPanel.Children.Add(CreateIconButton(CreateAlignmentIcon(d.TextAlignment), handlers.Align, 28, false));
         DetailPanel.Children.Add(CreateTextButton(GetAppSettings().A(StringTable.HA(), GetCurrentLanguage()), handlers.ShowEffects, 66));

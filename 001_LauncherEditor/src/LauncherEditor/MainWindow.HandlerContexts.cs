@@ -490,12 +490,12 @@ namespace LauncherEditor
                 Owner.ApplyFontStyle(Element, StringTable.Cn());
             }
 
-            internal void EnableDecoration()
+            internal void ToggleUnderline()
             {
                 Owner.ApplyTextDecoration(Element, true);
             }
 
-            internal void DisableDecoration()
+            internal void ToggleStrikethrough()
             {
                 Owner.ApplyTextDecoration(Element, false);
             }
@@ -704,12 +704,12 @@ namespace LauncherEditor
                 Owner.ApplyFontStyle(Element, StringTable.Cn());
             }
 
-            internal void EnableDecoration()
+            internal void ToggleUnderline()
             {
                 Owner.ApplyTextDecoration(Element, true);
             }
 
-            internal void DisableDecoration()
+            internal void ToggleStrikethrough()
             {
                 Owner.ApplyTextDecoration(Element, false);
             }
