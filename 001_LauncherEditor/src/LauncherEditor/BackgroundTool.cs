@@ -21,7 +21,7 @@ public sealed class BackgroundTool
         _window.PushUndoState();
         Canvas canvas = _window.GetDesignCanvas();
         FrameworkElement? old = canvas.Children.OfType<FrameworkElement>().FirstOrDefault(MainWindow.IsBackgroundElement);
-        Rect area = old != null ? new Rect(Canvas.GetLeft(old), Canvas.GetTop(old), old.Width, old.Height) : _window.GetCanvasBounds2();
+        Rect area = old != null ? new Rect(Canvas.GetLeft(old), Canvas.GetTop(old), old.Width, old.Height) : _window.GetPlacementBounds();
         LauncherElementData data = old?.Tag is LauncherElementData current
             ? current.CloneElementData()
             : new LauncherElementData { Type = LauncherElementType.Background, Text = "Background" };

@@ -19,8 +19,8 @@ public partial class MainWindow : Window
     /// </summary>
     private bool HasUnsupportedElements()
     {
-        if (!copiedElements.Any<LauncherElementData>(element => IsUpdateElement(element)))
-            return redoStack2.Any<LauncherElementData>(element => IsUpdateElement(element));
+        if (!launcherElements.Any<LauncherElementData>(element => IsUpdateElement(element)))
+            return settingsElements.Any<LauncherElementData>(element => IsUpdateElement(element));
         return true;
     }
 
@@ -46,9 +46,9 @@ public partial class MainWindow : Window
 
     internal void LoadSettingsElements(double ba, double bb, IEnumerable<LauncherElementData> bc)
     {
-        marqueeTop = ba;
-        marqueeWidth = bb;
-        redoStack2 = bc.Where<LauncherElementData>(element => element.IncludeInSettingsSafeArea)
+        settingsCanvasWidth = ba;
+        settingsCanvasHeight = bb;
+        settingsElements = bc.Where<LauncherElementData>(element => element.IncludeInSettingsSafeArea)
             .Select<LauncherElementData, LauncherElementData>(element => LauncherElementDataExtensions.CloneElementData(element))
             .ToList<LauncherElementData>();
     }
@@ -92,7 +92,7 @@ public partial class MainWindow : Window
         // Centers the new element in the visible canvas, treating its size as at least 10. An
         // element larger than the canvas is pinned to the top-left edge instead of getting a
         // negative offset.
-        System.Windows.Rect rect = GetCanvasBounds2();
+        System.Windows.Rect rect = GetPlacementBounds();
         double width = rect.Width;
         double height = rect.Height;
         double num1 = rect.X + Math.Max(0.0, (width - Math.Max(10.0, ba.Width)) / 2.0);
@@ -124,7 +124,7 @@ public partial class MainWindow : Window
     /// Falls back to the full design canvas when the visible area is 1px or smaller. Canvas sizes
     /// that are unset or zero become 1.
     /// </summary>
-    internal System.Windows.Rect GetCanvasBounds2()
+    internal System.Windows.Rect GetPlacementBounds()
     {
         System.Windows.Rect bj = GetVisibleBounds();
         if (bj.Width > 1.0 && bj.Height > 1.0)
@@ -134,7 +134,7 @@ public partial class MainWindow : Window
 
     internal (double X, double Y) CenterPosition(double ba, double bb)
     {
-        System.Windows.Rect rect = GetCanvasBounds2();
+        System.Windows.Rect rect = GetPlacementBounds();
         double width = Math.Max(10.0, ba);
         double height = Math.Max(10.0, bb);
         double val1_1 = rect.X + Math.Max(0.0, (rect.Width - width) / 2.0);
@@ -516,16 +516,16 @@ public partial class MainWindow : Window
         List<LauncherElementData> ba = elementBuilder.ReadCanvasElements();
         if (editorMode == EditorMode.a)
         {
-            marqueeTop = GetDesignCanvas().Width;
-            marqueeWidth = GetDesignCanvas().Height;
-            redoStack2 = ba.Where<LauncherElementData>(element => element.IncludeInSettingsSafeArea).ToList<LauncherElementData>();
+            settingsCanvasWidth = GetDesignCanvas().Width;
+            settingsCanvasHeight = GetDesignCanvas().Height;
+            settingsElements = ba.Where<LauncherElementData>(element => element.IncludeInSettingsSafeArea).ToList<LauncherElementData>();
             ReapplyCurrentSize();
         }
         else
         {
             canvasWidth = GetDesignCanvas().Width;
             canvasHeight = GetDesignCanvas().Height;
-            copiedElements = ba;
+            launcherElements = ba;
             ReapplyCurrentSize();
         }
     }
@@ -540,8 +540,8 @@ public partial class MainWindow : Window
         editorMode = EditorMode.A;
         canvasWidth = ba.CanvasWidth <= 0.0 ? 1280.0 : ba.CanvasWidth;
         canvasHeight = ba.CanvasHeight <= 0.0 ? 720.0 : ba.CanvasHeight;
-        marqueeTop = ba.SettingsCanvasWidth <= 0.0 ? 420.0 : ba.SettingsCanvasWidth;
-        marqueeWidth = ba.SettingsCanvasHeight <= 0.0 ? 390.0 : ba.SettingsCanvasHeight;
+        settingsCanvasWidth = ba.SettingsCanvasWidth <= 0.0 ? 420.0 : ba.SettingsCanvasWidth;
+        settingsCanvasHeight = ba.SettingsCanvasHeight <= 0.0 ? 390.0 : ba.SettingsCanvasHeight;
         canvasUnit = NormalizeUnit(ba.LauncherExportSizeMode, StringTable.Wz());
         canvasWidth2 = ba.LauncherExportWidth <= 0.0 ? 900.0 : ba.LauncherExportWidth;
         canvasHeight2 = ba.LauncherExportHeight <= 0.0 ? 600.0 : ba.LauncherExportHeight;
@@ -550,15 +550,15 @@ public partial class MainWindow : Window
         double num2 = ba.LauncherExportHeight <= 0.0 ? HalfDifference(canvasHeight, canvasHeight2) : ba.LauncherExportY;
         canvasOffsetY = num2;
         artboardUnit = NormalizeUnit(ba.SettingsExportSizeMode, StringTable.Bo());
-        artboardWidth = ba.SettingsExportWidth <= 0.0 ? marqueeTop : ba.SettingsExportWidth;
-        artboardHeight = ba.SettingsExportHeight <= 0.0 ? marqueeWidth : ba.SettingsExportHeight;
+        artboardWidth = ba.SettingsExportWidth <= 0.0 ? settingsCanvasWidth : ba.SettingsExportWidth;
+        artboardHeight = ba.SettingsExportHeight <= 0.0 ? settingsCanvasHeight : ba.SettingsExportHeight;
         artboardOffsetX = ba.SettingsExportX;
         artboardOffsetY = ba.SettingsExportY;
-        copiedElements = ba.Elements.Where<LauncherElementData>(element => element.IncludeInLauncherExport).Select<LauncherElementData, LauncherElementData>(element => LauncherElementDataExtensions.CloneElementData(element)).ToList<LauncherElementData>();
+        launcherElements = ba.Elements.Where<LauncherElementData>(element => element.IncludeInLauncherExport).Select<LauncherElementData, LauncherElementData>(element => LauncherElementDataExtensions.CloneElementData(element)).ToList<LauncherElementData>();
         // A background frame matching the export area is inserted at index 0, so it is the first
         // element created.
         if (canvasWidth2 > 0.0 && canvasHeight2 > 0.0)
-            copiedElements.Insert(0, new LauncherElementData()
+            launcherElements.Insert(0, new LauncherElementData()
             {
                 Type = LauncherElementType.Background,
                 Text = StringTable.FT(),
@@ -575,7 +575,7 @@ public partial class MainWindow : Window
                 Height = canvasHeight2
             });
         // A missing settings list is treated as empty.
-        redoStack2 = (ba.SettingsElements ?? new List<LauncherElementData>())
+        settingsElements = (ba.SettingsElements ?? new List<LauncherElementData>())
             .Where<LauncherElementData>(element => element.IncludeInSettingsSafeArea)
             .Select<LauncherElementData, LauncherElementData>(element => LauncherElementDataExtensions.CloneElementData(element))
             .ToList<LauncherElementData>();
@@ -590,7 +590,7 @@ public partial class MainWindow : Window
         RebuildElementLists();
         allowLockedEdit = false;
         editorMode = EditorMode.a;
-        RenderElements(marqueeTop, marqueeWidth, redoStack2);
+        RenderElements(settingsCanvasWidth, settingsCanvasHeight, settingsElements);
         statusText2.Text = GetAppSettings().A(StringTable.js(), GetCurrentLanguage());
         UpdateModeButtons();
         RefreshView();
@@ -604,7 +604,7 @@ public partial class MainWindow : Window
         RebuildElementLists();
         allowLockedEdit = false;
         editorMode = EditorMode.A;
-        RenderElements(canvasWidth, canvasHeight, copiedElements);
+        RenderElements(canvasWidth, canvasHeight, launcherElements);
         statusText2.Text = GetAppSettings().A(StringTable.iw(), GetCurrentLanguage());
         UpdateModeButtons();
         RefreshView();

@@ -499,8 +499,8 @@ public partial class MainWindow : Window
         rotationDelta = 1d;
         canvasWidth = 1280d;
         canvasHeight = 720d;
-        marqueeTop = 420d;
-        marqueeWidth = 390d;
+        settingsCanvasWidth = 420d;
+        settingsCanvasHeight = 390d;
         canvasUnit = StringTable.DefaultPresetName;
         canvasWidth2 = 900d;
         canvasHeight2 = 600d;
@@ -509,8 +509,8 @@ public partial class MainWindow : Window
         artboardUnit = StringTable.ArtboardPresetName;
         artboardWidth = 420d;
         artboardHeight = 390d;
-        copiedElements = new List<LauncherElementData>();
-        redoStack2 = new List<LauncherElementData>();
+        launcherElements = new List<LauncherElementData>();
+        settingsElements = new List<LauncherElementData>();
 
         FileLogger.LogInfo($"{StringTable.LogCreatingWindow}{profile.Server()}{StringTable.LogLanguageLabel}{profile.Language()}{StringTable.LogLineEnd}");
         try
@@ -640,12 +640,12 @@ public partial class MainWindow : Window
 
     internal double GetPanelWidth()
     {
-        return marqueeTop;
+        return settingsCanvasWidth;
     }
 
     internal double GetPanelHeight()
     {
-        return marqueeWidth;
+        return settingsCanvasHeight;
     }
 
     internal string GetProjectFolderPath()
@@ -685,12 +685,12 @@ public partial class MainWindow : Window
 
     internal IReadOnlyList<LauncherElementData> GetSourceElements()
     {
-        return copiedElements;
+        return launcherElements;
     }
 
     internal IReadOnlyList<LauncherElementData> GetPendingElements()
     {
-        return redoStack2;
+        return settingsElements;
     }
 
     public bool IsSelectionMode()

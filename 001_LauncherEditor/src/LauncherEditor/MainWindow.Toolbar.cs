@@ -524,8 +524,8 @@ namespace LauncherEditor
             editorMode = EditorMode.Layout;
             canvasWidth = 1280;
             canvasHeight = 720;
-            marqueeTop = 420;
-            marqueeWidth = 390;
+            settingsCanvasWidth = 420;
+            settingsCanvasHeight = 390;
             canvasUnit = StringTable.DefaultCanvasUnit();
             canvasWidth2 = 900;
             canvasHeight2 = 600;
@@ -539,8 +539,8 @@ namespace LauncherEditor
             allowLockedEdit = false;
             // Copied elements and redo stack get fresh lists rather than being cleared, so nothing
             // that still holds the old lists is affected.
-            copiedElements = new List<LauncherElementData>();
-            redoStack2 = new List<LauncherElementData>();
+            launcherElements = new List<LauncherElementData>();
+            settingsElements = new List<LauncherElementData>();
             DesignCanvas.Children.Clear();
             RefreshLayers();
             FitZoomToViewport();

@@ -132,8 +132,8 @@ namespace LauncherEditor
         private EditorMode editorMode;
         private double canvasWidth;
         private double canvasHeight;
-        private double marqueeTop;
-        private double marqueeWidth;
+        private double settingsCanvasWidth;
+        private double settingsCanvasHeight;
         private string canvasUnit;
         private double canvasWidth2;
         private double canvasHeight2;
@@ -145,8 +145,8 @@ namespace LauncherEditor
         private double artboardOffsetX;
         private double artboardOffsetY;
         private bool isGridVisible;
-        private List<LauncherElementData> copiedElements;
-        private List<LauncherElementData> redoStack2;
+        private List<LauncherElementData> launcherElements;
+        private List<LauncherElementData> settingsElements;
         private const string RotateTagName = "Rotate";
         private EventHandler layoutChangedHandler;
 
