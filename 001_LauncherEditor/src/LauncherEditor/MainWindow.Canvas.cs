@@ -39,7 +39,7 @@ public partial class MainWindow : Window
 
     internal void ReleaseSelection()
     {
-        if (editorMode != EditorMode.A)
+        if (editorMode != EditorMode.LauncherSurface)
             return;
         persistenceService.EnsureBackground();
     }
@@ -514,7 +514,7 @@ public partial class MainWindow : Window
     {
         CommitActiveEdit();
         List<LauncherElementData> ba = elementBuilder.ReadCanvasElements();
-        if (editorMode == EditorMode.a)
+        if (editorMode == EditorMode.SettingsSurface)
         {
             settingsCanvasWidth = GetDesignCanvas().Width;
             settingsCanvasHeight = GetDesignCanvas().Height;
@@ -537,7 +537,7 @@ public partial class MainWindow : Window
     /// </summary>
     internal void LoadProject(LauncherProjectFile ba)
     {
-        editorMode = EditorMode.A;
+        editorMode = EditorMode.LauncherSurface;
         canvasWidth = ba.CanvasWidth <= 0.0 ? 1280.0 : ba.CanvasWidth;
         canvasHeight = ba.CanvasHeight <= 0.0 ? 720.0 : ba.CanvasHeight;
         settingsCanvasWidth = ba.SettingsCanvasWidth <= 0.0 ? 420.0 : ba.SettingsCanvasWidth;
@@ -585,11 +585,11 @@ public partial class MainWindow : Window
     /// The current mode is saved before switching, and the history is cleared so undo cannot cross
     /// screens.
     /// </summary>
-    public void ShowProjectMode()
+    public void ShowSettingsSurface()
     {
         RebuildElementLists();
         allowLockedEdit = false;
-        editorMode = EditorMode.a;
+        editorMode = EditorMode.SettingsSurface;
         RenderElements(settingsCanvasWidth, settingsCanvasHeight, settingsElements);
         statusText2.Text = GetAppSettings().A(StringTable.js(), GetCurrentLanguage());
         UpdateModeButtons();
@@ -599,11 +599,11 @@ public partial class MainWindow : Window
         ClearHistory();
     }
 
-    public void ShowSettingsMode()
+    public void ShowLauncherSurface()
     {
         RebuildElementLists();
         allowLockedEdit = false;
-        editorMode = EditorMode.A;
+        editorMode = EditorMode.LauncherSurface;
         RenderElements(canvasWidth, canvasHeight, launcherElements);
         statusText2.Text = GetAppSettings().A(StringTable.iw(), GetCurrentLanguage());
         UpdateModeButtons();
@@ -622,8 +622,8 @@ public partial class MainWindow : Window
 
     private void UpdateModeButtons()
     {
-        StyleModeButton(browseButton, editorMode == EditorMode.A);
-        StyleModeButton(resetButton, editorMode == EditorMode.a);
+        StyleModeButton(browseButton, editorMode == EditorMode.LauncherSurface);
+        StyleModeButton(resetButton, editorMode == EditorMode.SettingsSurface);
     }
 
     private static void StyleModeButton(System.Windows.Controls.Button ba, bool bb)

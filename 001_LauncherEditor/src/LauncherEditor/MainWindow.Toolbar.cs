@@ -354,13 +354,13 @@ namespace LauncherEditor
         private void OnReloadClick(object sender, RoutedEventArgs e)
         {
             ShowFilePanel();
-            ShowProjectMode();
+            ShowSettingsSurface();
         }
 
         private void OnPreviewClick(object sender, RoutedEventArgs e)
         {
             ShowFilePanel();
-            ShowSettingsMode();
+            ShowLauncherSurface();
         }
 
         private void OnStyleAClick(object sender, RoutedEventArgs e)
