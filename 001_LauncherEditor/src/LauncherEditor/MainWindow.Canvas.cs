@@ -15,9 +15,9 @@ namespace LauncherEditor;
 public partial class MainWindow : Window
 {
     /// <summary>
-    /// True when the main or settings element lists contain any element that passes D.
+    /// True when the main or settings element lists contain any element that passes IsUpdateElement.
     /// </summary>
-    private bool HasUnsupportedElements()
+    private bool HasUpdateElements()
     {
         if (!launcherElements.Any<LauncherElementData>(element => IsUpdateElement(element)))
             return settingsElements.Any<LauncherElementData>(element => IsUpdateElement(element));
@@ -25,12 +25,12 @@ public partial class MainWindow : Window
     }
 
     /// <summary>
-    /// Validation fails only in automatic-update mode when neither element list passes D. In that
+    /// Validation fails only in automatic-update mode when neither element list has one. In that
     /// case the user is warned and the event is logged.
     /// </summary>
-    private bool TryValidateConfig(UpdateConfigData ba)
+    private bool TryValidateConfig(UpdateConfigData config)
     {
-        if (!IsAutomaticUpdateMode(ba) || HasUnsupportedElements())
+        if (!IsAutomaticUpdateMode(config) || HasUpdateElements())
             return true;
         MessageBox.Show(GetAppSettings().A(StringTable.Sa(), GetCurrentLanguage()), GetAppSettings().A(StringTable.Ey(), GetCurrentLanguage()), MessageBoxButton.OK, MessageBoxImage.Warning);
         FileLogger.LogInfo(StringTable.aig());
@@ -44,50 +44,50 @@ public partial class MainWindow : Window
         persistenceService.EnsureBackground();
     }
 
-    internal void LoadSettingsElements(double ba, double bb, IEnumerable<LauncherElementData> bc)
+    internal void LoadSettingsElements(double width, double height, IEnumerable<LauncherElementData> elements)
     {
-        settingsCanvasWidth = ba;
-        settingsCanvasHeight = bb;
-        settingsElements = bc.Where<LauncherElementData>(element => element.IncludeInSettingsSafeArea)
+        settingsCanvasWidth = width;
+        settingsCanvasHeight = height;
+        settingsElements = elements.Where<LauncherElementData>(element => element.IncludeInSettingsSafeArea)
             .Select<LauncherElementData, LauncherElementData>(element => LauncherElementDataExtensions.CloneElementData(element))
             .ToList<LauncherElementData>();
     }
 
-    internal void SetExportSettings(string ba, double bb, double bc)
+    internal void SetExportSettings(string unit, double width, double height)
     {
         // The unit is normalized to one of two known values. A case-insensitive match on Wz is
         // kept, and anything else, including null, becomes Bo.
-        artboardUnit = string.Equals(ba, StringTable.Wz(), StringComparison.OrdinalIgnoreCase)
+        artboardUnit = string.Equals(unit, StringTable.Wz(), StringComparison.OrdinalIgnoreCase)
             ? StringTable.Wz()
             : StringTable.Bo();
         // Export size is kept at 1 or more in each dimension. The offset resets to the origin.
-        artboardWidth = Math.Max(1.0, bb);
-        artboardHeight = Math.Max(1.0, bc);
+        artboardWidth = Math.Max(1.0, width);
+        artboardHeight = Math.Max(1.0, height);
         artboardOffsetX = 0.0;
         artboardOffsetY = 0.0;
     }
 
-    internal void ApplyCanvasLayout(double ba, double bb, double bc, double bd)
+    internal void ApplyCanvasLayout(double offsetX, double offsetY, double width, double height)
     {
-        SetCurrentSize(StringTable.Wz(), bc, bd, ba, bb);
+        SetCurrentSize(StringTable.Wz(), width, height, offsetX, offsetY);
         UpdateSizeInputs();
         UpdateSelectionRectangle();
     }
 
-    internal void AddDesignElement(FrameworkElement ba)
+    internal void AddDesignElement(FrameworkElement element)
     {
-        EnsureElementId(ba);
-        if (ba.Tag is LauncherElementData data)
+        EnsureElementId(element);
+        if (element.Tag is LauncherElementData data)
         {
             data.LayerIndex = GetNextLayerIndex();
-            ba.Tag = LauncherElementDataExtensions.CloneElementData(data);
+            element.Tag = LauncherElementDataExtensions.CloneElementData(data);
         }
 
-        DesignCanvas.Children.Add(ba);
+        DesignCanvas.Children.Add(element);
         RefreshLayers();
     }
 
-    internal void AddNewElement(LauncherElementData ba)
+    internal void AddNewElement(LauncherElementData data)
     {
         // Centers the new element in the visible canvas, treating its size as at least 10. An
         // element larger than the canvas is pinned to the top-left edge instead of getting a
@@ -95,13 +95,13 @@ public partial class MainWindow : Window
         System.Windows.Rect rect = GetPlacementBounds();
         double width = rect.Width;
         double height = rect.Height;
-        double num1 = rect.X + Math.Max(0.0, (width - Math.Max(10.0, ba.Width)) / 2.0);
-        double num2 = rect.Y + Math.Max(0.0, (height - Math.Max(10.0, ba.Height)) / 2.0);
-        ba.X = num1;
-        ba.Y = num2;
-        FrameworkElement ba1 = elementBuilder.CreateCanvasElement(ba);
-        AddDesignElement(ba1);
-        SelectElement(ba1);
+        double x = rect.X + Math.Max(0.0, (width - Math.Max(10.0, data.Width)) / 2.0);
+        double y = rect.Y + Math.Max(0.0, (height - Math.Max(10.0, data.Height)) / 2.0);
+        data.X = x;
+        data.Y = y;
+        FrameworkElement element = elementBuilder.CreateCanvasElement(data);
+        AddDesignElement(element);
+        SelectElement(element);
     }
 
     /// <summary>
@@ -126,70 +126,70 @@ public partial class MainWindow : Window
     /// </summary>
     internal System.Windows.Rect GetPlacementBounds()
     {
-        System.Windows.Rect bj = GetVisibleBounds();
-        if (bj.Width > 1.0 && bj.Height > 1.0)
-            return bj;
+        System.Windows.Rect visible = GetVisibleBounds();
+        if (visible.Width > 1.0 && visible.Height > 1.0)
+            return visible;
         return new System.Windows.Rect(0.0, 0.0, DesignCanvas.Width > 0.0 ? DesignCanvas.Width : 1.0, DesignCanvas.Height > 0.0 ? DesignCanvas.Height : 1.0);
     }
 
-    internal (double X, double Y) CenterPosition(double ba, double bb)
+    internal (double X, double Y) CenterPosition(double requestedWidth, double requestedHeight)
     {
         System.Windows.Rect rect = GetPlacementBounds();
-        double width = Math.Max(10.0, ba);
-        double height = Math.Max(10.0, bb);
-        double val1_1 = rect.X + Math.Max(0.0, (rect.Width - width) / 2.0);
-        double val1_2 = rect.Y + Math.Max(0.0, (rect.Height - height) / 2.0);
-        return (val1_1, val1_2);
+        double width = Math.Max(10.0, requestedWidth);
+        double height = Math.Max(10.0, requestedHeight);
+        double x = rect.X + Math.Max(0.0, (rect.Width - width) / 2.0);
+        double y = rect.Y + Math.Max(0.0, (rect.Height - height) / 2.0);
+        return (x, y);
     }
 
     /// <summary>
     /// Placement writes both the visual bounds and the data bounds. The data is then cloned back
     /// into Tag, so later edits to the old data object do not reach the element.
     /// </summary>
-    internal void PlaceElement(FrameworkElement ba, double bb, double bc, double bd, double be, double bf = 10.0, double bg = 10.0)
+    internal void PlaceElement(FrameworkElement element, double x, double y, double width, double height, double minWidth = 10.0, double minHeight = 10.0)
     {
-        System.Windows.Rect rect = ComputePlacement(ba, bb, bc, bd, be, bf, bg);
-        System.Windows.Controls.Canvas.SetLeft(ba, rect.Left);
-        System.Windows.Controls.Canvas.SetTop(ba, rect.Top);
-        ba.Width = rect.Width;
-        ba.Height = rect.Height;
-        if (ba.Tag is LauncherElementData element2)
+        System.Windows.Rect rect = ComputePlacement(element, x, y, width, height, minWidth, minHeight);
+        System.Windows.Controls.Canvas.SetLeft(element, rect.Left);
+        System.Windows.Controls.Canvas.SetTop(element, rect.Top);
+        element.Width = rect.Width;
+        element.Height = rect.Height;
+        if (element.Tag is LauncherElementData data)
         {
             // A non-background element with no layer yet gets the next layer index. Index 0 or
             // below counts as unassigned.
-            if (!IsBackgroundElement(ba) && element2.LayerIndex <= 0)
-                element2.LayerIndex = GetNextLayerIndex();
-            element2.X = rect.Left;
-            element2.Y = rect.Top;
-            element2.Width = rect.Width;
-            element2.Height = rect.Height;
-            SetRotation(ba, element2.RotationAngle);
-            ba.Tag = LauncherElementDataExtensions.CloneElementData(element2);
+            if (!IsBackgroundElement(element) && data.LayerIndex <= 0)
+                data.LayerIndex = GetNextLayerIndex();
+            data.X = rect.Left;
+            data.Y = rect.Top;
+            data.Width = rect.Width;
+            data.Height = rect.Height;
+            SetRotation(element, data.RotationAngle);
+            element.Tag = LauncherElementDataExtensions.CloneElementData(data);
             // Text borders that are not currently being edited in a TextBox get their blur
             // reapplied and their overlay refreshed to match the new bounds.
-            if (element2.Type == LauncherElementType.Text && ba is Border ba11 && ba11.Child is not TextBox)
+            if (data.Type == LauncherElementType.Text && element is Border border && border.Child is not TextBox)
             {
-                BlurEffectApplier.Apply(ba11, element2);
-                UpdateSelectionOverlay(ba11);
+                BlurEffectApplier.Apply(border, data);
+                UpdateSelectionOverlay(border);
             }
 
-            UpdateVisibility(ba, element2);
+            UpdateVisibility(element, data);
         }
 
-        UpdateElementClip(ba);
+        UpdateElementClip(element);
         UpdateSelectionVisuals();
         UpdateSizeFields();
     }
 
-    internal static bool IsElementHidden(LauncherElementData ba)
+    internal static bool IsElementHidden(LauncherElementData data)
     {
-        return ba.IsHidden
-               || string.Equals(ba.UpdateVisibilityMode, StringTable.eO(), StringComparison.OrdinalIgnoreCase);
+        return data.IsHidden
+               || string.Equals(data.UpdateVisibilityMode, StringTable.eO(), StringComparison.OrdinalIgnoreCase);
     }
 
-    internal void UpdateVisibility(FrameworkElement ba, LauncherElementData bb)
+    internal void UpdateVisibility(FrameworkElement element, LauncherElementData data)
     {
-        ba.Visibility = IsElementHidden(bb) ? Visibility.Collapsed : Visibility.Visible;
+        element.Visibility = IsElementHidden(data) ? Visibility.Collapsed : Visibility.Visible;
     }
 
     /// <summary>
@@ -198,74 +198,74 @@ public partial class MainWindow : Window
     /// inside the design canvas. Example: on a 1280-wide canvas, a 900-wide background at X=500
     /// moves to X=380.
     /// </summary>
-    private System.Windows.Rect ComputePlacement(FrameworkElement ba, double bb, double bc, double bd, double be, double bf = 10.0, double bg = 10.0)
+    private System.Windows.Rect ComputePlacement(FrameworkElement element, double x, double y, double width, double height, double minWidth = 10.0, double minHeight = 10.0)
     {
-        double val2_1 = Math.Max(1.0, bf);
-        double val2_2 = Math.Max(1.0, bg);
-        double num1 = Math.Max(val2_1, bd);
-        double num2 = Math.Max(val2_2, be);
-        if (IsSelectionMode() && ba != null && IsBackgroundElement(ba))
-            return new System.Windows.Rect(0.0, 0.0, num1, num2);
-        if (ba != null && IsBackgroundElement(ba))
+        double floorWidth = Math.Max(1.0, minWidth);
+        double floorHeight = Math.Max(1.0, minHeight);
+        double placedWidth = Math.Max(floorWidth, width);
+        double placedHeight = Math.Max(floorHeight, height);
+        if (IsSelectionMode() && element != null && IsBackgroundElement(element))
+            return new System.Windows.Rect(0.0, 0.0, placedWidth, placedHeight);
+        if (element != null && IsBackgroundElement(element))
         {
-            double num3 = DesignCanvas.Width > 0.0 ? DesignCanvas.Width : num1;
-            double num4 = DesignCanvas.Height > 0.0 ? DesignCanvas.Height : num2;
-            double val2_3 = Math.Min(num1, num3);
-            double val2_4 = Math.Min(num2, num4);
+            double areaWidth = DesignCanvas.Width > 0.0 ? DesignCanvas.Width : placedWidth;
+            double areaHeight = DesignCanvas.Height > 0.0 ? DesignCanvas.Height : placedHeight;
+            double fittedWidth = Math.Min(placedWidth, areaWidth);
+            double fittedHeight = Math.Min(placedHeight, areaHeight);
             // The offset is clamped to 0..(canvas - size), so a background is never partly off the
             // canvas.
-            double ba1 = Math.Max(0.0, Math.Min(bb, num3 - val2_3));
-            double bb1 = Math.Max(0.0, Math.Min(bc, num4 - val2_4));
-            return new System.Windows.Rect(ba1, bb1, val2_3, val2_4);
+            double left = Math.Max(0.0, Math.Min(x, areaWidth - fittedWidth));
+            double top = Math.Max(0.0, Math.Min(y, areaHeight - fittedHeight));
+            return new System.Windows.Rect(left, top, fittedWidth, fittedHeight);
         }
 
-        return new System.Windows.Rect(bb, bc, num1, num2);
+        return new System.Windows.Rect(x, y, placedWidth, placedHeight);
     }
 
     /// <summary>
     /// A RotateTransform on the element takes precedence. If there is none, the angle stored in its
     /// data is used, and otherwise 0.
     /// </summary>
-    internal static double GetRotation(FrameworkElement ba)
+    internal static double GetRotation(FrameworkElement element)
     {
-        if (!(ba.RenderTransform is RotateTransform renderTransform))
+        if (!(element.RenderTransform is RotateTransform renderTransform))
         {
-            return !(ba.Tag is LauncherElementData tag) ? 0.0 : NormalizeAngle(tag.RotationAngle);
+            return !(element.Tag is LauncherElementData tag) ? 0.0 : NormalizeAngle(tag.RotationAngle);
         }
 
         return NormalizeAngle(renderTransform.Angle);
     }
 
-    internal static void SetRotation(FrameworkElement ba, double bb)
+    internal static void SetRotation(FrameworkElement element, double angle)
     {
-        double num = NormalizeAngle(bb);
+        double normalized = NormalizeAngle(angle);
         // Some image elements handle rotation through ImageElementTransformHelper, and the plain
         // center-origin RotateTransform is skipped for them.
-        if (ba.Tag is LauncherElementData tag && ImageElementTransformHelper.CanTransform(tag))
+        if (element.Tag is LauncherElementData tag && ImageElementTransformHelper.CanTransform(tag))
         {
-            ImageElementTransformHelper.ApplyTransform(ba, tag, num);
+            ImageElementTransformHelper.ApplyTransform(element, tag, normalized);
             return;
         }
 
-        ba.RenderTransformOrigin = new Point(0.5, 0.5);
+        element.RenderTransformOrigin = new Point(0.5, 0.5);
         // Angles within 0.001 of zero use the identity transform instead of a near-zero rotation.
-        ba.RenderTransform = Math.Abs(num) < 1d / 1000d ? Transform.Identity : new RotateTransform(num);
+        element.RenderTransform = Math.Abs(normalized) < 1d / 1000d ? Transform.Identity : new RotateTransform(normalized);
     }
 
     /// <summary>
     /// Maps any angle into the range (-180, 180]. NaN or infinity becomes 0. Example: 540 % 360 =
     /// 180, which stays 180, and -190 becomes 170.
     /// </summary>
-    private static double NormalizeAngle(double ba)
+    private static double NormalizeAngle(double angle)
     {
-        if (double.IsNaN(ba) || double.IsInfinity(ba))
+        if (double.IsNaN(angle) || double.IsInfinity(angle))
             return 0.0;
-        ba %= 360.0;
-        if (ba > 180.0)
-            ba -= 360.0;
-        else if (ba <= -180.0)
-            ba += 360.0;
-        return ba;
+        angle %= 360.0;
+        if (angle > 180.0)
+            angle -= 360.0;
+        else if (angle <= -180.0)
+            angle += 360.0;
+        return angle;
     }
 
     public FrameworkElement SelectedElement
@@ -307,34 +307,33 @@ public partial class MainWindow : Window
 
     public IReadOnlyList<FrameworkElement> GetSelectedElements() => (IReadOnlyList<FrameworkElement>) selectedElements;
 
-    public void SelectElement(FrameworkElement ba) => SelectElementWithMode(ba, false);
+    public void SelectElement(FrameworkElement element) => SelectElementWithMode(element, false);
 
     /// <summary>
-    /// With bb set, the element's membership is toggled. Removing the primary element promotes the
-    /// last remaining one.
+    /// With toggle set, the element's membership is toggled. Removing the primary element promotes
+    /// the last remaining one.
     /// </summary>
-    public void SelectElementWithMode(FrameworkElement ba, bool bb)
+    public void SelectElementWithMode(FrameworkElement target, bool toggle)
     {
-        FrameworkElement ele = ba;
-        if (bb)
+        if (toggle)
         {
             List<FrameworkElement> source;
             FrameworkElement primaryElement;
-            if (selectedElements.Contains(ele))
+            if (selectedElements.Contains(target))
             {
-                source = selectedElements.Where<FrameworkElement>(element => element != ele).ToList<FrameworkElement>();
-                primaryElement = pendingElement == ele ? source.LastOrDefault<FrameworkElement>() : pendingElement;
+                source = selectedElements.Where<FrameworkElement>(element => element != target).ToList<FrameworkElement>();
+                primaryElement = pendingElement == target ? source.LastOrDefault<FrameworkElement>() : pendingElement;
                 ApplySelection(source, primaryElement);
             }
             else
             {
                 List<FrameworkElement> collection = selectedElements.ToList<FrameworkElement>();
-                collection.Add(ele);
-                ApplySelection(collection, ele);
+                collection.Add(target);
+                ApplySelection(collection, target);
             }
         }
         else
-            ApplySelection(new SingleItemEnumerable<FrameworkElement>(ele), ele);
+            ApplySelection(new SingleItemEnumerable<FrameworkElement>(target), target);
     }
 
     /// <summary>
@@ -342,17 +341,17 @@ public partial class MainWindow : Window
     /// elements are removed unless locked editing is allowed. The primary element falls back to the
     /// last selected one when the requested primary did not survive filtering.
     /// </summary>
-    private void ApplySelection(IEnumerable<FrameworkElement> ba, FrameworkElement primaryElement)
+    private void ApplySelection(IEnumerable<FrameworkElement> elements, FrameworkElement primaryElement)
     {
         ClearSelectionVisuals();
         selectedElements.Clear();
-        foreach (FrameworkElement bc in ba.Where<FrameworkElement>(element => element != null).Distinct<FrameworkElement>())
-            selectedElements.Add(bc);
+        foreach (FrameworkElement selected in elements.Where<FrameworkElement>(element => element != null).Distinct<FrameworkElement>())
+            selectedElements.Add(selected);
         if (!allowLockedEdit)
             selectedElements.RemoveAll(IsBackgroundElement);
         pendingElement = primaryElement != null && selectedElements.Contains(primaryElement) ? primaryElement : selectedElements.LastOrDefault<FrameworkElement>();
-        // A locked primary element is swapped for the last selected element that passes L, but
-        // only when at least one element passes k. Otherwise the locked element stays primary.
+        // A locked primary element is swapped for the last selected element that is unlocked, but
+        // only when at least one is unlocked. Otherwise the locked element stays primary.
         if (pendingElement != null && IsElementLocked(pendingElement) && selectedElements.Any<FrameworkElement>(IsElementUnlocked))
             pendingElement = selectedElements.LastOrDefault<FrameworkElement>(IsElementUnlocked);
         if (pendingElement != null)
@@ -411,99 +410,100 @@ public partial class MainWindow : Window
         }) : selectedElements).Where<FrameworkElement>(element => element != null).ToList<FrameworkElement>();
         if (list.Count == 0)
             return System.Windows.Rect.Empty;
-        double num1 = list.Min<FrameworkElement>(System.Windows.Controls.Canvas.GetLeft);
-        double num2 = list.Min<FrameworkElement>(System.Windows.Controls.Canvas.GetTop);
-        double num3 = list.Max<FrameworkElement>(element => System.Windows.Controls.Canvas.GetLeft(element) + element.Width);
-        double num4 = list.Max<FrameworkElement>(element => System.Windows.Controls.Canvas.GetTop(element) + element.Height);
-        return new System.Windows.Rect(num1, num2, Math.Max(0.0, num3 - num1), Math.Max(0.0, num4 - num2));
+        double left = list.Min<FrameworkElement>(System.Windows.Controls.Canvas.GetLeft);
+        double top = list.Min<FrameworkElement>(System.Windows.Controls.Canvas.GetTop);
+        double right = list.Max<FrameworkElement>(element => System.Windows.Controls.Canvas.GetLeft(element) + element.Width);
+        double bottom = list.Max<FrameworkElement>(element => System.Windows.Controls.Canvas.GetTop(element) + element.Height);
+        return new System.Windows.Rect(left, top, Math.Max(0.0, right - left), Math.Max(0.0, bottom - top));
     }
 
-    private void CaptureBounds(Dictionary<FrameworkElement, System.Windows.Rect> ba)
+    private void CaptureBounds(Dictionary<FrameworkElement, System.Windows.Rect> bounds)
     {
-        ba.Clear();
+        bounds.Clear();
         foreach (FrameworkElement frameworkElement in selectedElements.Where<FrameworkElement>(IsElementUnlocked))
-            ba[frameworkElement] = new System.Windows.Rect(System.Windows.Controls.Canvas.GetLeft(frameworkElement), System.Windows.Controls.Canvas.GetTop(frameworkElement), frameworkElement.Width, frameworkElement.Height);
+            bounds[frameworkElement] = new System.Windows.Rect(System.Windows.Controls.Canvas.GetLeft(frameworkElement), System.Windows.Controls.Canvas.GetTop(frameworkElement), frameworkElement.Width, frameworkElement.Height);
     }
 
-    private void CaptureBounds(Dictionary<FrameworkElement, double> ba)
+    private void CaptureBounds(Dictionary<FrameworkElement, double> angles)
     {
-        ba.Clear();
+        angles.Clear();
         foreach (FrameworkElement frameworkElement in selectedElements.Where<FrameworkElement>(IsElementUnlocked))
-            ba[frameworkElement] = GetRotation(frameworkElement);
+            angles[frameworkElement] = GetRotation(frameworkElement);
     }
 
     /// <summary>
-    /// Rescales the distance ba by the ratio bc/bb. When the old extent is under 0.001 the distance
-    /// is returned unchanged, which avoids dividing by zero. Example: 50 * 200 / 100 = 100.
+    /// Rescales the distance by the ratio newExtent/oldExtent. When the old extent is under 0.001
+    /// the distance is returned unchanged, which avoids dividing by zero. Example: 50 * 200 / 100
+    /// = 100.
     /// </summary>
-    private static double ScaleValue(double ba, double bb, double bc)
+    private static double ScaleValue(double distance, double oldExtent, double newExtent)
     {
-        return Math.Abs(bb) < 1d / 1000d ? ba : ba * bc / bb;
+        return Math.Abs(oldExtent) < 1d / 1000d ? distance : distance * newExtent / oldExtent;
     }
 
-    private static double HalfDifference(double ba, double bb) => Math.Max(0.0, (ba - bb) / 2.0);
+    private static double HalfDifference(double outer, double inner) => Math.Max(0.0, (outer - inner) / 2.0);
 
     /// <summary>
-    /// Maps each element's starting edges from the old selection rectangle ba into the new one bb,
-    /// so all elements scale relative to the group. Locked elements keep their size. Each result is
-    /// at least 10×10.
+    /// Maps each element's starting edges from the old selection rectangle oldBounds into the new
+    /// one newBounds, so all elements scale relative to the group. Locked elements keep their size.
+    /// Each result is at least 10×10.
     /// </summary>
-    private void RescaleElements(System.Windows.Rect ba, System.Windows.Rect bb)
+    private void RescaleElements(System.Windows.Rect oldBounds, System.Windows.Rect newBounds)
     {
         foreach (var keyValuePair in initialBounds2)
         {
             (FrameworkElement element, System.Windows.Rect start) = keyValuePair;
             if (element.Tag is LauncherElementData tag && tag.IsLocked)
                 continue;
-            double num1 = start.Left - ba.Left;
-            double num2 = start.Top - ba.Top;
-            double num3 = start.Right - ba.Left;
-            double num4 = start.Bottom - ba.Top;
-            double newX = bb.Left + ScaleValue(num1, ba.Width, bb.Width);
-            double newY = bb.Top + ScaleValue(num2, ba.Height, bb.Height);
-            double right = bb.Left + ScaleValue(num3, ba.Width, bb.Width);
-            double num7 = bb.Top + ScaleValue(num4, ba.Height, bb.Height);
-            PlaceElement(element, newX, newY, Math.Max(10.0, right - newX), Math.Max(10.0, num7 - newY));
+            double startLeft = start.Left - oldBounds.Left;
+            double startTop = start.Top - oldBounds.Top;
+            double startRight = start.Right - oldBounds.Left;
+            double startBottom = start.Bottom - oldBounds.Top;
+            double newX = newBounds.Left + ScaleValue(startLeft, oldBounds.Width, newBounds.Width);
+            double newY = newBounds.Top + ScaleValue(startTop, oldBounds.Height, newBounds.Height);
+            double right = newBounds.Left + ScaleValue(startRight, oldBounds.Width, newBounds.Width);
+            double bottom = newBounds.Top + ScaleValue(startBottom, oldBounds.Height, newBounds.Height);
+            PlaceElement(element, newX, newY, Math.Max(10.0, right - newX), Math.Max(10.0, bottom - newY));
         }
     }
 
-    private void MoveSelectedElements(double ba, double bb)
+    private void MoveSelectedElements(double dx, double dy)
     {
-        foreach (FrameworkElement ba4 in selectedElements.Where<FrameworkElement>(IsElementUnlocked))
-            PlaceElement(ba4, System.Windows.Controls.Canvas.GetLeft(ba4) + ba, System.Windows.Controls.Canvas.GetTop(ba4) + bb, ba4.Width, ba4.Height);
+        foreach (FrameworkElement element in selectedElements.Where<FrameworkElement>(IsElementUnlocked))
+            PlaceElement(element, System.Windows.Controls.Canvas.GetLeft(element) + dx, System.Windows.Controls.Canvas.GetTop(element) + dy, element.Width, element.Height);
     }
 
-    public void AttachElementHandlers(FrameworkElement ba)
+    public void AttachElementHandlers(FrameworkElement element)
     {
-        EnsureElementId(ba);
-        if (ba.Tag is LauncherElementData tag)
+        EnsureElementId(element);
+        if (element.Tag is LauncherElementData tag)
         {
-            SetRotation(ba, tag.RotationAngle);
-            if (ba is Border ba8 && (tag.Type == LauncherElementType.Noise || tag.Type == LauncherElementType.Snow))
-                BorderEffects.AttachHoverHandlers(ba8);
+            SetRotation(element, tag.RotationAngle);
+            if (element is Border border && (tag.Type == LauncherElementType.Noise || tag.Type == LauncherElementType.Snow))
+                BorderEffects.AttachHoverHandlers(border);
         }
 
-        ba.PreviewMouseLeftButtonDown += Element_MouseLeftButtonDown;
-        ba.PreviewMouseMove += Element_MouseMove;
-        ba.PreviewMouseLeftButtonUp += Element_MouseLeftButtonUp;
-        ba.Focusable = true;
+        element.PreviewMouseLeftButtonDown += Element_MouseLeftButtonDown;
+        element.PreviewMouseMove += Element_MouseMove;
+        element.PreviewMouseLeftButtonUp += Element_MouseLeftButtonUp;
+        element.Focusable = true;
     }
 
-    public void PlaceNewElement(FrameworkElement ba, double bb, double bc, double bd, double be)
+    public void PlaceNewElement(FrameworkElement element, double x, double y, double width, double height)
     {
-        EnsureElementId(ba);
-        PlaceElement(ba, bb, bc, bd, be);
+        EnsureElementId(element);
+        PlaceElement(element, x, y, width, height);
     }
 
     /// <summary>
     /// An ID is assigned only when it is missing or blank. The data is then cloned back into Tag.
     /// </summary>
-    private static void EnsureElementId(FrameworkElement ba)
+    private static void EnsureElementId(FrameworkElement element)
     {
-        if (!(ba.Tag is LauncherElementData tag) || !string.IsNullOrWhiteSpace(tag.ElementId))
+        if (!(element.Tag is LauncherElementData tag) || !string.IsNullOrWhiteSpace(tag.ElementId))
             return;
         tag.ElementId = Guid.NewGuid().ToString(StringTable.Fe());
-        ba.Tag = LauncherElementDataExtensions.CloneElementData(tag);
+        element.Tag = LauncherElementDataExtensions.CloneElementData(tag);
     }
 
     /// <summary>
@@ -513,19 +513,19 @@ public partial class MainWindow : Window
     internal void RebuildElementLists()
     {
         CommitActiveEdit();
-        List<LauncherElementData> ba = elementBuilder.ReadCanvasElements();
+        List<LauncherElementData> elements = elementBuilder.ReadCanvasElements();
         if (editorMode == EditorMode.SettingsSurface)
         {
             settingsCanvasWidth = GetDesignCanvas().Width;
             settingsCanvasHeight = GetDesignCanvas().Height;
-            settingsElements = ba.Where<LauncherElementData>(element => element.IncludeInSettingsSafeArea).ToList<LauncherElementData>();
+            settingsElements = elements.Where<LauncherElementData>(element => element.IncludeInSettingsSafeArea).ToList<LauncherElementData>();
             ReapplyCurrentSize();
         }
         else
         {
             canvasWidth = GetDesignCanvas().Width;
             canvasHeight = GetDesignCanvas().Height;
-            launcherElements = ba;
+            launcherElements = elements;
             ReapplyCurrentSize();
         }
     }
@@ -535,26 +535,26 @@ public partial class MainWindow : Window
     /// width or height was saved. Otherwise the export frame is centered. Example: (1280 - 900) / 2
     /// = 190.
     /// </summary>
-    internal void LoadProject(LauncherProjectFile ba)
+    internal void LoadProject(LauncherProjectFile project)
     {
         editorMode = EditorMode.LauncherSurface;
-        canvasWidth = ba.CanvasWidth <= 0.0 ? 1280.0 : ba.CanvasWidth;
-        canvasHeight = ba.CanvasHeight <= 0.0 ? 720.0 : ba.CanvasHeight;
-        settingsCanvasWidth = ba.SettingsCanvasWidth <= 0.0 ? 420.0 : ba.SettingsCanvasWidth;
-        settingsCanvasHeight = ba.SettingsCanvasHeight <= 0.0 ? 390.0 : ba.SettingsCanvasHeight;
-        canvasUnit = NormalizeUnit(ba.LauncherExportSizeMode, StringTable.Wz());
-        canvasWidth2 = ba.LauncherExportWidth <= 0.0 ? 900.0 : ba.LauncherExportWidth;
-        canvasHeight2 = ba.LauncherExportHeight <= 0.0 ? 600.0 : ba.LauncherExportHeight;
-        double num1 = ba.LauncherExportWidth <= 0.0 ? HalfDifference(canvasWidth, canvasWidth2) : ba.LauncherExportX;
-        canvasOffsetX = num1;
-        double num2 = ba.LauncherExportHeight <= 0.0 ? HalfDifference(canvasHeight, canvasHeight2) : ba.LauncherExportY;
-        canvasOffsetY = num2;
-        artboardUnit = NormalizeUnit(ba.SettingsExportSizeMode, StringTable.Bo());
-        artboardWidth = ba.SettingsExportWidth <= 0.0 ? settingsCanvasWidth : ba.SettingsExportWidth;
-        artboardHeight = ba.SettingsExportHeight <= 0.0 ? settingsCanvasHeight : ba.SettingsExportHeight;
-        artboardOffsetX = ba.SettingsExportX;
-        artboardOffsetY = ba.SettingsExportY;
-        launcherElements = ba.Elements.Where<LauncherElementData>(element => element.IncludeInLauncherExport).Select<LauncherElementData, LauncherElementData>(element => LauncherElementDataExtensions.CloneElementData(element)).ToList<LauncherElementData>();
+        canvasWidth = project.CanvasWidth <= 0.0 ? 1280.0 : project.CanvasWidth;
+        canvasHeight = project.CanvasHeight <= 0.0 ? 720.0 : project.CanvasHeight;
+        settingsCanvasWidth = project.SettingsCanvasWidth <= 0.0 ? 420.0 : project.SettingsCanvasWidth;
+        settingsCanvasHeight = project.SettingsCanvasHeight <= 0.0 ? 390.0 : project.SettingsCanvasHeight;
+        canvasUnit = NormalizeUnit(project.LauncherExportSizeMode, StringTable.Wz());
+        canvasWidth2 = project.LauncherExportWidth <= 0.0 ? 900.0 : project.LauncherExportWidth;
+        canvasHeight2 = project.LauncherExportHeight <= 0.0 ? 600.0 : project.LauncherExportHeight;
+        double exportX = project.LauncherExportWidth <= 0.0 ? HalfDifference(canvasWidth, canvasWidth2) : project.LauncherExportX;
+        canvasOffsetX = exportX;
+        double exportY = project.LauncherExportHeight <= 0.0 ? HalfDifference(canvasHeight, canvasHeight2) : project.LauncherExportY;
+        canvasOffsetY = exportY;
+        artboardUnit = NormalizeUnit(project.SettingsExportSizeMode, StringTable.Bo());
+        artboardWidth = project.SettingsExportWidth <= 0.0 ? settingsCanvasWidth : project.SettingsExportWidth;
+        artboardHeight = project.SettingsExportHeight <= 0.0 ? settingsCanvasHeight : project.SettingsExportHeight;
+        artboardOffsetX = project.SettingsExportX;
+        artboardOffsetY = project.SettingsExportY;
+        launcherElements = project.Elements.Where<LauncherElementData>(element => element.IncludeInLauncherExport).Select<LauncherElementData, LauncherElementData>(element => LauncherElementDataExtensions.CloneElementData(element)).ToList<LauncherElementData>();
         // A background frame matching the export area is inserted at index 0, so it is the first
         // element created.
         if (canvasWidth2 > 0.0 && canvasHeight2 > 0.0)
@@ -575,7 +575,7 @@ public partial class MainWindow : Window
                 Height = canvasHeight2
             });
         // A missing settings list is treated as empty.
-        settingsElements = (ba.SettingsElements ?? new List<LauncherElementData>())
+        settingsElements = (project.SettingsElements ?? new List<LauncherElementData>())
             .Where<LauncherElementData>(element => element.IncludeInSettingsSafeArea)
             .Select<LauncherElementData, LauncherElementData>(element => LauncherElementDataExtensions.CloneElementData(element))
             .ToList<LauncherElementData>();
@@ -626,26 +626,26 @@ public partial class MainWindow : Window
         StyleModeButton(resetButton, editorMode == EditorMode.SettingsSurface);
     }
 
-    private static void StyleModeButton(System.Windows.Controls.Button ba, bool bb)
+    private static void StyleModeButton(System.Windows.Controls.Button button, bool active)
     {
-        ba.Background = (Brush)new SolidColorBrush(bb ? Color.FromRgb(14, 139, 216) : Color.FromRgb(45, 45, 48));
-        ba.BorderBrush = (Brush)new SolidColorBrush(bb ? Color.FromRgb(91, 182, 243) : Color.FromRgb(80, 80, 86));
-        ba.Foreground = (Brush)Brushes.White;
+        button.Background = (Brush)new SolidColorBrush(active ? Color.FromRgb(14, 139, 216) : Color.FromRgb(45, 45, 48));
+        button.BorderBrush = (Brush)new SolidColorBrush(active ? Color.FromRgb(91, 182, 243) : Color.FromRgb(80, 80, 86));
+        button.Foreground = (Brush)Brushes.White;
     }
 
     /// <summary>
     /// Clears the selection and the canvas before rebuilding. Elements are created from clones, so
     /// the stored lists stay separate from the live canvas.
     /// </summary>
-    private void RenderElements(double ba, double bb, IEnumerable<LauncherElementData> bc)
+    private void RenderElements(double width, double height, IEnumerable<LauncherElementData> elements)
     {
         ClearSelectionVisuals();
         selectedElements.Clear();
         pendingElement = null;
         DesignCanvas.Children.Clear();
-        ApplyCanvasSize(ba, bb);
-        foreach (LauncherElementData ba2 in bc.Select<LauncherElementData, LauncherElementData>(element => LauncherElementDataExtensions.CloneElementData(element)))
-            DesignCanvas.Children.Add(elementBuilder.CreateCanvasElement(ba2));
+        ApplyCanvasSize(width, height);
+        foreach (LauncherElementData data in elements.Select<LauncherElementData, LauncherElementData>(element => LauncherElementDataExtensions.CloneElementData(element)))
+            DesignCanvas.Children.Add(elementBuilder.CreateCanvasElement(data));
         RefreshLayers();
         UpdateElementClips();
         UpdateHistoryButtons();
@@ -661,10 +661,10 @@ public partial class MainWindow : Window
     {
         if (isHistoryLocked)
             return;
-        EditorSnapshot ba = CaptureProjectState();
-        if (undoStack.Count > 0 && undoStack.Peek().ProjectJson == ba.ProjectJson)
+        EditorSnapshot snapshot = CaptureProjectState();
+        if (undoStack.Count > 0 && undoStack.Peek().ProjectJson == snapshot.ProjectJson)
             return;
-        undoStack.Push(ba);
+        undoStack.Push(snapshot);
         redoStack.Clear();
         UpdateHistoryButtons();
     }
