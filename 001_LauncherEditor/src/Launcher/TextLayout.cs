@@ -14,109 +14,109 @@ namespace Launcher
         /// <summary>
         /// 尝试生成完整的文字特效布局
         /// </summary>
-        public static bool TryGetTextBounds( LauncherElementData l, double m, double n, out TextCurveCircle o )
+        public static bool TryGetCircle( LauncherElementData data, double elementLeft, double elementTop, out TextCurveCircle circle )
         {
             // A curve whose magnitude is under 0.1 counts as straight text, so no curved layout is
             // produced and the caller gets false with a default rectangle.
-            if ( Math.Abs( l.TextEffectCurve ) < 0.1 )
+            if ( Math.Abs( data.TextEffectCurve ) < 0.1 )
             {
-                o = default( TextCurveCircle );
+                circle = default( TextCurveCircle );
                 return false;
             }
 
             // Zero or negative sizes fall back to 320 by 80 and font size to 32, and each is
             // floored (16, 16, 8) so the radius and baseline math never works on empty dimensions.
-            double p = Math.Max( 16, l.Width <= 0 ? 320 : l.Width );
-            double q = Math.Max( 16, l.Height <= 0 ? 80 : l.Height );
-            float r = ( float )Math.Max( 8, l.FontSize <= 0 ? 32 : l.FontSize );
+            double frameWidth = Math.Max( 16, data.Width <= 0 ? 320 : data.Width );
+            double frameHeight = Math.Max( 16, data.Height <= 0 ? 80 : data.Height );
+            float fontSize = ( float )Math.Max( 8, data.FontSize <= 0 ? 32 : data.FontSize );
 
-            using SkiaSharp.SKTypeface s = SkiaSharp.SKTypeface.FromFamilyName( string.IsNullOrWhiteSpace( l.FontFamily ) ? StringTable.Cl() : l.FontFamily, ToFontStyle( l.FontStyleKey ) );
-            using SkiaSharp.SKFont t = new SkiaSharp.SKFont( s, r, 1f, 0f );
+            using SkiaSharp.SKTypeface typeface = SkiaSharp.SKTypeface.FromFamilyName( string.IsNullOrWhiteSpace( data.FontFamily ) ? StringTable.Cl() : data.FontFamily, ToFontStyle( data.FontStyleKey ) );
+            using SkiaSharp.SKFont font = new SkiaSharp.SKFont( typeface, fontSize, 1f, 0f );
             
-            using SkiaSharp.SKPaint u = new SkiaSharp.SKPaint
+            using SkiaSharp.SKPaint paint = new SkiaSharp.SKPaint
             {
                 IsAntialias = true
             };
 
-            string[] v = TextStyles.ChangeCase( string.IsNullOrWhiteSpace( l.Text ) ? StringTable.vE() : l.Text, l.TextCaseMode ).Replace( StringTable.aIB(), StringTable.M() ).Split( '\n' );
+            string[] lines = TextStyles.ChangeCase( string.IsNullOrWhiteSpace( data.Text ) ? StringTable.vE() : data.Text, data.TextCaseMode ).Replace( StringTable.aIB(), StringTable.M() ).Split( '\n' );
             // The widest line sets the arc length; an input with no lines falls back to the font
             // size.
-            float w = v.Select( line => MeasureTextWidth( line, t, u, l.TextLetterSpacing ) ).DefaultIfEmpty( r ).Max();
-            if ( w <= 0 ) w = r;
+            float textWidth = lines.Select( line => MeasureTextWidth( line, font, paint, data.TextLetterSpacing ) ).DefaultIfEmpty( fontSize ).Max();
+            if ( textWidth <= 0 ) textWidth = fontSize;
 
             // Example: a 200 px line at curve 50 gives a sweep of 12 + 0.5 * 348 = 186 degrees,
             // about 3.246 rad, so the radius is about 61.6; the 1.35 * font size floor (43.2 at
             // size 32) does not apply here.
-            double x = ComputeCurveRadius( w, l.TextEffectCurve, r );
-            SkiaSharp.SKFontMetrics y = t.Metrics;
-            float z = t.Size * ( float )TextStyles.ToMinimumLineHeight( l.TextLineSpacing );
-            float aa = Math.Max( z, z * Math.Max( 1, v.Length ) );
+            double radius = ComputeCurveRadius( textWidth, data.TextEffectCurve, fontSize );
+            SkiaSharp.SKFontMetrics metrics = font.Metrics;
+            float lineHeight = font.Size * ( float )TextStyles.ToMinimumLineHeight( data.TextLineSpacing );
+            float blockHeight = Math.Max( lineHeight, lineHeight * Math.Max( 1, lines.Length ) );
             // The baseline of the first line is placed so the whole block of lines is vertically
             // centered in the box, then shifted down by half the extra lines' height.
-            double ab = ( q - aa ) / 2.0 - y.Ascent + ( Math.Max( 1, v.Length ) - 1 ) * z / 2.0f;
-            double ac = l.TextEffectCurve >= 0 ? 1 : -1;
+            double blockTop = ( frameHeight - blockHeight ) / 2.0 - metrics.Ascent + ( Math.Max( 1, lines.Length ) - 1 ) * lineHeight / 2.0f;
+            double direction = data.TextEffectCurve >= 0 ? 1 : -1;
             
-            double ad = m + p / 2.0;
+            double centerX = elementLeft + frameWidth / 2.0;
             // A positive curve puts the circle center below the baseline by the radius, and a
             // negative curve puts it above.
-            double ae = n + ( ac > 0 ? ab + x : ab - x );
+            double centerY = elementTop + ( direction > 0 ? blockTop + radius : blockTop - radius );
 
-            o = new TextCurveCircle( ad, ae, x, n + ab );
+            circle = new TextCurveCircle( centerX, centerY, radius, elementTop + blockTop );
             return true;
         }
 
         /// <summary>
         /// 根据弧长和曲率计算弯曲半径
         /// </summary>
-        public static double ComputeCurveRadius( double l, double m, double n )
+        public static double ComputeCurveRadius( double arcLength, double curve, double fontSize )
         {
             // The curve magnitude is mapped to 0.001 through 1, so curves beyond ±100 sweep no
             // further than 360 degrees.
-            double o = Math.Clamp( Math.Abs( m ) / 100.0, 0.001, 1.0 );
-            double p = ( Math.PI / 180.0 ) * ( 12.0 + o * 348.0 );
+            double strength = Math.Clamp( Math.Abs( curve ) / 100.0, 0.001, 1.0 );
+            double sweep = ( Math.PI / 180.0 ) * ( 12.0 + strength * 348.0 );
             // The font-size floor keeps the radius from becoming so small on short text that
             // glyphs overlap at the center.
-            return Math.Max( l / p, n * 1.35 );
+            return Math.Max( arcLength / sweep, fontSize * 1.35 );
         }
 
         /// <summary>
         /// 测量带间距的文本宽度
         /// </summary>
-        public static float MeasureTextWidth( string l, SkiaSharp.SKFont m, SkiaSharp.SKPaint n, double o )
+        public static float MeasureTextWidth( string text, SkiaSharp.SKFont font, SkiaSharp.SKPaint paint, double letterSpacing )
         {
             // Empty lines and narrow elements are given at least 0.28 em, so a blank or zero-width
             // glyph still takes up space along the arc.
-            if ( string.IsNullOrEmpty( l ) ) return m.Size * 0.28f;
+            if ( string.IsNullOrEmpty( text ) ) return font.Size * 0.28f;
 
-            string[] p = SplitTextElements( l );
-            float q = 0;
+            string[] elements = SplitTextElements( text );
+            float width = 0;
 
-            for ( int r = 0; r < p.Length; r++ )
+            for ( int index = 0; index < elements.Length; index++ )
             {
-                q += Math.Max( m.MeasureText( p[ r ], n ), m.Size * 0.28f );
+                width += Math.Max( font.MeasureText( elements[ index ], paint ), font.Size * 0.28f );
                 // Letter spacing is added only between elements, not after the last one.
-                if ( r < p.Length - 1 ) q += ( float )o;
+                if ( index < elements.Length - 1 ) width += ( float )letterSpacing;
             }
 
-            return q;
+            return width;
         }
 
         /// <summary>
         /// 将文本分割为带有排字含义的文本单元
         /// </summary>
-        public static string[] SplitTextElements( string l )
+        public static string[] SplitTextElements( string text )
         {
-            List<string> m = new List<string>();
-            System.Globalization.TextElementEnumerator n = System.Globalization.StringInfo.GetTextElementEnumerator( l );
+            List<string> elements = new List<string>();
+            System.Globalization.TextElementEnumerator enumerator = System.Globalization.StringInfo.GetTextElementEnumerator( text );
             
-            while ( n.MoveNext() )
+            while ( enumerator.MoveNext() )
             {
-                m.Add( n.GetTextElement() );
+                elements.Add( enumerator.GetTextElement() );
             }
 
             // An empty string still yields one empty element, so callers always get at least one
             // entry.
-            return m.Count == 0 ? new string[] { string.Empty } : m.ToArray();
+            return elements.Count == 0 ? new string[] { string.Empty } : elements.ToArray();
         }
 
         /// <summary>

@@ -337,7 +337,7 @@ public partial class MainWindow : Window
             target?.Tag is not LauncherElementData targetData ||
             targetData.Type != LauncherElementType.Text ||
             !ReferenceEquals(target, SelectedElement) ||
-            !TextLayout.TryGetTextBounds(targetData, Canvas.GetLeft(target), Canvas.GetTop(target), out TextCurveCircle bounds))
+            !TextLayout.TryGetCircle(targetData, Canvas.GetLeft(target), Canvas.GetTop(target), out TextCurveCircle bounds))
         {
             HideSelectionOverlay();
             return;
