@@ -12,9 +12,9 @@ internal sealed class ButtonActionPanel
 {
     private readonly ButtonRoleManager roleManager;
 
-    public ButtonActionPanel(ButtonRoleManager b)
+    public ButtonActionPanel(ButtonRoleManager manager)
     {
-        roleManager = b;
+        roleManager = manager;
     }
 
     public Border Build(ButtonControls context)

@@ -12,9 +12,9 @@ internal sealed class ButtonCustomizePanel
 {
     private readonly MainWindow host;
 
-    public ButtonCustomizePanel(MainWindow b)
+    public ButtonCustomizePanel(MainWindow window)
     {
-        host = b;
+        host = window;
     }
 
     /// <summary>
