@@ -37,7 +37,7 @@ namespace Launcher
             // The title border is added to the grid after the frame, so it draws on top of it. Its
             // background is meant to mask the top edge of the frame behind the title.
             var grid = new Grid();
-            grid.Children.Add((UIElement)bw);
+            grid.Children.Add(bw);
             var ch = grid.Children;
             Border bw2 = new()
             {
@@ -55,7 +55,7 @@ namespace Launcher
                     HorizontalAlignment = HorizontalAlignment.Center
                 }
             };
-            ch.Add((UIElement)bw2);
+            ch.Add(bw2);
             Border border = new()
             {
                 Child = grid

@@ -305,7 +305,7 @@ public partial class MainWindow : Window
         }
     }
 
-    public IReadOnlyList<FrameworkElement> GetSelectedElements() => (IReadOnlyList<FrameworkElement>) selectedElements;
+    public IReadOnlyList<FrameworkElement> GetSelectedElements() => selectedElements;
 
     public void SelectElement(FrameworkElement element) => SelectElementWithMode(element, false);
 
@@ -369,7 +369,7 @@ public partial class MainWindow : Window
         if (pendingElement == null)
         {
             compactMode = false;
-            BuildDetails((FrameworkElement)null);
+            BuildDetails(null);
             GetLayerStackPanel().Children.Clear();
             SetPropertyTitle(GetAppSettings().A(StringTable.hi(), GetCurrentLanguage()));
             GetLayerStackPanel().Children.Add(ControlFactory.CreateSection(GetAppSettings().A(StringTable.hi(), GetCurrentLanguage()), new UIElement[] { ControlFactory.CreateDescription(GetAppSettings().A(StringTable.kY(), GetCurrentLanguage())) }));
@@ -628,9 +628,9 @@ public partial class MainWindow : Window
 
     private static void StyleModeButton(System.Windows.Controls.Button button, bool active)
     {
-        button.Background = (Brush)new SolidColorBrush(active ? Color.FromRgb(14, 139, 216) : Color.FromRgb(45, 45, 48));
-        button.BorderBrush = (Brush)new SolidColorBrush(active ? Color.FromRgb(91, 182, 243) : Color.FromRgb(80, 80, 86));
-        button.Foreground = (Brush)Brushes.White;
+        button.Background = new SolidColorBrush(active ? Color.FromRgb(14, 139, 216) : Color.FromRgb(45, 45, 48));
+        button.BorderBrush = new SolidColorBrush(active ? Color.FromRgb(91, 182, 243) : Color.FromRgb(80, 80, 86));
+        button.Foreground = Brushes.White;
     }
 
     /// <summary>

@@ -513,13 +513,13 @@ namespace LauncherEditor
             internal void ShowSpacing()
             {
                 Owner.ExitResizeMode();
-                Owner.ShowSpacingPopup(Element, (UIElement)SpacingButton);
+                Owner.ShowSpacingPopup(Element, SpacingButton);
             }
 
             internal void ShowOpacity()
             {
                 Owner.ExitResizeMode();
-                Owner.ShowOpacityPopup(Element, (UIElement)OpacityButton);
+                Owner.ShowOpacityPopup(Element, OpacityButton);
             }
 
             internal void ShowEffects()
@@ -553,12 +553,12 @@ namespace LauncherEditor
 
             internal void ShowArrange()
             {
-                Owner.ShowArrangePopup(Element, (UIElement)ArrangeButton);
+                Owner.ShowArrangePopup(Element, ArrangeButton);
             }
 
             internal void OnArrangeMouseEnter(object sender, MouseEventArgs e)
             {
-                Owner.ShowArrangePopup(Element, (UIElement)ArrangeButton);
+                Owner.ShowArrangePopup(Element, ArrangeButton);
             }
 
             internal void ShowMotion()

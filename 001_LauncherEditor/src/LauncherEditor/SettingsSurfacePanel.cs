@@ -19,20 +19,20 @@ internal sealed class SettingsSurfacePanel
 
 	public void Rebuild()
 	{
-		((Panel)window.GetLayerStack()).Children.Clear();
+		window.GetLayerStack().Children.Clear();
 		window.SetPropertyTitle(window.GetAppSettings().A(StringTable.ju(), window.GetCurrentLanguage()));
 		StackPanel stackPanel = new StackPanel();
-		((Panel)stackPanel).Children.Add((UIElement)ControlFactory.CreateDescription(window.GetAppSettings().A(StringTable.jw(), window.GetCurrentLanguage())));
-		((Panel)stackPanel).Children.Add((UIElement)CreateAddButton(window.GetAppSettings().A(StringTable.vC(), window.GetCurrentLanguage()), CreateBackground));
-		((Panel)stackPanel).Children.Add((UIElement)CreateAddButton(window.GetAppSettings().A(StringTable.Vt(), window.GetCurrentLanguage()), CreateActionSelect));
-		((Panel)stackPanel).Children.Add((UIElement)CreateAddButton(window.GetAppSettings().A(StringTable.vZ(), window.GetCurrentLanguage()), CreateLanguageSelect));
-		((Panel)stackPanel).Children.Add((UIElement)CreateAddButton(window.GetAppSettings().A(StringTable.WB(), window.GetCurrentLanguage()), CreateInput));
-		((Panel)stackPanel).Children.Add((UIElement)CreateAddButton(window.GetAppSettings().A(StringTable.WD(), window.GetCurrentLanguage()), CreateCheckedBox));
-		((Panel)stackPanel).Children.Add((UIElement)CreateAddButton(window.GetAppSettings().A(StringTable.WF(), window.GetCurrentLanguage()), CreateUncheckedBox));
-		((Panel)stackPanel).Children.Add((UIElement)CreateAddButton(window.GetAppSettings().A(StringTable.WM(), window.GetCurrentLanguage()), CreateTextLabel));
-		((Panel)stackPanel).Children.Add((UIElement)CreateAddButton(window.GetAppSettings().A(StringTable.WK(), window.GetCurrentLanguage()), CreatePrimaryButton));
-		((Panel)stackPanel).Children.Add((UIElement)CreateAddButton(window.GetAppSettings().A(StringTable.vB(), window.GetCurrentLanguage()), CreateSecondaryButton));
-		((Panel)window.GetLayerStack()).Children.Add((UIElement)ControlFactory.CreateSection(window.GetAppSettings().A(StringTable.VH(), window.GetCurrentLanguage()), new UIElement[] { stackPanel }));
+		stackPanel.Children.Add(ControlFactory.CreateDescription(window.GetAppSettings().A(StringTable.jw(), window.GetCurrentLanguage())));
+		stackPanel.Children.Add(CreateAddButton(window.GetAppSettings().A(StringTable.vC(), window.GetCurrentLanguage()), CreateBackground));
+		stackPanel.Children.Add(CreateAddButton(window.GetAppSettings().A(StringTable.Vt(), window.GetCurrentLanguage()), CreateActionSelect));
+		stackPanel.Children.Add(CreateAddButton(window.GetAppSettings().A(StringTable.vZ(), window.GetCurrentLanguage()), CreateLanguageSelect));
+		stackPanel.Children.Add(CreateAddButton(window.GetAppSettings().A(StringTable.WB(), window.GetCurrentLanguage()), CreateInput));
+		stackPanel.Children.Add(CreateAddButton(window.GetAppSettings().A(StringTable.WD(), window.GetCurrentLanguage()), CreateCheckedBox));
+		stackPanel.Children.Add(CreateAddButton(window.GetAppSettings().A(StringTable.WF(), window.GetCurrentLanguage()), CreateUncheckedBox));
+		stackPanel.Children.Add(CreateAddButton(window.GetAppSettings().A(StringTable.WM(), window.GetCurrentLanguage()), CreateTextLabel));
+		stackPanel.Children.Add(CreateAddButton(window.GetAppSettings().A(StringTable.WK(), window.GetCurrentLanguage()), CreatePrimaryButton));
+		stackPanel.Children.Add(CreateAddButton(window.GetAppSettings().A(StringTable.vB(), window.GetCurrentLanguage()), CreateSecondaryButton));
+		window.GetLayerStack().Children.Add(ControlFactory.CreateSection(window.GetAppSettings().A(StringTable.VH(), window.GetCurrentLanguage()), new UIElement[] { stackPanel }));
 	}
 
 	/// <summary>
@@ -42,8 +42,8 @@ internal sealed class SettingsSurfacePanel
 	private Button CreateAddButton(string text, Func<LauncherElementData> create)
 	{
 		Button button = ControlFactory.CreateButton(text);
-		((FrameworkElement)button).Width = 240.0;
-		((FrameworkElement)button).Margin = new Thickness(0.0, 0.0, 0.0, 8.0);
+		button.Width = 240.0;
+		button.Margin = new Thickness(0.0, 0.0, 0.0, 8.0);
 		button.Click += delegate
 		{
 			LauncherElementData launcherElementData = create();
