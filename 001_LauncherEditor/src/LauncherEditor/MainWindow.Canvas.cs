@@ -41,7 +41,7 @@ public partial class MainWindow : Window
     {
         if (editorMode != EditorMode.LauncherSurface)
             return;
-        persistenceService.EnsureBackground();
+        elementPropertyPanel.EnsureBackground();
     }
 
     internal void LoadSettingsElements(double width, double height, IEnumerable<LauncherElementData> elements)
@@ -99,7 +99,7 @@ public partial class MainWindow : Window
         double y = rect.Y + Math.Max(0.0, (height - Math.Max(10.0, data.Height)) / 2.0);
         data.X = x;
         data.Y = y;
-        FrameworkElement element = elementBuilder.CreateCanvasElement(data);
+        FrameworkElement element = projectStore.CreateCanvasElement(data);
         AddDesignElement(element);
         SelectElement(element);
     }
@@ -381,16 +381,16 @@ public partial class MainWindow : Window
             if (data != null && data.Type is LauncherElementType.Noise or LauncherElementType.Snow or LauncherElementType.Sakura)
             {
                 if (compactMode)
-                    mediaController.ShowTextPanel(pendingElement);
+                    buttonManager.ShowTextPanel(pendingElement);
                 else
-                    mediaController.ShowEditPanel(pendingElement);
+                    buttonManager.ShowEditPanel(pendingElement);
             }
             else if ((pendingElement.Tag as LauncherElementData)?.Type == LauncherElementType.Text)
-                gridSnapper.ShowEditPanel(pendingElement);
+                textTool.ShowEditPanel(pendingElement);
             else if ((pendingElement.Tag as LauncherElementData)?.Type == LauncherElementType.Sound)
-                alignmentHelper.ShowEditPanel(pendingElement);
+                soundTool.ShowEditPanel(pendingElement);
             else if ((pendingElement.Tag as LauncherElementData)?.Type == LauncherElementType.Website)
-                textEditorHost.ShowEditPanel(pendingElement);
+                websiteTool.ShowEditPanel(pendingElement);
             else if ((pendingElement.Tag as LauncherElementData)?.Type == LauncherElementType.Progress)
                 progressController.ShowElementEditor(pendingElement);
             else
@@ -513,7 +513,7 @@ public partial class MainWindow : Window
     internal void RebuildElementLists()
     {
         CommitActiveEdit();
-        List<LauncherElementData> elements = elementBuilder.ReadCanvasElements();
+        List<LauncherElementData> elements = projectStore.ReadCanvasElements();
         if (editorMode == EditorMode.SettingsSurface)
         {
             settingsCanvasWidth = GetDesignCanvas().Width;
@@ -645,7 +645,7 @@ public partial class MainWindow : Window
         DesignCanvas.Children.Clear();
         ApplyCanvasSize(width, height);
         foreach (LauncherElementData data in elements.Select<LauncherElementData, LauncherElementData>(element => LauncherElementDataExtensions.CloneElementData(element)))
-            DesignCanvas.Children.Add(elementBuilder.CreateCanvasElement(data));
+            DesignCanvas.Children.Add(projectStore.CreateCanvasElement(data));
         RefreshLayers();
         UpdateElementClips();
         UpdateHistoryButtons();

@@ -367,27 +367,27 @@ namespace LauncherEditor
             {
                 // Sizes here are in the canvas's device-independent units; 100 by 100 is the
                 // default placement size.
-                Owner.elementInserter.AddImage(AssetPath, 100d, 100d, LauncherElementType.Image);
+                Owner.imageTool.AddImage(AssetPath, 100d, 100d, LauncherElementType.Image);
             }
 
             internal void SendToClipboard()
             {
-                Owner.clipboard.AddBackground(AssetPath);
+                Owner.backgroundTool.AddBackground(AssetPath);
             }
 
             internal void InsertAtDefaultSize()
             {
-                Owner.elementInserter.AddMedia(AssetPath, 100d, 100d, LauncherElementType.Image);
+                Owner.imageTool.AddMedia(AssetPath, 100d, 100d, LauncherElementType.Image);
             }
 
             internal void InsertSmall()
             {
-                Owner.elementInserter.AddImage(AssetPath, 60d, 40d, LauncherElementType.Logo);
+                Owner.imageTool.AddImage(AssetPath, 60d, 40d, LauncherElementType.Logo);
             }
 
             internal void InsertFullSize()
             {
-                Owner.elementInserter.AddImage(AssetPath, 980d, 620d, LauncherElementType.Image);
+                Owner.imageTool.AddImage(AssetPath, 980d, 620d, LauncherElementType.Image);
             }
 
             internal void InsertProgress()
@@ -397,12 +397,12 @@ namespace LauncherEditor
 
             internal void InsertWithMarquee()
             {
-                Owner.marqueeSelector.AddVideo(AssetPath, 120d, 120d);
+                Owner.videoTool.AddVideo(AssetPath, 120d, 120d);
             }
 
             internal void InsertAligned()
             {
-                Owner.alignmentHelper.AddSound(AssetPath, StringTable.Wz(), true, true, false, null, 1d, 40d, 40d);
+                Owner.soundTool.AddSound(AssetPath, StringTable.Wz(), true, true, false, null, 1d, 40d, 40d);
             }
         }
 
@@ -543,7 +543,7 @@ namespace LauncherEditor
 
             internal void EditElement()
             {
-                Owner.elementInserter.ShowMediaPropertyPanel(Element, Data);
+                Owner.imageTool.ShowMediaPropertyPanel(Element, Data);
             }
 
             internal void Refresh()
@@ -575,32 +575,32 @@ namespace LauncherEditor
 
             internal void EditMedia1()
             {
-                Owner.elementInserter.PickAndReplaceImage(Element, Data);
+                Owner.imageTool.PickAndReplaceImage(Element, Data);
             }
 
             internal void EditMedia2()
             {
-                Owner.elementInserter.PickAndReplaceImage(Element, Data);
+                Owner.imageTool.PickAndReplaceImage(Element, Data);
             }
 
             internal void EditMedia3()
             {
-                Owner.elementInserter.PickAndReplaceImage(Element, Data);
+                Owner.imageTool.PickAndReplaceImage(Element, Data);
             }
 
             internal void EditMedia4()
             {
-                Owner.elementInserter.PickAndReplaceImage(Element, Data);
+                Owner.imageTool.PickAndReplaceImage(Element, Data);
             }
 
             internal void EditMedia5()
             {
-                Owner.elementInserter.PickAndReplaceImage(Element, Data);
+                Owner.imageTool.PickAndReplaceImage(Element, Data);
             }
 
             internal void EditMedia6()
             {
-                Owner.elementInserter.PickAndReplaceImage(Element, Data);
+                Owner.imageTool.PickAndReplaceImage(Element, Data);
             }
 
             internal void Refresh()
@@ -616,7 +616,7 @@ namespace LauncherEditor
 
             internal void RunPrimary()
             {
-                Owner.mediaController.ShowEditVisualPanel(Element);
+                Owner.buttonManager.ShowEditVisualPanel(Element);
             }
 
             /// <summary>
@@ -626,23 +626,23 @@ namespace LauncherEditor
             internal void EnterCompactMode()
             {
                 Owner.compactMode = true;
-                Owner.mediaController.ShowTextPanel(Element);
+                Owner.buttonManager.ShowTextPanel(Element);
                 Owner.BuildDetails(Element);
             }
 
             internal void RunSecondary()
             {
-                Owner.mediaController.ShowSettingsPanel(Element);
+                Owner.buttonManager.ShowSettingsPanel(Element);
             }
 
             internal void RunTertiary()
             {
-                Owner.mediaController.ShowEffectPanel(Element);
+                Owner.buttonManager.ShowEffectPanel(Element);
             }
 
             internal void RunQuaternary()
             {
-                Owner.mediaController.ShowLayoutPanel(Element);
+                Owner.buttonManager.ShowLayoutPanel(Element);
             }
         }
 
@@ -653,19 +653,19 @@ namespace LauncherEditor
 
             internal void RunPrimary()
             {
-                Owner.mediaController.ShowEditVisualPanel(Element);
+                Owner.buttonManager.ShowEditVisualPanel(Element);
             }
 
             internal void EnterCompactMode()
             {
                 Owner.compactMode = true;
-                Owner.mediaController.ShowTextPanel(Element);
+                Owner.buttonManager.ShowTextPanel(Element);
                 Owner.BuildDetails(Element);
             }
 
             internal void RunTertiary()
             {
-                Owner.mediaController.ShowEffectPanel(Element);
+                Owner.buttonManager.ShowEffectPanel(Element);
             }
         }
 
@@ -740,7 +740,7 @@ namespace LauncherEditor
             internal void ExitCompactMode()
             {
                 Owner.compactMode = false;
-                Owner.mediaController.ShowEditVisualPanel(Element);
+                Owner.buttonManager.ShowEditVisualPanel(Element);
                 Owner.BuildDetails(Element);
             }
         }

@@ -36,28 +36,28 @@ namespace LauncherEditor
             if (rasterFile != null)
             {
                 PushUndoState();
-                elementInserter.AddMedia(rasterFile, position.X, position.Y, LauncherElementType.Image);
+                imageTool.AddMedia(rasterFile, position.X, position.Y, LauncherElementType.Image);
                 return;
             }
             string vectorFile = files.FirstOrDefault(ImageTool.IsSupportedVideo);
             if (vectorFile != null)
             {
                 PushUndoState();
-                elementInserter.AddMedia(vectorFile, position.X, position.Y, LauncherElementType.Image);
+                imageTool.AddMedia(vectorFile, position.X, position.Y, LauncherElementType.Image);
                 return;
             }
             string filteredFile = files.FirstOrDefault(ImageFileFilter.IsSupportedImage);
             if (filteredFile != null)
             {
                 PushUndoState();
-                elementInserter.AddImage(filteredFile, position.X, position.Y, LauncherElementType.Image);
+                imageTool.AddImage(filteredFile, position.X, position.Y, LauncherElementType.Image);
                 return;
             }
             string mediaFile = files.FirstOrDefault(IsMediaFile);
             if (mediaFile != null)
             {
                 PushUndoState();
-                alignmentHelper.AddSound(
+                soundTool.AddSound(
                     mediaFile,
                     StringTable.AutoSizeMode(),
                     true,
@@ -310,7 +310,7 @@ namespace LauncherEditor
             // repeated pastes step by 24 pixels each time, like a cascade.
             copy.X += 24;
             copy.Y += 24;
-            FrameworkElement element = elementBuilder.CreateCanvasElement(copy);
+            FrameworkElement element = projectStore.CreateCanvasElement(copy);
             AddDesignElement(element);
             SelectElement(element);
             RefreshPropertiesPanel();

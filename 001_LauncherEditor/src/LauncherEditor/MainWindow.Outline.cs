@@ -51,8 +51,8 @@ namespace LauncherEditor
             try
             {
                 updateConfig = project.UpdateConfig ?? new UpdateConfigData();
-                elementBuilder.ApplyProject(project);
-                elementBuilder.ResolveUpdateConfigPaths(updateConfig);
+                projectStore.ApplyProject(project);
+                projectStore.ResolveUpdateConfigPaths(updateConfig);
 
                 RefreshLocalizedText();
                 ApplyStoredBackgroundImageSource();

@@ -515,7 +515,7 @@ public partial class MainWindow : Window
         FileLogger.LogInfo($"{StringTable.LogCreatingWindow}{profile.Server()}{StringTable.LogLanguageLabel}{profile.Language()}{StringTable.LogLineEnd}");
         try
         {
-            layoutEngine = profile;
+            launchProfile = profile;
             // The canvas is marked dirty during construction and set back to false once setup
             // succeeds. If a step throws, the failure is logged and then rethrown.
             isCanvasDirty = true;
@@ -530,17 +530,17 @@ public partial class MainWindow : Window
                 new PendingOperation(StringTable.Preset2560x1080, 2560d, 1080d),
                 new PendingOperation(StringTable.Preset3840x2160, 3840d, 2160d)
             });
-            clipboard = new BackgroundTool(this);
-            elementInserter = new ImageTool(this);
-            gridSnapper = new TextTool(this);
-            mediaController = new QuanLyNut(this);
+            backgroundTool = new BackgroundTool(this);
+            imageTool = new ImageTool(this);
+            textTool = new TextTool(this);
+            buttonManager = new QuanLyNut(this);
             progressController = new ProgressEditorPanel(this);
-            alignmentHelper = new SoundTool(this);
-            marqueeSelector = new VideoTool(this, elementInserter, clipboard, progressController, alignmentHelper);
-            textEditorHost = new WebsiteTool(this);
+            soundTool = new SoundTool(this);
+            videoTool = new VideoTool(this, imageTool, backgroundTool, progressController, soundTool);
+            websiteTool = new WebsiteTool(this);
             settingsSurfacePanel = new SettingsSurfacePanel(this);
-            elementBuilder = new LauncherProjectStore(this);
-            persistenceService = new ElementPropertyPanel(this, elementBuilder);
+            projectStore = new LauncherProjectStore(this);
+            elementPropertyPanel = new ElementPropertyPanel(this, projectStore);
             rightGuide.MouseLeftButtonDown += MultiSelectionRect_MouseLeftButtonDown;
             rightGuide.MouseMove += MultiSelectionRect_MouseMove;
             rightGuide.MouseLeftButtonUp += MultiSelectionRect_MouseLeftButtonUp;
@@ -578,7 +578,7 @@ public partial class MainWindow : Window
 
     public EditorLanguage GetCurrentLanguage()
     {
-        return layoutEngine.Language();
+        return launchProfile.Language();
     }
 
     public Translator GetAppSettings()
@@ -599,7 +599,7 @@ public partial class MainWindow : Window
     void ApplyProjectLanguage(LauncherProjectFile project, EditorLanguage language)
     {
         project.Language = language;
-        layoutEngine = new LaunchProfile(project.Server, language, layoutEngine.ProductCode(), layoutEngine.ChannelName(), layoutEngine.DirectoryName());
+        launchProfile = new LaunchProfile(project.Server, language, launchProfile.ProductCode(), launchProfile.ChannelName(), launchProfile.DirectoryName());
         RefreshLocalizedText();
     }
 

@@ -222,7 +222,7 @@ namespace LauncherEditor
             if (frameworkElement == null)
             {
                 allowLockedEdit = true;
-                persistenceService.ResetBackground();
+                elementPropertyPanel.ResetBackground();
                 frameworkElement = FindBackgroundElement();
                 if (frameworkElement != null)
                 {
@@ -296,7 +296,7 @@ namespace LauncherEditor
                 Width = DesignCanvas.Width,
                 Height = DesignCanvas.Height
             };
-            FrameworkElement frameworkElement = elementBuilder.CreateCanvasElement(launcherElementData);
+            FrameworkElement frameworkElement = projectStore.CreateCanvasElement(launcherElementData);
             frameworkElement.IsHitTestVisible = true;
             return frameworkElement;
         }
@@ -319,13 +319,13 @@ namespace LauncherEditor
         private void OnZipExportClick(object sender, RoutedEventArgs e)
         {
             ShowFilePanel();
-            gridSnapper.ShowPanel();
+            textTool.ShowPanel();
         }
 
         private void OnDesignToolClick(object sender, RoutedEventArgs e)
         {
             ShowFilePanel();
-            mediaController.ShowPanel();
+            buttonManager.ShowPanel();
         }
 
         private void OnBuildClick(object sender, RoutedEventArgs e)
@@ -337,18 +337,18 @@ namespace LauncherEditor
         private void OnPublishClick(object sender, RoutedEventArgs e)
         {
             ShowFilePanel();
-            alignmentHelper.ShowPanel();
+            soundTool.ShowPanel();
         }
 
         private void OnCloseDialogClick(object sender, RoutedEventArgs e)
         {
-            marqueeSelector.ShowPanel();
+            videoTool.ShowPanel();
         }
 
         private void OnCheckClick(object sender, RoutedEventArgs e)
         {
             ShowFilePanel();
-            textEditorHost.ShowPanel();
+            websiteTool.ShowPanel();
         }
 
         private void OnReloadClick(object sender, RoutedEventArgs e)
@@ -440,7 +440,7 @@ namespace LauncherEditor
             FileLogger.LogInfo(StringTable.ExportFolderSelectedLog() + folderDialog.FolderName + StringTable.SentenceEnd());
             // The project is built before validation, so the validated updateConfig is the same
             // object later mutated by the auto-upload steps.
-            LauncherProjectFile project = elementBuilder.BuildProject(layoutEngine, updateConfig, true);
+            LauncherProjectFile project = projectStore.BuildProject(launchProfile, updateConfig, true);
             if (!TryValidateConfig(updateConfig))
             {
                 return;
@@ -576,15 +576,15 @@ namespace LauncherEditor
             // The language is read before loading, so ApplyProjectLanguage can work with the
             // editor language in effect when the file was chosen.
             EditorLanguage language = GetCurrentLanguage();
-            elementBuilder.LoadProject(fileDialog.FileName);
+            projectStore.LoadProject(fileDialog.FileName);
             // A project that fails to load leaves CurrentProject null. The editor then continues
             // with an empty default config.
-            updateConfig = elementBuilder.CurrentProject?.UpdateConfig ?? new UpdateConfigData();
-            if (elementBuilder.CurrentProject != null)
+            updateConfig = projectStore.CurrentProject?.UpdateConfig ?? new UpdateConfigData();
+            if (projectStore.CurrentProject != null)
             {
-                ApplyProjectLanguage(elementBuilder.CurrentProject, language);
+                ApplyProjectLanguage(projectStore.CurrentProject, language);
             }
-            elementBuilder.ResolveUpdateConfigPaths(updateConfig);
+            projectStore.ResolveUpdateConfigPaths(updateConfig);
             currentFilePath = fileDialog.FileName;
             // The snapshot is taken after config paths are resolved, so resolution alone does not
             // mark the project dirty.
@@ -643,7 +643,7 @@ namespace LauncherEditor
             {
                 return false;
             }
-            elementBuilder.CreateProject(path, layoutEngine, updateConfig);
+            projectStore.CreateProject(path, launchProfile, updateConfig);
             // The path and snapshot are updated only after CreateProject returns. If it throws,
             // the old save state is kept.
             currentFilePath = path;
@@ -737,7 +737,7 @@ namespace LauncherEditor
         {
             // This passes false to BuildProject, while export passes true. Snapshot and comparison
             // must both go through this method so the two strings are built the same way.
-            return JsonSerializer.Serialize(elementBuilder.BuildProject(layoutEngine, updateConfig, false), jsonOptions);
+            return JsonSerializer.Serialize(projectStore.BuildProject(launchProfile, updateConfig, false), jsonOptions);
         }
 
         private void OnRemoveSelectedClick(object sender, RoutedEventArgs e)

@@ -101,7 +101,7 @@ namespace LauncherEditor
         /// </summary>
         private bool CommitActiveEdit() { if (isCommitting || EditingBorder == null || EditingTextBox == null || EditingElement == null) return false; Border border = EditingBorder; TextBox textBox = EditingTextBox; LauncherElementData data = EditingElement; isCommitting = true; try { data.Text = textBox.Text; ClearActiveEdit(); BlurEffectApplier.Apply(border, data); BuildDetails(border); return true; } finally { isCommitting = false; } }
         private void ClearActiveEdit() { EditingBorder = null; EditingTextBox = null; EditingElement = null; EditingOriginalText = null; }
-        private EditorSnapshot CaptureProjectState() { LauncherProjectFile project = elementBuilder.BuildProject(layoutEngine, updateConfig, true); return SerializeSnapshot(project); }
+        private EditorSnapshot CaptureProjectState() { LauncherProjectFile project = projectStore.BuildProject(launchProfile, updateConfig, true); return SerializeSnapshot(project); }
         private EditorSnapshot SerializeSnapshot(LauncherProjectFile project) { return new EditorSnapshot(JsonSerializer.Serialize(project, jsonOptions), CollectElementIds(), GetSelectedElementId(), null, null); }
         /// <summary>
         /// Left and Top come from the supplied rectangle, but Width and Height come from the
