@@ -270,7 +270,7 @@ public partial class MainWindow : Window
 
     public FrameworkElement SelectedElement
     {
-        get => pendingElement;
+        get => primarySelection;
         set => ApplySelection(value != null ? (IEnumerable<FrameworkElement>) new SingleItemEnumerable<FrameworkElement>(value) : Array.Empty<FrameworkElement>(), value);
     }
 
@@ -281,26 +281,26 @@ public partial class MainWindow : Window
         // the newer value, so no subscription is lost.
         add
         {
-            EventHandler current = layoutChangedHandler;
+            EventHandler current = selectionChangedHandler;
             EventHandler previous;
             do
             {
                 previous = current;
                 EventHandler combined = (EventHandler)Delegate.Combine(previous, value);
-                current = Interlocked.CompareExchange(ref layoutChangedHandler, combined, previous);
+                current = Interlocked.CompareExchange(ref selectionChangedHandler, combined, previous);
             } while (current != previous);
         }
         // Lock-free remove, mirroring add. It retries until the swap succeeds against an unchanged
         // field.
         remove
         {
-            EventHandler current = layoutChangedHandler;
+            EventHandler current = selectionChangedHandler;
             EventHandler previous;
             do
             {
                 previous = current;
                 EventHandler reduced = (EventHandler)Delegate.Remove(previous, value);
-                current = Interlocked.CompareExchange(ref layoutChangedHandler, reduced, previous);
+                current = Interlocked.CompareExchange(ref selectionChangedHandler, reduced, previous);
             } while (current != previous);
         }
     }
@@ -322,7 +322,7 @@ public partial class MainWindow : Window
             if (selectedElements.Contains(target))
             {
                 source = selectedElements.Where<FrameworkElement>(element => element != target).ToList<FrameworkElement>();
-                primaryElement = pendingElement == target ? source.LastOrDefault<FrameworkElement>() : pendingElement;
+                primaryElement = primarySelection == target ? source.LastOrDefault<FrameworkElement>() : primarySelection;
                 ApplySelection(source, primaryElement);
             }
             else
@@ -349,24 +349,24 @@ public partial class MainWindow : Window
             selectedElements.Add(selected);
         if (!allowLockedEdit)
             selectedElements.RemoveAll(IsBackgroundElement);
-        pendingElement = primaryElement != null && selectedElements.Contains(primaryElement) ? primaryElement : selectedElements.LastOrDefault<FrameworkElement>();
+        primarySelection = primaryElement != null && selectedElements.Contains(primaryElement) ? primaryElement : selectedElements.LastOrDefault<FrameworkElement>();
         // A locked primary element is swapped for the last selected element that is unlocked, but
         // only when at least one is unlocked. Otherwise the locked element stays primary.
-        if (pendingElement != null && IsElementLocked(pendingElement) && selectedElements.Any<FrameworkElement>(IsElementUnlocked))
-            pendingElement = selectedElements.LastOrDefault<FrameworkElement>(IsElementUnlocked);
-        if (pendingElement != null)
-            lastPrimaryElement = pendingElement;
+        if (primarySelection != null && IsElementLocked(primarySelection) && selectedElements.Any<FrameworkElement>(IsElementUnlocked))
+            primarySelection = selectedElements.LastOrDefault<FrameworkElement>(IsElementUnlocked);
+        if (primarySelection != null)
+            lastPrimaryElement = primarySelection;
         UpdateSelectionVisuals();
         UpdateSizeFields();
         RefreshPropertiesPanel();
         // SelectionChanged is raised after the selection, overlays and properties panel are
         // updated, so handlers see the final state.
-        layoutChangedHandler?.Invoke(this, EventArgs.Empty);
+        selectionChangedHandler?.Invoke(this, EventArgs.Empty);
     }
 
     private void RefreshPropertiesPanel()
     {
-        if (pendingElement == null)
+        if (primarySelection == null)
         {
             compactMode = false;
             BuildDetails(null);
@@ -376,23 +376,23 @@ public partial class MainWindow : Window
         }
         else
         {
-            BuildDetails(pendingElement);
-            LauncherElementData data = pendingElement.Tag as LauncherElementData;
+            BuildDetails(primarySelection);
+            LauncherElementData data = primarySelection.Tag as LauncherElementData;
             if (data != null && data.Type is LauncherElementType.Noise or LauncherElementType.Snow or LauncherElementType.Sakura)
             {
                 if (compactMode)
-                    buttonManager.ShowTextPanel(pendingElement);
+                    buttonManager.ShowTextPanel(primarySelection);
                 else
-                    buttonManager.ShowEditPanel(pendingElement);
+                    buttonManager.ShowEditPanel(primarySelection);
             }
-            else if ((pendingElement.Tag as LauncherElementData)?.Type == LauncherElementType.Text)
-                textTool.ShowEditPanel(pendingElement);
-            else if ((pendingElement.Tag as LauncherElementData)?.Type == LauncherElementType.Sound)
-                soundTool.ShowEditPanel(pendingElement);
-            else if ((pendingElement.Tag as LauncherElementData)?.Type == LauncherElementType.Website)
-                websiteTool.ShowEditPanel(pendingElement);
-            else if ((pendingElement.Tag as LauncherElementData)?.Type == LauncherElementType.Progress)
-                progressController.ShowElementEditor(pendingElement);
+            else if ((primarySelection.Tag as LauncherElementData)?.Type == LauncherElementType.Text)
+                textTool.ShowEditPanel(primarySelection);
+            else if ((primarySelection.Tag as LauncherElementData)?.Type == LauncherElementType.Sound)
+                soundTool.ShowEditPanel(primarySelection);
+            else if ((primarySelection.Tag as LauncherElementData)?.Type == LauncherElementType.Website)
+                websiteTool.ShowEditPanel(primarySelection);
+            else if ((primarySelection.Tag as LauncherElementData)?.Type == LauncherElementType.Progress)
+                progressController.ShowElementEditor(primarySelection);
             else
                 ApplyCommonPropertyPanel(GetAppSettings().A(StringTable.hi(), GetCurrentLanguage()), LauncherElementType.Image);
         }
@@ -404,9 +404,9 @@ public partial class MainWindow : Window
     /// </summary>
     private System.Windows.Rect GetSelectionBounds()
     {
-        List<FrameworkElement> list = (selectedElements.Count <= 0 ? (pendingElement == null ? new List<FrameworkElement>() : new List<FrameworkElement>()
+        List<FrameworkElement> list = (selectedElements.Count <= 0 ? (primarySelection == null ? new List<FrameworkElement>() : new List<FrameworkElement>()
         {
-            pendingElement
+            primarySelection
         }) : selectedElements).Where<FrameworkElement>(element => element != null).ToList<FrameworkElement>();
         if (list.Count == 0)
             return System.Windows.Rect.Empty;
@@ -450,7 +450,7 @@ public partial class MainWindow : Window
     /// </summary>
     private void RescaleElements(System.Windows.Rect oldBounds, System.Windows.Rect newBounds)
     {
-        foreach (var keyValuePair in initialBounds2)
+        foreach (var keyValuePair in resizeStartBounds)
         {
             (FrameworkElement element, System.Windows.Rect start) = keyValuePair;
             if (element.Tag is LauncherElementData tag && tag.IsLocked)
@@ -543,11 +543,11 @@ public partial class MainWindow : Window
         settingsCanvasWidth = project.SettingsCanvasWidth <= 0.0 ? 420.0 : project.SettingsCanvasWidth;
         settingsCanvasHeight = project.SettingsCanvasHeight <= 0.0 ? 390.0 : project.SettingsCanvasHeight;
         canvasUnit = NormalizeUnit(project.LauncherExportSizeMode, StringTable.Wz());
-        canvasWidth2 = project.LauncherExportWidth <= 0.0 ? 900.0 : project.LauncherExportWidth;
-        canvasHeight2 = project.LauncherExportHeight <= 0.0 ? 600.0 : project.LauncherExportHeight;
-        double exportX = project.LauncherExportWidth <= 0.0 ? HalfDifference(canvasWidth, canvasWidth2) : project.LauncherExportX;
+        launcherExportWidth = project.LauncherExportWidth <= 0.0 ? 900.0 : project.LauncherExportWidth;
+        launcherExportHeight = project.LauncherExportHeight <= 0.0 ? 600.0 : project.LauncherExportHeight;
+        double exportX = project.LauncherExportWidth <= 0.0 ? HalfDifference(canvasWidth, launcherExportWidth) : project.LauncherExportX;
         canvasOffsetX = exportX;
-        double exportY = project.LauncherExportHeight <= 0.0 ? HalfDifference(canvasHeight, canvasHeight2) : project.LauncherExportY;
+        double exportY = project.LauncherExportHeight <= 0.0 ? HalfDifference(canvasHeight, launcherExportHeight) : project.LauncherExportY;
         canvasOffsetY = exportY;
         artboardUnit = NormalizeUnit(project.SettingsExportSizeMode, StringTable.Bo());
         artboardWidth = project.SettingsExportWidth <= 0.0 ? settingsCanvasWidth : project.SettingsExportWidth;
@@ -557,7 +557,7 @@ public partial class MainWindow : Window
         launcherElements = project.Elements.Where<LauncherElementData>(element => element.IncludeInLauncherExport).Select<LauncherElementData, LauncherElementData>(element => LauncherElementDataExtensions.CloneElementData(element)).ToList<LauncherElementData>();
         // A background frame matching the export area is inserted at index 0, so it is the first
         // element created.
-        if (canvasWidth2 > 0.0 && canvasHeight2 > 0.0)
+        if (launcherExportWidth > 0.0 && launcherExportHeight > 0.0)
             launcherElements.Insert(0, new LauncherElementData()
             {
                 Type = LauncherElementType.Background,
@@ -571,8 +571,8 @@ public partial class MainWindow : Window
                 FrameBorderThickness = 2.0,
                 X = canvasOffsetX,
                 Y = canvasOffsetY,
-                Width = canvasWidth2,
-                Height = canvasHeight2
+                Width = launcherExportWidth,
+                Height = launcherExportHeight
             });
         // A missing settings list is treated as empty.
         settingsElements = (project.SettingsElements ?? new List<LauncherElementData>())
@@ -641,7 +641,7 @@ public partial class MainWindow : Window
     {
         ClearSelectionVisuals();
         selectedElements.Clear();
-        pendingElement = null;
+        primarySelection = null;
         DesignCanvas.Children.Clear();
         ApplyCanvasSize(width, height);
         foreach (LauncherElementData data in elements.Select<LauncherElementData, LauncherElementData>(element => LauncherElementDataExtensions.CloneElementData(element)))

@@ -532,7 +532,7 @@ namespace LauncherEditor
         {
             if (editorMode != EditorMode.Artboard)
             {
-                return canvasWidth2;
+                return launcherExportWidth;
             }
             return artboardWidth;
         }
@@ -541,7 +541,7 @@ namespace LauncherEditor
         {
             if (editorMode != EditorMode.Artboard)
             {
-                return canvasHeight2;
+                return launcherExportHeight;
             }
             return artboardHeight;
         }
@@ -593,8 +593,8 @@ namespace LauncherEditor
                 return;
             }
             canvasUnit = normalized;
-            canvasWidth2 = width;
-            canvasHeight2 = height;
+            launcherExportWidth = width;
+            launcherExportHeight = height;
             canvasOffsetX = offsetX;
             canvasOffsetY = offsetY;
         }

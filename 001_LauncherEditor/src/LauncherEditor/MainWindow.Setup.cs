@@ -477,7 +477,7 @@ public partial class MainWindow : Window
         // A drag depth of -1 means no drag is in progress.
         dragDepth = -1;
         initialBoundsByElement = new Dictionary<FrameworkElement, Rect>();
-        initialBounds2 = new Dictionary<FrameworkElement, Rect>();
+        resizeStartBounds = new Dictionary<FrameworkElement, Rect>();
         rotationByElement = new Dictionary<FrameworkElement, double>();
         isDragStarted = true;
         guideLineHorizontal = new Line
@@ -502,8 +502,8 @@ public partial class MainWindow : Window
         settingsCanvasWidth = 420d;
         settingsCanvasHeight = 390d;
         canvasUnit = StringTable.DefaultPresetName;
-        canvasWidth2 = 900d;
-        canvasHeight2 = 600d;
+        launcherExportWidth = 900d;
+        launcherExportHeight = 600d;
         canvasOffsetX = 190d;
         canvasOffsetY = 60d;
         artboardUnit = StringTable.ArtboardPresetName;
@@ -620,12 +620,12 @@ public partial class MainWindow : Window
 
     internal double GetMinWindowWidth()
     {
-        return canvasWidth2;
+        return launcherExportWidth;
     }
 
     internal double GetMinWindowHeight()
     {
-        return canvasHeight2;
+        return launcherExportHeight;
     }
 
     internal double GetSidebarWidth()

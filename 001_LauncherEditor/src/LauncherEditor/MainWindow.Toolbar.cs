@@ -527,8 +527,8 @@ namespace LauncherEditor
             settingsCanvasWidth = 420;
             settingsCanvasHeight = 390;
             canvasUnit = StringTable.DefaultCanvasUnit();
-            canvasWidth2 = 900;
-            canvasHeight2 = 600;
+            launcherExportWidth = 900;
+            launcherExportHeight = 600;
             canvasOffsetX = 190;
             canvasOffsetY = 60;
             artboardUnit = StringTable.DefaultArtboardUnit();

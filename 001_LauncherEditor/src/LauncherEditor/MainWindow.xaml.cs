@@ -67,7 +67,7 @@ namespace LauncherEditor
         private readonly SettingsSurfacePanel settingsSurfacePanel;
         private readonly ElementPropertyPanel elementPropertyPanel;
         private readonly LauncherProjectStore projectStore;
-        private FrameworkElement pendingElement;
+        private FrameworkElement primarySelection;
         private FrameworkElement lastPrimaryElement;
         private readonly List<FrameworkElement> selectedElements;
         private readonly List<Rectangle> guideRectangles;
@@ -113,7 +113,7 @@ namespace LauncherEditor
         private double scaleStartLeft;
         private double scaleStartTop;
         private Rect selectionBeforeDrag;
-        private readonly Dictionary<FrameworkElement, Rect> initialBounds2;
+        private readonly Dictionary<FrameworkElement, Rect> resizeStartBounds;
         private readonly Dictionary<FrameworkElement, double> rotationByElement;
         private bool isDragging;
         private bool isPanningCanvas;
@@ -135,8 +135,8 @@ namespace LauncherEditor
         private double settingsCanvasWidth;
         private double settingsCanvasHeight;
         private string canvasUnit;
-        private double canvasWidth2;
-        private double canvasHeight2;
+        private double launcherExportWidth;
+        private double launcherExportHeight;
         private double canvasOffsetX;
         private double canvasOffsetY;
         private string artboardUnit;
@@ -148,7 +148,7 @@ namespace LauncherEditor
         private List<LauncherElementData> launcherElements;
         private List<LauncherElementData> settingsElements;
         private const string RotateTagName = "Rotate";
-        private EventHandler layoutChangedHandler;
+        private EventHandler selectionChangedHandler;
 
         private void BackgroundImageChange(object sender, RoutedEventArgs e)
         {
