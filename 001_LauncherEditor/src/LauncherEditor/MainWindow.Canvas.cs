@@ -538,8 +538,8 @@ public partial class MainWindow : Window
     internal void LoadProject(LauncherProjectFile project)
     {
         editorMode = EditorMode.LauncherSurface;
-        canvasWidth = project.CanvasWidth <= 0.0 ? 1280.0 : project.CanvasWidth;
-        canvasHeight = project.CanvasHeight <= 0.0 ? 720.0 : project.CanvasHeight;
+        canvasWidth = project.CanvasWidth <= 0.0 ? DesignWidth : project.CanvasWidth;
+        canvasHeight = project.CanvasHeight <= 0.0 ? DesignHeight : project.CanvasHeight;
         settingsCanvasWidth = project.SettingsCanvasWidth <= 0.0 ? 420.0 : project.SettingsCanvasWidth;
         settingsCanvasHeight = project.SettingsCanvasHeight <= 0.0 ? 390.0 : project.SettingsCanvasHeight;
         canvasUnit = NormalizeUnit(project.LauncherExportSizeMode, StringTable.Wz());

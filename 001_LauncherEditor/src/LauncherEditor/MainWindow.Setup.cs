@@ -497,8 +497,8 @@ public partial class MainWindow : Window
             IsHitTestVisible = false
         };
         rotationDelta = 1d;
-        canvasWidth = 1280d;
-        canvasHeight = 720d;
+        canvasWidth = DesignWidth;
+        canvasHeight = DesignHeight;
         settingsCanvasWidth = 420d;
         settingsCanvasHeight = 390d;
         canvasUnit = StringTable.DefaultPresetName;

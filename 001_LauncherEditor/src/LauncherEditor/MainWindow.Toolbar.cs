@@ -522,8 +522,8 @@ namespace LauncherEditor
         {
             CommitActiveEdit();
             editorMode = EditorMode.Layout;
-            canvasWidth = 1280;
-            canvasHeight = 720;
+            canvasWidth = DesignWidth;
+            canvasHeight = DesignHeight;
             settingsCanvasWidth = 420;
             settingsCanvasHeight = 390;
             canvasUnit = StringTable.DefaultCanvasUnit();
@@ -553,7 +553,7 @@ namespace LauncherEditor
             statusText2.Text = GetAppSettings().Translate(StringTable.NewProjectStatus(), GetCurrentLanguage());
             // Applied after the canvas is cleared so sizing and zoom use 1280 by 720 with no
             // leftover elements. History is cleared last, so none of these resets can be undone.
-            ApplyCanvasSize(1280, 720);
+            ApplyCanvasSize(DesignWidth, DesignHeight);
             FitZoomToViewport();
             UpdateSizeInputs();
             UpdateToggleButtonStyle();
