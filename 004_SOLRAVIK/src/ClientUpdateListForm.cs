@@ -270,7 +270,7 @@ namespace SOLRAVIK
                     }
                 }
                 downloadButton.Progress = 100;
-                MarkSelectedUpdateDownloaded();
+                MarkFetchedUpdateDownloaded();
             }
             catch (Exception ex)
             {
@@ -285,7 +285,7 @@ namespace SOLRAVIK
             }
         }
 
-        private void MarkSelectedUpdateDownloaded()
+        private void MarkFetchedUpdateDownloaded()
         {
             var item = downloadingItem;
             if (item == null || item.id <= 0) return;
