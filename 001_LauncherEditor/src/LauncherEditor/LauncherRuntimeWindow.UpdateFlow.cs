@@ -405,7 +405,7 @@ namespace LauncherEditor
 
             element.Opacity = 1.0;
             element.IsEnabled = online;
-            element.Visibility = online ? Visibility.Visible : Visibility.Collapsed;
+            element.Visibility = online ? element.Visibility : Visibility.Collapsed;
         }
 
         private static bool IsServerButton(LauncherElementData element)
