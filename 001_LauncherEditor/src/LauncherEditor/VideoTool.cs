@@ -158,7 +158,14 @@ namespace LauncherEditor
 
             foreach (string file in files)
             {
-                _assetRow.Children.Add(CreateTemplateTile(file, _selectedCategory));
+                try
+                {
+                    _assetRow.Children.Add(CreateTemplateTile(file, _selectedCategory));
+                }
+                catch
+                {
+                    // A file that cannot be read or decoded gets no tile, and the rest still show.
+                }
             }
         }
 
