@@ -196,7 +196,15 @@ public partial class LauncherRuntimeWindow : Window
         content.Children.Add(actions);
 
         settingsWindow.Content = root;
-        settingsWindow.ShowDialog();
+        // The controls register in the same slots as their designed twins, so OK saves them alike.
+        var context = new SettingsFormState { Config = config, Dialog = settingsWindow };
+        context.A(inputTextBox);
+        context.A(comboResolution);
+        context.a(comboLanguage);
+        context.A(autoCheckBox);
+        context.a(optionCheckBox);
+        if (settingsWindow.ShowDialog() == true)
+            ApplySettingsToForm(context);
     }
 
     private void ShowRuntimeCanvas(LauncherConfig config)
@@ -256,7 +264,9 @@ public partial class LauncherRuntimeWindow : Window
         }
 
         settingsWindow.Content = visualCanvas;
-        settingsWindow.ShowDialog();
+        // An element that sets the result to true is the OK; only then is the form saved.
+        if (settingsWindow.ShowDialog() == true)
+            ApplySettingsToForm(context);
     }
 
     private static void ApplyImageRenderOptions(Visual visual, bool smooth)
